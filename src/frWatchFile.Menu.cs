@@ -1,0 +1,567 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Mail;
+using WatchFile.Properties;
+using Library;
+
+namespace WatchFile
+{
+  /// <summary>
+  /// Watch Folder monitoring.
+  /// </summary>
+  partial class frWatchFile
+  {
+    //-------------------------------------
+    #region Event procedure (WatchFile specific - public method)
+
+    private void oCtMenu_Opening (object sender, System.ComponentModel.CancelEventArgs e)
+    {
+      oCtMenu_close  cw = new oCtMenu_close( this);
+      e.Cancel = false;
+      // bMenuMiddle applies to one opening only. It is cleared here so the next right-click
+      // behaves normally.
+      bool bRevShiftMenu = bMenuMiddle;
+      bMenuMiddle = false;
+      cw.oMenu = (ContextMenuStrip)sender;
+      // With a reversed opening the source control is null. That skips every control-specific
+      // branch below and falls through to the shift or general menu.
+      Control oSourceControl =
+        bRevShiftMenu ? null
+        : cw.oMenu.SourceControl;
+      TabPage oTab = taWatchFile.SelectedTab;
+
+      // Because == binds tighter than ^, this is (ModifierKeys == Keys.Shift) ^ bRevShiftMenu.
+      // Only Shift alone counts, so Shift+Ctrl does not toggle. A pending bMenuMiddle inverts the
+      // result, so Shift then gives the normal menu.
+      bool bShowShiftMenu = ModifierKeys == Keys.Shift ^ bRevShiftMenu;
+
+      cw.oMenu.ShowCheckMargin = true;   // デフォルトはオフではあるが、条件にて、オン
+
+      //-------------------------------------
+      // マウス位置から、操作中のコントロールを特定する。
+
+      if (oSourceControl == oSplitContainer.Panel1)
+      {
+        // Panel1 is only the container, so the child under the mouse decides which menu is built.
+        oSourceControl = oPositionControl(oSourceControl, Cursor.Position);
+      }
+
+      // Text controls get their own menu and return before the dispose below. rtHelp is excluded
+      // so it falls through to the other menus.
+      if (oSourceControl is TextBox
+      || (oSourceControl is RichTextBox  &&  oSourceControl != rtHelp)
+      || oSourceControl == cmPath)
+      {
+        TextBoxMenuOpening (cw.oMenu, e, oSourceControl);
+        return;
+      }
+
+      // Items from the previous opening are disposed first; every branch below rebuilds from an
+      // empty menu.
+      DisposeMenuItemsIf (cw.oMenu);         // Menu の作り変え、そのままには生かせないので、dispose して、作り直す。
+      // Tag must be null unless a branch sets it; the cxLogFile branch sets it after building.
+      cw.oMenu.Tag = null;           // reset AddMenuWatchConfigGeneral の Cancel 用
+
+      //-------------------------------------
+      if (oSourceControl == cxSubFolder  ||  oSourceControl == laWatchItem  ||  oSourceControl == btNormalSettings)
+      {
+        if (oSourceControl == btNormalSettings)
+        {
+          AddMenuSetNormal (cw.oMenu, null);
+        }
+
+        // Items.Count is non-zero here only when the btNormalSettings item was added above.
+        ToolStripMenuItem oMi = AddMenuItem (cw.oMenu, "値の内容を表示する", "D"
+          , bConfigDesc, cw.oMenu.Items.Count != 0, true);
+        oMi.ToolTipText = bTipMenuGeneral ? "ツールチップで表示する値に説明を加えます。" : null;
+        if (bTipMenuInfo  &&  cxToolTip.CheckState == CheckState.Unchecked)
+        {
+          oMi.ToolTipText += "\r\n（注）現在ツールチップは無効に設定されています。";
+        }
+        // bConfigDesc sits where AddMenuSS passes the check box's Enabled state. Abbreviating
+        // therefore follows the description setting.
+        oMi = AddMenuItem (cw.oMenu, "短縮して表示する", "A"
+          , bConfigAbbr, false, bConfigDesc);
+        if (bTipMenuGeneral)  oMi.ToolTipText = "値の説明をできるだけ短くします。";
+        return;
+      }
+
+      //-------------------------------------
+      if (oSourceControl == btClearLog)
+      {
+        cw.oMenu.ShowCheckMargin = false;
+        AddMenuClear (cw.oMenu, null);
+        return;
+      }
+
+      if (oSourceControl == btLogStop  &&  btLogStop.Visible  &&  bLogStopAutoUse)   // 表示しているなら、自由でいいはず
+      {
+        AddMenuLogStop (cw.oMenu, null, true);
+        return;
+      }
+      if (oSourceControl == btLogPause  &&  btLogPause.Visible)
+      {
+        AddMenuLogPause (cw.oMenu, null, true);
+        return;
+      }
+
+      //-------------------------------------
+      if (oSourceControl == btFile  ||  oSourceControl == btFolder)
+      {
+        // A non-null Tag skips this combined menu. btFile then reaches the command branch and
+        // btFolder the mail branch, so this check must stay before those two.
+        if (oSourceControl.Tag == null)
+        {
+          AddMenuCmdMailBt (cw.oMenu, null);
+          return;
+        }
+      }
+
+      //-------------------------------------
+      if (oSourceControl == grWatchItem  ||
+        oSourceControl == cxFileName  ||
+        oSourceControl == cxFileCreate  ||
+        oSourceControl == cxFileDelete  ||
+        oSourceControl == cxFileRename  ||
+        oSourceControl == cxDirectoryName  ||
+        oSourceControl == cxDirCreate  ||
+        oSourceControl == cxDirDelete  ||
+        oSourceControl == cxDirRename  ||
+        oSourceControl == cxAttributes  ||
+        oSourceControl == cxSize  ||
+        oSourceControl == cxLastWrite  ||
+        oSourceControl == cxLastAccess  ||
+        oSourceControl == cxCreationTime  ||
+        oSourceControl == cxSecurity  ||
+        oSourceControl == laQualify  ||
+        oSourceControl == cmQualify  ||
+        oSourceControl == btSetAll)
+      {
+        cw.oMenu.ShowCheckMargin = false;
+        AddMenuWatchConfigGeneral (cw.oMenu, null);
+        return;
+      }
+
+      //-------------------------------------
+      if (oSourceControl == cxIcon)
+      {
+        AddMenuClearIconDetect (cw.oMenu, null, "検出済みを解除する", "C");
+        AddMenuClearIconDetectTime (cw.oMenu, null, "時間経過で解除", "T");
+        return;
+      }
+
+      //-------------------------------------
+      if (oSourceControl == cxReWatch)
+      {
+        oCtMenu_reWatch  cx = new oCtMenu_reWatch ();
+        cx.dc = cw;
+
+        bool bSub = true;
+        cw.oSub = AddMenuItem (cw.oMenu, "再開始までの時間", "T", false, false, bSub);
+        cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.ReWatchDelayItemClicked);
+
+        // The list must stay ascending. The loop below inserts nReWatchDelay at its sorted place.
+        int [] Items = new int []{  0,  1,  2,   5,  10,  30,  60,  120,  300,  600,  1800,  3600 };
+        bool bSelch = false;
+        // The counter is reset before the first item is added for this opening.
+        cx.nSc = 0;
+        foreach (int nSec in Items)
+        {
+          // Example: a delay of 7 gives 0,1,2,5,7,10,…; a delay of 10 adds 10 once; a delay of
+          // 5000 is never reached here and is appended after 3600.
+          if ( ! bSelch  &&  nSec >= nReWatchDelay)
+          {
+            cx.AddMenuItem (nReWatchDelay);
+            bSelch = true;
+            if (nSec == nReWatchDelay)       continue;
+        // 等しい場合は、切り替え位置を追加してから、通常追加しない。
+        // 等しくない場合は、切り替え位置を追加してから、通常追加する。
+       }
+       cx.AddMenuItem (nSec);
+     }
+     if ( ! bSelch)
+     {
+       cx.AddMenuItem (nReWatchDelay);
+     }
+
+     // Values not in the list are typed here, in seconds or with a trailing M or H.
+     cx.tstb = new ToolStripTextBox 
+       {ToolTipText = "上記以外の場合、ここに値を入力して\r\n[Enter] を押します。単位は秒、または、\r\n末尾に M/H(分/時間) 1 文字で指定。"};
+     cx.tstb.KeyPress += new KeyPressEventHandler (cx.ReWatchDelayKeyPress);
+     cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+     cw.oSub.DropDownItems.Add (cx.tstb);
+
+     // cx.dc.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
+     // submenu.
+     AddMenuItem (cx.dc.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
+     ToolStripMenuItem oMi = AddMenuItem (cx.dc.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
+     oMi.ToolTipText = "解除時は、再開始直前まで停止しません。";
+
+     return;
+    }
+
+      //-------------------------------------
+    if (oSourceControl == cxPlaySound)
+    {
+      AddMenuSound (cw.oMenu, ESoundMenu.Detect, sPlaySound, true);
+      return;
+    }
+
+      //-------------------------------------
+    if (oSourceControl == cxRunCmd  ||
+      (oSourceControl == btFile  &&  btFile.Tag != null)  ||
+      (oFmCmdView != null  &&  oSourceControl == oFmCmdView.laMsg))
+    {
+      AddMenuCmdDetail (cw.oMenu, null, oSourceControl);
+      return;
+    }
+
+      //-------------------------------------
+    if (oSourceControl == cxSendMail  ||
+      (oSourceControl == btFolder  &&  btFolder.Tag != null)  ||
+      (oFmMailView != null  &&  oSourceControl == oFmMailView.laMsg))
+    {
+      AddMenuMailDetail (cw.oMenu, null, oSourceControl);
+      return;
+    }
+
+      //-------------------------------------
+    if (oSourceControl == cxRemoveOld)
+    {
+      cw.oMenu.ShowCheckMargin = false;
+      AddMenuRemoveOldRate (cw.oMenu, null);
+      return;
+    }
+
+      //-------------------------------------
+    if (oSourceControl == cxLogFile)
+    {
+      AddMenuLogFile (cw.oMenu, null, false, true, true);
+          cw.oMenu.Tag = oSourceControl;
+          return;
+        }
+
+        //-------------------------------------
+        if (bShowShiftMenu)
+        {
+          AddMenuSettingsDetail (cw.oMenu);
+      return;
+    }
+
+
+    //-------------------------------------
+    cw.oSub = AddMenuItem (cw.oMenu, "監視", "W", bWatching, false, true);
+    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    ToolStripMenuItem oMenuItem = AddMenuCheckBox (cw.oSub, cxSubFolder, "S", false, !bWatching);
+    if (bTipMenuInfo)   oMenuItem.ToolTipText = ttInfo.GetToolTip (laSubFolder);
+    oMenuItem = AddMenuItem (cw.oSub, "記録表示を消去する", "C", false, false, true);
+    if (bTipMenuGeneral)   oMenuItem.ToolTipText = ttGeneral.GetToolTip (btClearLog);
+    if (bLogStopUse)
+    {
+      AddMenuLogStop (null, cw.oSub, false);
+    }
+    if (bMenuDetail)
+    {
+      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuLogSeparate (null, cw.oSub, "B");
+      AddMenuErrorIcon (cw.oSub, "エラーアイコンを表示する", "F");
+      AddMenuErrorIconClearTime (cw.oSub, "エラーを時間経過で解除", "G");
+      AddMenuClear (null, cw.oSub);
+    }
+    if (bLogQueue)
+    {
+      if (bMenuDetail)   cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuLogPause (null, cw.oSub, false);
+    }
+    if (bMenuDetail  &&  bLogQueue  &&  bLogPauseUse)
+    {
+      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+    }
+
+    AddMenuWatch (cw.oMenu, cw.oSub);
+
+    // Bit 0x2000 is ignored when comparing with the normal configuration.
+    uint uMask =  uConfig  & 0xffffdfff;   // ~0x2000
+    // The result is Checked when equal to normal, Indeterminate when only bit 0x1000 differs, and
+    // Unchecked otherwise. Example: uConfigNormal ^ 0x1000, with or without 0x2000, is
+    // Indeterminate.
+    CheckState ucsConfigNormal =  uMask == uConfigNormal  ?  CheckState.Checked
+    :  (uMask ^ uConfigNormal) == 0x1000  ?  CheckState.Indeterminate
+    :  CheckState.Unchecked;
+
+    cw.oSub = AddMenuItem (cw.oMenu, null,  "項目", "I",   ucsConfigNormal,   false, true);
+    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    AddMenuWatchConfigGeneral (null, cw.oSub);
+    AddMenuCheckBox (cw.oSub, cxEach, "E", false);
+
+    AddMenuCheckBox (cw.oSub, cxFileName, "F", true);
+    AddMenuSS (cw.oSub, cxFileCreate, "B");
+    AddMenuSS (cw.oSub, cxFileDelete, "A");
+    AddMenuSS (cw.oSub, cxFileRename, "9");
+    AddMenuCheckBox (cw.oSub, cxDirectoryName, "D");
+    AddMenuSS (cw.oSub, cxDirCreate, "8");
+    AddMenuSS (cw.oSub, cxDirDelete, "7");
+    AddMenuSS (cw.oSub, cxDirRename, "6");
+
+    if (bWatchQualify)
+    {
+      bool bFile = grWatchItem.Enabled;
+      // None is Unchecked, File is Indeterminate, and any other value is Checked.
+      CheckState eTriMenu = eWatchQualifySet == EQualify.None ? CheckState.Unchecked
+        : eWatchQualifySet == EQualify.File ? CheckState.Indeterminate
+        :  CheckState.Checked;
+
+      // Without bFile the item only names the current selection and gets no sub-items.
+      string sMenu = bFile ? "属性等の対象限定" : "属性等" + cmQualify.SelectedItem.ToString ();
+      ToolStripMenuItem cxMenuSub = AddMenuItem (null, cw.oSub, sMenu, "Q",  eTriMenu, false, bFile);
+      if (bFile)
+            {
+      cxMenuSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.QualifyItemClicked);
+      for (int nQfy = 0;  nQfy < cmQualify.Items.Count;  nQfy ++)
+      {
+        // The shortcut comes from "NFD" by index, so cmQualify may hold at most three items. The
+        // check compares the index with (int)eWatchQualifySet, so the combo order must follow the
+        // enum order. The index is kept in Tag for QualifyItemClicked.
+        AddMenuItem (cxMenuSub, cmQualify.Items[nQfy].ToString (), "NFD" [nQfy].ToString (),
+        nQfy == (int)eWatchQualifySet, false, bFile).Tag = nQfy;  // Menu に後から、設定値を追加する。
+                                                      // CheckOnClick にしていない。
+      }
+    }
+  }
+  // cw.oSub is still the 項目 submenu; the qualify items went into their own submenu.
+  AddMenuCheckBox (cw.oSub, cxAttributes, "5");   //      &A
+  AddMenuCheckBox (cw.oSub, cxSize, "4");   //      &S
+  AddMenuCheckBox (cw.oSub, cxCreationTime, "3");   //      &C
+  AddMenuCheckBox (cw.oSub, cxLastWrite, "2");   //      &W
+  AddMenuCheckBox (cw.oSub, cxLastAccess, "1");   //      &L
+  AddMenuCheckBox (cw.oSub, cxSecurity, "0");   //      &E
+
+  bool bRunCmd  = tbRunCmd.Text.Trim ().CompareTo ("") != 0;
+  // The item shows as checked only when the box is on and a non-blank command exists.
+  bool bRuntivRunCmd = cxRunCmd.Checked  &&  bRunCmd;
+  cw.oSub = AddMenuItem (cw.oMenu, "動作1", "A",  bRuntivRunCmd, false, true);
+  cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+  AddMenuCheckBox (cw.oSub, cxNormal, "N");
+  oMenuItem = AddMenuCheckBox (cw.oSub, cxIcon, "I",  bMenuDetail);
+  if (bTipInfo)    oMenuItem.ToolTipText = sDetectIcon;
+  if (bMenuDetail)      // bMenuDetail == true 常用メニュー・詳細
+  {
+    AddMenuClearIconDetectTime (null, cw.oSub, "時間経過で解除", "T");
+  }
+  oMenuItem = AddMenuCheckBox (cw.oSub, cxPlaySound, "S",  bMenuDetail);
+  if (bTipMenuInfo)
+  {
+    if (bPlaySound)      oMenuItem.ToolTipText = ttInfo.GetToolTip (cxPlaySound);
+  }
+  if (bMenuDetail)      // bMenuDetail == true 常用メニュー・詳細
+  {
+    AddMenuSound (cw.oSub, ESoundMenu.Detect, sPlaySound, true);
+  }
+  AddMenuCheckBox (cw.oSub, cxRaise, "A",  bMenuDetail);
+  // Topmost can be chosen only while raising is on and the box itself is enabled.
+  bool bInclude = cxRaise.Checked  &&  cxTopMost.Enabled;
+  AddMenuCheckBox (cw.oSub, cxTopMost, "B", false, bInclude);
+  // This goes on the top-level menu, not on 動作1.
+  if (TopMost)       AddMenuItem (cw.oMenu, "最前面表示を解除する", "T", false, false, true);
+
+
+  //-------------------------------------
+  oMenuItem = AddMenuCheckBox (cw.oSub, cxReWatch, "R");
+  // Example: a delay of 1800 shows as "1,800".
+  oMenuItem.ToolTipText =
+    ("再起動までの時間 " + nReWatchDelay.ToString ("#,0") + " 秒") +
+    ( bReWatchReStart  ?  "\r\nWatchFile を再起動する"  :  "" ) +
+    ( bReWatchStopImed  ?  "\r\n直ぐに監視を停止する"  :  "" );
+
+
+  bInclude = cxRunCmd.Enabled  &  bRunCmd;
+  oMenuItem = AddMenuItem (cw.oSub, "外部コマンドを起動する", "E",  bRuntivRunCmd, true, bInclude);
+     if (bTipMenuInfo & bRunCmd)   oMenuItem.ToolTipText = laRunCmd.Text + ": " + tbRunCmd.Text;
+     oMenuItem = AddMenuCheckBox (cw.oSub, cxCmdMinimize, "M");
+     if (bTipMenuGeneral)     oMenuItem.ToolTipText = "コマンドにウインドウがある場合\r\n最小化して起動します。";
+     if (bMenuDetail)
+     {
+      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuCmdDetail (cw.oMenu, cw.oSub, oSourceControl);
+    }
+
+    bool bMailUser = tbUser.Text.Trim ().CompareTo ("") != 0;
+    bool bMailTo = tbMailTo.Text.Trim ().CompareTo ("") != 0;
+    bool bMailServer = tbSmtpServer.Text.Trim ().CompareTo ("") != 0;
+        // Sending needs a recipient and a server. A user name is required only with user/password
+        // authentication.
+        bInclude = bMailTo & bMailServer  &
+                   (rbUserPass.Checked ?  bMailUser  :  true);
+    bool bChekRunSendMail = cxSendMail.Checked  &  bInclude;
+    cw.oSub = AddMenuItem (cw.oMenu, "動作2", "B",  bChekRunSendMail, false, true);
+    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    oMenuItem = AddMenuItem (cw.oSub, cxSendMail.Text, "M",  bChekRunSendMail, false, (cxSendMail.Enabled & bInclude));
+    if (bTipMenuInfo  &  bInclude)
+    {
+      StringBuilder oTip = new StringBuilder ();
+      oTip.Append (laMailTo.Text).Append (": ").Append (tbMailTo.Text.Trim ()).Append ("\r\n");
+      oTip.Append (laSmtpServer.Text).Append (": ").Append (tbSmtpServer.Text.Trim ());
+      if (rbUserPass.Checked)
+      {
+        oTip.Append ("\r\n");
+        oTip.Append (laUser.Text).Append (": ").Append (tbUser.Text.Trim ());
+      }
+      oMenuItem.ToolTipText = oTip.ToString ();
+    }
+    AddMenuCheckBox (cw.oSub, cxUseTls, "T");
+    bInclude = grCredential.Enabled;
+    ToolStripMenuItem oCredentialBt = AddMenuItem (cw.oSub, grCredential.Text, "C",
+        false, false, bInclude);
+    oCredentialBt.DropDownItemClicked += new ToolStripItemClickedEventHandler (CredentialItemClicked);
+    // This array and sAssignChar must stay the same length and in the same order. Each item keeps
+    // its radio button in Tag for CredentialItemClicked.
+    RadioButton [] oRdBt = new RadioButton [] {rbUserPass, rbSystem, rbAnonymous};
+    string [] sAssignChar = new string [] {"U", "S", "A"};
+    int ni = 0;
+    foreach (RadioButton rbOne in oRdBt)
+    {
+      AddMenuItem (oCredentialBt, rbOne.Text, sAssignChar [ni ++], rbOne.Checked, false, bInclude).Tag = rbOne;
+    }
+    if (bTipMenuInfo  &  bMailUser)
+    {
+      // Item 0 is rbUserPass, so the user tip goes on that entry.
+      oCredentialBt.DropDownItems [0].ToolTipText = laUser.Text + ": " + tbUser.Text.Trim ();
+    }
+
+    if (bMenuDetail)
+    {
+      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuMailDetail (cw.oMenu, cw.oSub, oSourceControl);
+    }
+
+
+    //-------------------------------------
+    cw.oSub = AddMenuItem (cw.oMenu, "設定", "S", false, false, true);
+    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    AddMenuCheckBox (cw.oSub, cxWordWrap, "W");
+    AddMenuCheckBox (cw.oSub, cxAbsPath, "A");
+    oMenuItem = AddMenuCheckBox (cw.oSub, cxRemoveOld, "O");
+    if (bTipMenuGeneral)
+    {
+      oMenuItem.ToolTipText = ttGeneral.GetToolTip (cxRemoveOld);
+    }
+    if (bMenuDetail)
+    {
+      AddMenuRemoveOldRate (null, cw.oSub);
+    }
+    oMenuItem = AddMenuCheckBox (cw.oSub, cxWriteDetect, "K");
+    if (bTipMenuGeneral)
+    {
+      oMenuItem.ToolTipText = ttGeneral.GetToolTip (cxWriteDetect);
+    }
+    if (bMenuDetail)   cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+    AddMenuLogFile (cw.oMenu, cw.oSub, true, bMenuDetail, bMenuDetail);
+    AddMenuCheckBox (cw.oSub, cxClear, "Y", bMenuDetail);
+    AddColorMenu (cw.oMenu, cw.oSub);
+    AddMenuTooltip (cw.oSub, false);
+    ToolStripMenuItem oViewSub = AddMenuItem (cw.oSub, "メイン・サマリ表示", "M", false, false, true);
+    oViewSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    AddMenuCheckBox (oViewSub, cxMain, "M");
+    AddMenuCheckBox (oViewSub, cxSummary, "S");
+    AddMenuCheckBox (oViewSub, cxVertical, "V");
+    MenuBufferSize (true, cw.oSub);
+    AddMenuHelpAndExit (cw.oMenu);
+
+
+    //-------------------------------------
+    if ( ! bHideDebugMenu  &&  Program.bDevEnv)
+    {
+      //-------------------------------------
+      cw.oSub = AddMenuItem (cw.oMenu, "Debug Cmd", "C", bDebugCmd, true, true);
+      bInclude = bDebugCmd  &&  loCommand.Count > 0;
+      cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
+      AddMenuItem (cw.oSub, "Cmd を Debug する", "D", bDebugCmd, false, true);
+
+      //-------------------------------------
+      cw.oSub = AddMenuItem (cw.oMenu, "Debug Mail", "M", bDebugMail, false, true);
+      // The completion items are enabled only while mail debugging is on and mail is queued.
+      bInclude = bDebugMail  &&  quMail.Count > 0;
+      cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
+      AddMenuItem (cw.oSub, "Mail を Debug する", "D", bDebugMail, false, true);
+      AddMenuItem (cw.oSub, "MailCompleted(Success)", "S", false, true, bInclude);
+      AddMenuItem (cw.oSub, "MailCompleted(Error)", "E", false, false, bInclude);
+      AddMenuItem (cw.oSub, "MailCompleted(Cancel)", "C", false, false, bInclude);
+
+      AddMenuItem (cw.oMenu, "WriteLog(Event)", "V", false, false, true);
+      AddMenuItem (cw.oMenu, "WriteLog(Error)", "R", false, false, true);
+      AddMenuItem (cw.oMenu, "WriteLog(ErrorOther)", "G", false, false, true);
+      AddMenuItem (cw.oMenu, "WriteLog(Info)", "N", false, false, true);
+
+      oMenuItem = AddMenuItem (cw.oMenu, "Debug 非表示", "D", false, false, true);
+      if (bTipMenuGeneral)
+        oMenuItem.ToolTipText = "Debug Menu を非表示にする。\r\n" +
+          cOnDebug + " も " + cOnMark + " にして見た目を通常にする。\r\n再表示は再起動。";
+
+      AddMenuItem (cw.oMenu, "再起動する", "T", false, false, true);
+    }
+  }
+
+
+  //-------------------------------------
+  ToolStripMenuItem AddMenuSS (ToolStripMenuItem oSubMenu, CheckBox cxCheck, string sSc)
+  {
+    // The " - " prefix indents the entry under its parent check box. Tag holds the check box for
+    // the click handler.
+    ToolStripMenuItem oMi =
+      AddMenuItem (oSubMenu, " - " + cxCheck.Text, sSc, cxCheck.Checked, false, cxCheck.Enabled);
+    oMi.Tag = cxCheck;
+    return oMi;
+  }
+
+
+  //-------------------------------------
+  void AddMenuClear (ContextMenuStrip oCt, ToolStripMenuItem oMi)
+  {
+    AddMenuClearIconError (oCt, oMi, "エラーアイコンを解除する", "E");
+    AddMenuClearIconDetect (oCt, oMi, "アイコンの検出済みを解除する", "I");
+    AddMenuClearSound (oCt, oMi, "音の通知済みを解除する", "S");
+    // The queue item is offered only when bPlaySoundOver is off, and is enabled only when sounds
+    // are queued.
+    if ( ! bPlaySoundOver)
+     AddMenuItem (oCt, oMi, "音のキューをクリアする", "Q", false, false, quPlaySound.Count > 0);
+
+    bool bClear;
+    ToolStripMenuItem oMenuItem;
+    if (bRegex)
+    {
+      bClear = nRegexDetect != 0;
+      oMenuItem = AddMenuItem (oCt, oMi, "対象抽出状況数をリセットする", "T", false, false, bClear);
+      if (bTipMenuInfo  &  bClear)    oMenuItem.ToolTipText = sMatchRegex (null);
+    }
+
+    if (bLogQueue)
+    {
+      // Any non-zero counter makes the reset available.
+      bClear = nLogQueueMax != 0  ||  nLogQueueSkipNumber != 0  ||  nLogQueueSkipTotal != 0;
+      oMenuItem = AddMenuItem (oCt, oMi, "記録バッファー状況数をリセット", "F",
+          false, false, bClear);
+      if (bTipMenuInfo  &  bClear)   oMenuItem.ToolTipText = sLogQueueState (true);
+    }
+
+    if (bWatchQualify  &&  eWatchQualifyMon != CheckState.Unchecked)
+    {
+      // Reset is enabled when some exclusion count is non-zero and either watching is stopped or
+      // qualifying is active.
+      bClear = (CWatchQualifyMon.nFile != 0  ||  CWatchQualifyMon.nFolder != 0  ||  CWatchQualifyMon.nUnknown != 0)  &
+        ( ! bWatching  ||  eWatchQualify != EQualify.None);
+      oMenuItem = AddMenuItem (oCt, oMi, "対象限定時除外数をリセット", "U",
+          false, false, bClear);
+      if (bTipMenuInfo  &  bClear)   oMenuItem.ToolTipText = CWatchQualifyMon.sWatchQualifyMon;
+    }
+
+    //-------------------------------------
+    if (oCt != null)   oCt.Items.Add (new ToolStripSeparator ());
+    AddMenuResetCmdInh (oCt, oMi, "C");
+    AddMenuResetMailInh (oCt, oMi, "M");
+      }
+    #endregion Event procedure (WatchFile specific - public method)
+  }
+}
