@@ -927,7 +927,7 @@ namespace WatchFile
             naDeselectList = new int[cnVal - 1];
             for (int i = 0, ic = 0; i < cnVal; i++)
             {
-                if (i != (int)EValue.LogFile) { naDeselectList[ic++] = i; }
+                if (i != (int)EValue.List) { naDeselectList[ic++] = i; }
             }
 
             // The start-time block is filled last, once saLogValue has been created.
@@ -1203,8 +1203,8 @@ namespace WatchFile
                 sComment = sCo;
 
                 // 動作情報の値を更新
-                if (cxRunCmd.Checked) { saValCmd[(int)EValue.FilTgt] = sWatchName; }
-                if (cxSendMail.Checked) { saValMail[(int)EValue.FilTgt] = sWatchName; }
+                if (cxRunCmd.Checked) { saValCmd[(int)EValue.Name] = sWatchName; }
+                if (cxSendMail.Checked) { saValMail[(int)EValue.Name] = sWatchName; }
 
                 UpdateWatchHistory();
 

@@ -158,9 +158,9 @@ namespace WatchFile {
         if (bTipMenuGeneral)
           oCtMnItem.ToolTipText= $"揃える位置を監視項目などの設定内容\r\nに関わらず最大位置に固定します。";
         // The separator settings count as default when they differ from eLogSepDefault at most in
-        // the PadNorm bit. That check drives both the parent check mark and whether "restore
-        // default" is enabled.
-        bool bSeparate    = ((eLogSeparate ^ eLogSepDefault) & ~(ESeparate.PadNorm)) == 0;
+        // the location and file bits, which "restore default" keeps. That check drives both the
+        // parent check mark and whether "restore default" is enabled.
+        bool bSeparate    = ((eLogSeparate ^ eLogSepDefault) & ~(ESeparate.Left | ESeparate.Middle | ESeparate.File)) == 0;
        oCtMnSet     = AddMenuItem(oCtMnSetG  ,"空き時間区切り","B", bSeparate, false, true);
        oCtMnSet.DropDownItemClicked += LogSeparateItemClicked;
        oCtMnItem    = AddMenuSeparate(oCtMnSet,"直ぐに出力する","I", ESeparate.Imediate, true);
@@ -325,7 +325,7 @@ namespace WatchFile {
         // active; otherwise the item stays enabled by the earlier condition.
         if (bWatching)
           b0  = bWatchQualify &&  eWatchQualifyMon != CheckState.Unchecked
-                              && eWatchQualify != CheckState.Unchecked;
+                              && eWatchQualify != EQualify.None;
        oCtMnItem    = AddMenuItem(oCtMnSet  ,"除外数を記録する","L", false,false, b0);
         if (bTipMenuInfo && b0) {
           oCtMnItem.ToolTipText = (!bTipMenuGeneral ? null : $"対象限定時に除外した数を記録します。\r\n")
@@ -410,7 +410,7 @@ namespace WatchFile {
       AddMenuItem(oCtMnSet,"終了する ","X", eBtClose == EBtClose.Exit, false, true);
       oCtMnSetG     = AddMenuItem(oCtMnSet,"通知領域に最小化する"
                                  ,"I", eBtClose == EBtClose.MinimizeNotify, false, true);
-      if (bTipMenuGeneral && eSysTrayIcon == ESysTrayIcon.Use) {
+      if (bTipMenuGeneral && eSysTrayIcon == CheckState.Unchecked) {
         oCtMnSetG.ToolTipText  = $"「通知領域アイコンを使用する」も設定されます。\r\n"
                                + "終了するには、右クリックメニューで行います。";
       }

@@ -318,7 +318,7 @@ namespace WatchFile
         // 以下 開発者向け項目 -----------------------------------------------------------------------
         case "WriteLog(Event)":
           WriteLog(new CLogItem { oLog = new FileSystemEventArgs(WatcherChangeTypes.Changed, "", "Debug Event"),
-            bCaught = true, bError = false, eType = cxEach.Checked ? EType.EventNoLog : EType.Event, dtDate = DateTime.Now });
+            bCaught = true, bError = false, eType = cxEach.Checked ? EType.FileCreate : EType.Create, dtDate = DateTime.Now });
           break;
         case "WriteLog(Error)":
           ErrorEventArgs oLogE = new ErrorEventArgs(new Exception("Debug Error"));

@@ -43,7 +43,7 @@ namespace WatchFile
 					sWork = "書き込む記録待ち";
 				}
 
-				if( eMailView != EMailView.None )
+				if( eMailView != CheckState.Unchecked )
 				{
 					LogInfo( "メール作成　タイマ停止 "+sWork+"を中止" );
 				}
@@ -933,7 +933,7 @@ namespace WatchFile
 
 				if( eTipSysTrayIcon == CheckState.Checked )
 				{
-					SetTipSysTrayIcon();
+					SetTipSysTrayIcon(null);
 					// eWinStatePrev != eWinState のときだけ次回チェックされる。
 				}
 

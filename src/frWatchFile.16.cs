@@ -139,7 +139,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 	}
 	else if( (Control)oControl == rtLog || (Control)oControl == rtError ) {
 
-		if( ePathMenu != EPath.None )
+		if( ePathMenu != EPathMenu.None )
 			AddMenuDetectedPath(oMenu, (RichTextBox)oControl);
 
 		if( (Control)oControl == rtLog ) {

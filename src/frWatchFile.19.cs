@@ -8,8 +8,6 @@ using Microsoft.Win32;
 using System.Management;
 using System.Resources;
 using Library;
-using static WatchFile.Common;
-using static Library.Common;
 using Regex = System.Text.RegularExpressions.Regex;
 using Match = System.Text.RegularExpressions.Match;
 

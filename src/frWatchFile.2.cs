@@ -242,9 +242,8 @@ namespace WatchFile
 			tmViewAdjError.Tag			= (bool)false;
 			oTabItemSize				= taWatchFile.ItemSize;
 
-			// Notepad is looked for first in the Windows folder, which is the parent of the system
-			// directory, and then in the system directory itself.
-			sPathNotepad	= Path.Combine( Path.GetDirectoryName( Environment.SystemDirectory ), "notepad.exe" );
+			// Notepad is looked for first in the Windows folder, and then in the system directory.
+			sPathNotepad	= Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Windows ), "notepad.exe" );
 			if( !File.Exists( sPathNotepad ) )
 				sPathNotepad	= Path.Combine( Environment.SystemDirectory, "notepad.exe" );
 
@@ -537,24 +536,24 @@ namespace WatchFile
 				oaColor[ n ]	= crRenam;
 			}
 
-			oaColor[ (int)EType.Attributes ]	= crBack;
+			oaColor[ (int)EType.Attribute ]	= crBack;
 
 			oaColor[ (int)EType.Size ]			= Color.FromArgb( 11974124 );
-			oaColor[ (int)EType.Write ]			= Color.FromArgb( 12769528 );
-			oaColor[ (int)EType.Access ]		= crBack;
-			oaColor[ (int)EType.CreationTime ]	= Color.FromArgb( 14610101 );
+			oaColor[ (int)EType.DateWrite ]			= Color.FromArgb( 12769528 );
+			oaColor[ (int)EType.DateAccess ]		= crBack;
+			oaColor[ (int)EType.DateCreate ]	= Color.FromArgb( 14610101 );
 			oaColor[ (int)EType.Security ]		= Color.FromArgb( 16308418 );
-			oaColor[ (int)EType.Capture ]		= crBack;
+			oaColor[ (int)EType.Change ]		= crBack;
 
 			Color		crOch	= Color.FromArgb( 16777088 );
-			// Walks the enum by value from Error to Remain inclusive, so every member declared
+			// Walks the enum by value from Error to Information inclusive, so every member declared
 			// between them gets the same colour; inserting or reordering members in EType changes
 			// which types this loop covers.
-			for( EType eType = EType.Error; (int)eType <= (int)EType.Remain; eType++ )
+			for( EType eType = EType.Error; (int)eType <= (int)EType.Information; eType++ )
 			{
 				oaColor[ (int)eType ]	= crOch;
 			}
-			oaColor[ (int)EType.Nothing ]		= Color.FromArgb( 12189695 );
+			oaColor[ (int)EType.Total ]		= Color.FromArgb( 12189695 );
 
 			for( int i = 0; i < oaColor.Length; i++ )
 				oaColor[ i ]	= Color.FromArgb( oaColor[ i ].ToArgb() | unchecked( (int)0xff000000 ) );

@@ -8,9 +8,6 @@ using System.Diagnostics;      // Process
 using Library;
 
 namespace WatchFile {
-    using static frFormUtil;
-    using static CFormUtil;
-    using static lib.LibString;
 
      public partial class frWatchFile: Form {
 

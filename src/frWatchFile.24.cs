@@ -112,10 +112,9 @@ private static class CWatchQualifyMon
       private static System.DateTime    dtQuitWatchFile  = System.DateTime.MinValue;
       private static string             sQuitInput       = null;
       /// <summary>
-      /// explorer.exe is looked up in the parent of the system directory, which is the Windows
-      /// folder.
+      /// explorer.exe is looked up in the Windows folder.
       /// </summary>
-      private static string             sExplorerPath    = Path.Combine( Path.GetDirectoryName( Environment.SystemDirectory ), "explorer.exe" );
+      private static string             sExplorerPath    = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Windows ), "explorer.exe" );
 
 
 

@@ -1306,10 +1306,10 @@ namespace WatchFile
             }
             if (oThis != null)
             {
-              // Only the bits under ESeparate.Mask are replaced, and the other flags in
+              // Only the bits under ESeparate.LocMask are replaced, and the other flags in
               // eLogSeparate are kept.
               oThis.eLogSeparate =
-                oThis.eLogSeparate & ~ESeparate.Mask | eSeparator;
+                oThis.eLogSeparate & ~ESeparate.LocMask | eSeparator;
             }
             continue;
 

@@ -309,7 +309,7 @@ namespace WatchFile {
 				EnableControl(false);
 				SetBtFileAndFolder();
 				UpdateWatchHistory();
-				SetIcon(cxIcon.Checked ? EIcon.WatchDetectable : EIcon.Watching, true, null);
+				SetIcon(cxIcon.Checked ? EIcon.Watching : EIcon.Watching, true, null);
 				PrepLogJustify(); SetLogJustify();
 				StartUpdate();
 
@@ -531,7 +531,7 @@ namespace WatchFile {
 
 			ERunCmd oRunCmd = oCmdStgs.eCmdRun;
 
-			if(cxWriteDetect.Checked || nType >= (int)EType.DetectMin) {
+			if(cxWriteDetect.Checked || nType >= (int)EType.Error) {
 				//-----連の条件
 				bool bSep;
 				if(!bSepNone && (bWatching || bLogSepTail))
@@ -666,7 +666,7 @@ namespace WatchFile {
 			
 			//-----再監視
 			if(cxReWatch.Checked && !bReWatching
-				&& (int)oLogItem.eType >= (int)EType.DetectMin
+				&& (int)oLogItem.eType >= (int)EType.Error
 				&& (int)oLogItem.eType <= cnPortNoTls)
 			{
 				ReWatch();
@@ -815,7 +815,7 @@ namespace WatchFile {
 			// While the queue is draining, scrolling waits until it is empty.
 			if(oRtb == rtLog && !bLogPause && nLogQueue > 0)
 				return;
-			if(eViewAdjust == EViewAdjust.Off
+			if(eViewAdjust == EViewAdjust.None
 				|| (!bForce && oRtb.SelectionStart != oRtb.TextLength
 				&& oRtb.SelectionStart != oRtb.TextLength - (int)oRtb.Tag))
 			{

@@ -567,7 +567,7 @@ namespace WatchFile
 				test2
 				test\test2
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.Change))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.Change))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -625,7 +625,7 @@ namespace WatchFile
 				アーカイブ.txt
 				test\test.txt
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.Attribute))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.Attribute))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -637,7 +637,7 @@ namespace WatchFile
 				アーカイブ.txt
 				test\test.txt
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.Size))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.Size))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -651,7 +651,7 @@ namespace WatchFile
 				test2
 				test\test2
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.DateWrite))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.DateWrite))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -665,7 +665,7 @@ namespace WatchFile
 				test2
 				test\test2
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.DateAccess))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.DateAccess))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -679,7 +679,7 @@ namespace WatchFile
 				test2
 				test\test2
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.DateCreate))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.DateCreate))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;
@@ -693,7 +693,7 @@ namespace WatchFile
 				test2
 				test\test2
 			*/
-			if(eWatchQualify != EWatchQualify.None && bQualifyFileFolder(e, EType.Security))
+			if(eWatchQualify != EQualify.None && bQualifyFileFolder(e, EType.Security))
 				return;
 			if(bMatchRegex(e.Name) == false)
 				return;

@@ -166,7 +166,7 @@ namespace WatchFile
             }
             else    // 非監視中。
             {
-                alTip.Add((eCmdRun == ERunCmd.Change ? "変化" : eCmdRun == ERunCmd.Error ? "エラー" : "変化またはエラー") + "を検出時にコマンドを起動します。");
+                alTip.Add((eCmdRun == ERunCmd.Caught ? "変化" : eCmdRun == ERunCmd.Error ? "エラー" : "変化またはエラー") + "を検出時にコマンドを起動します。");
                 alTip.Add((nCmdDelay <= 0 ? "検出したら直ちに" : "検出から " + sDelayStr(nCmdDelay) + "後に") + "外部コマンドを起動します。");
                 // 起動後の抑止。
                 alTip.Add("コマンド" + (nCmdInhibit > 0 ? "起動後 "

@@ -19,7 +19,7 @@ namespace WatchFile
 
     private void oCtMenu_Opening (object sender, System.ComponentModel.CancelEventArgs e)
     {
-      oCtMenu_close  cw = new oCtMenu_close( this);
+      CMenuHandler  cw = new CMenuHandler { oForm = this };
       e.Cancel = false;
       // bMenuMiddle applies to one opening only. It is cleared here so the next right-click
       // behaves normally.
@@ -156,12 +156,12 @@ namespace WatchFile
       //-------------------------------------
       if (oSourceControl == cxReWatch)
       {
-        oCtMenu_reWatch  cx = new oCtMenu_reWatch ();
-        cx.dc = cw;
+        CDelayMenu  cx = new CDelayMenu ();
+        cx.oHandler = cw;
 
         bool bSub = true;
         cw.oSub = AddMenuItem (cw.oMenu, "再開始までの時間", "T", false, false, bSub);
-        cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.ReWatchDelayItemClicked);
+        cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.ReWatchDelay_ItemClicked);
 
         // The list must stay ascending. The loop below inserts nReWatchDelay at its sorted place.
         int [] Items = new int []{  0,  1,  2,   5,  10,  30,  60,  120,  300,  600,  1800,  3600 };
@@ -174,30 +174,30 @@ namespace WatchFile
           // 5000 is never reached here and is appended after 3600.
           if ( ! bSelch  &&  nSec >= nReWatchDelay)
           {
-            cx.AddMenuItem (nReWatchDelay);
+            cx.AddDelayItem (nReWatchDelay);
             bSelch = true;
             if (nSec == nReWatchDelay)       continue;
         // 等しい場合は、切り替え位置を追加してから、通常追加しない。
         // 等しくない場合は、切り替え位置を追加してから、通常追加する。
        }
-       cx.AddMenuItem (nSec);
+       cx.AddDelayItem (nSec);
      }
      if ( ! bSelch)
      {
-       cx.AddMenuItem (nReWatchDelay);
+       cx.AddDelayItem (nReWatchDelay);
      }
 
      // Values not in the list are typed here, in seconds or with a trailing M or H.
      cx.tstb = new ToolStripTextBox 
        {ToolTipText = "上記以外の場合、ここに値を入力して\r\n[Enter] を押します。単位は秒、または、\r\n末尾に M/H(分/時間) 1 文字で指定。"};
-     cx.tstb.KeyPress += new KeyPressEventHandler (cx.ReWatchDelayKeyPress);
+     cx.tstb.KeyPress += new KeyPressEventHandler (cx.tstb_KeyPress);
      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
      cw.oSub.DropDownItems.Add (cx.tstb);
 
-     // cx.dc.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
+     // cx.oHandler.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
      // submenu.
-     AddMenuItem (cx.dc.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
-     ToolStripMenuItem oMi = AddMenuItem (cx.dc.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
+     AddMenuItem (cx.oHandler.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
+     ToolStripMenuItem oMi = AddMenuItem (cx.oHandler.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
      oMi.ToolTipText = "解除時は、再開始直前まで停止しません。";
 
      return;
@@ -319,12 +319,12 @@ namespace WatchFile
       ToolStripMenuItem cxMenuSub = AddMenuItem (null, cw.oSub, sMenu, "Q",  eTriMenu, false, bFile);
       if (bFile)
             {
-      cxMenuSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.QualifyItemClicked);
+      cxMenuSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.Qualify_ItemClicked);
       for (int nQfy = 0;  nQfy < cmQualify.Items.Count;  nQfy ++)
       {
         // The shortcut comes from "NFD" by index, so cmQualify may hold at most three items. The
         // check compares the index with (int)eWatchQualifySet, so the combo order must follow the
-        // enum order. The index is kept in Tag for QualifyItemClicked.
+        // enum order. The index is kept in Tag for Qualify_ItemClicked.
         AddMenuItem (cxMenuSub, cmQualify.Items[nQfy].ToString (), "NFD" [nQfy].ToString (),
         nQfy == (int)eWatchQualifySet, false, bFile).Tag = nQfy;  // Menu に後から、設定値を追加する。
                                                       // CheckOnClick にしていない。

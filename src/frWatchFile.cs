@@ -146,10 +146,10 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       string sItem = frWatchFile.saType[j];
       // The total row's sum only covers rows emitted before it, because nTotalType is accumulated
       // as the loop passes them.
-      if ( j == (int)frWatchFile.EType.RpTotal ) { // 合計総数表示　Display total sum of each count
+      if ( j == (int)frWatchFile.EType.Total ) { // 合計総数表示　Display total sum of each count
         if ( b2 || nTotalType != 0 ) {
           if ( !bAllZero ) { sAverage = ((double)nTotalType / rMinutes).ToString(this.sAverageFormat); }
-          if ( this.bDelta ) { sDelta = this.naDelta[(int)frWatchFile.EType.RpTotal].ToString("#,0"); }
+          if ( this.bDelta ) { sDelta = this.naDelta[(int)frWatchFile.EType.Total].ToString("#,0"); }
           this.UpdateItem(nPos, nItems, sItem, sDelta, sAverage, nTotalType.ToString("#,0"));
           if ( bColor ) { this.lvSummary.Items[nPos].BackColor = oaColor[j]; }
           nPos += 1;
@@ -157,8 +157,8 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         continue;
       } else if ( this.bWatchEach ) { //各アクション毎
         // Moving j here and then continuing means the loop resumes at the index after the one set.
-        if ( j == (int)frWatchFile.EType.Main ) { j = (int)frWatchFile.EType.Create; continue;
-        } else if ( j >= (int)frWatchFile.EType.Create && j <= (int)frWatchFile.EType.CreateCount ) {
+        if ( j == (int)frWatchFile.EType.Create ) { j = (int)frWatchFile.EType.Create; continue;
+        } else if ( j >= (int)frWatchFile.EType.Create && j <= (int)frWatchFile.EType.Security ) {
           // Each per-action type is shown only if its bit is set in uWatchConfig, counting down
           // from bit 15 by index.
           if ( ( this.uWatchConfig & ( 0x8000u >> j ) ) == 0 ) { continue; }
@@ -176,8 +176,8 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         case EType.Change:
           if ( ( this.uWatchConfig & 0x003F ) == 0 ) { continue; } //EChangeCtg に 0 設定時
           break;
-        // Per-action rows are skipped as a block in summary mode; the ++ moves past CreateCount.
-        case EType.FileCreate: j = (int)frWatchFile.EType.CreateCount; continue;
+        // Per-action rows are skipped as a block in summary mode; the ++ moves past Security.
+        case EType.FileCreate: j = (int)frWatchFile.EType.Security; continue;
         case EType.ErrorFileName: j = frWatchFile.cnPortNoTls; continue;
         }
       }
@@ -186,14 +186,14 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       int nTypePos = j;
       int nEachCount;
       int nTypeDelta;
-      // Unless errors are listed individually, all error types through FolderGone are merged into
-      // one row. Moving j to FolderGone makes the loop continue after the merged range.
+      // Unless errors are listed individually, all error types through ErrorSecurity are merged into
+      // one row. Moving j to ErrorSecurity makes the loop continue after the merged range.
       if ( !bErrEach && j == (int)frWatchFile.EType.ErrorFileName ) {
         nEachCount = 0; nTypeDelta = 0;
-        for ( int i = j ; i <= (int)frWatchFile.EType.FolderGone ; i++ ) {
+        for ( int i = j ; i <= (int)frWatchFile.EType.ErrorSecurity ; i++ ) {
           nEachCount += this.naDetect[i]; nTypeDelta += this.naDelta[i];
         }
-        j = (int)frWatchFile.EType.FolderGone;
+        j = (int)frWatchFile.EType.ErrorSecurity;
       } else {
         nEachCount = this.naDetect[j];
         nTypeDelta = this.naDelta[j];
