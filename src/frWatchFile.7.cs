@@ -556,7 +556,9 @@ namespace WatchFile {
 			}
 			if (bGetIniStr(csAppName, csCmdRun)) {
 				if (!Enum.TryParse(sIniLastStr, out eCmdRun)) {
-					return;
+					if (!bDefaultIniValue()) {
+						return;
+					}
 				}
 			}
 			if (bGetIniStr(csAppName, csReWatch)) {
@@ -1099,10 +1101,7 @@ namespace WatchFile {
 			if (bGetIniStr(csSummary, csAdjustInterval)) {
 				b = true;
 				texargs = sIniLastStr.Split(',');
-				if (texargs.Length != 2) {
-					return;
-				}
-				if (bool.TryParse(texargs[0], out bAdjustIntervalUpdate)) {
+				if (texargs.Length == 2 && bool.TryParse(texargs[0], out bAdjustIntervalUpdate)) {
 					if (bool.TryParse(texargs[1], out bAdjustIntervalDeltat)) {
 						b = false;
 					}
