@@ -42,9 +42,9 @@ namespace WatchFile
     internal static readonly  DateTime  BuildDate  = Util.dtBuildDateTime( );
 
     /// <summary>
-    /// The current process, fetched at each use: the form disposes it when it closes.
+    /// The current process, fetched once and shared.
     /// </summary>
-    internal static           Process   Process    => Process.GetCurrentProcess( );
+    internal static readonly  Process   Process    = Process.GetCurrentProcess( );
 
     internal static string    LatestInfoUrl;
   }
