@@ -106,7 +106,7 @@ namespace WatchFile.Tests
           }
         };
         Application.Idle += oIdle;
-        try { typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { saArgs }); }
+        try { UiRun.StartMain(saArgs); }
         catch (Exception ex) { oErr = ex; }
         Application.Idle -= oIdle;
       });

@@ -29,7 +29,7 @@ namespace WatchFile.Tests
           if (!oForm.IsDisposed) oForm.Close();
         };
         Application.Idle += oIdle;
-        try { typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { saArgs }); }
+        try { StartMain(saArgs); }
         catch (Exception ex) { oErr = oErr ?? ex; }
         Application.Idle -= oIdle;
       });
@@ -38,6 +38,15 @@ namespace WatchFile.Tests
       if (!oThread.Join(nTimeoutMs)) throw new TimeoutException("the program did not end");
       if (oErr != null) throw new Exception("failed in the program's thread", oErr);
       if (!bActed) throw new Exception("the main window was not shown");
+    }
+
+    /// <summary>
+    /// Program.Main, as a new process would start it: the window disposes CMy.Process when it closes.
+    /// </summary>
+    internal static void StartMain(string[] saArgs)
+    {
+      typeof(CMy).GetField("Process", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.Diagnostics.Process.GetCurrentProcess());
+      typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { saArgs });
     }
 
     /// <summary>A field of the form (or of any object), read by name.</summary>
