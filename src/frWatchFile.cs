@@ -156,8 +156,8 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         }
         continue;
       } else if ( this.bWatchEach ) { //各アクション毎
-        // Moving j here and then continuing means the loop resumes at the index after the one set.
-        if ( j == (int)frWatchFile.EType.Create ) { j = (int)frWatchFile.EType.Create; continue;
+        // Moving j to Change and then continuing skips the summary rows: the loop resumes at FileCreate.
+        if ( j == (int)frWatchFile.EType.Create ) { j = (int)frWatchFile.EType.Change; continue;
         } else if ( j >= (int)frWatchFile.EType.Create && j <= (int)frWatchFile.EType.Security ) {
           // Each per-action type is shown only if its bit is set in uWatchConfig, counting down
           // from bit 15 by index.
@@ -170,8 +170,9 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       } else {
         switch ( (EType)j ) {
         case EType.Rename: case EType.Create: case EType.Delete:
-          // Rename, Create and Delete map to the low bits just below Delete's index.
-          if ( ( this.uWatchConfig & ( 1u << ((int)frWatchFile.EType.Delete - j) ) ) == 0 ) { continue; }
+          // Create, Delete and Rename are shown when the file or the folder item is watched:
+          // FileCreate|FolderCreate (0x900) shifted right by j gives the Delete and Rename pairs.
+          if ( ( this.uWatchConfig & ( 0x900u >> j ) ) == 0 ) { continue; }
           break;
         case EType.Change:
           if ( ( this.uWatchConfig & 0x003F ) == 0 ) { continue; } //EChangeCtg に 0 設定時
