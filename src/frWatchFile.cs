@@ -365,7 +365,8 @@ partial class frWatchFile {
     get { return this.eLogJustify_; }
     set {
       this.bLogJustify = ( value & frWatchFile.EJustify.On ) != 0;
-      this.bLogJustOther = ( value & frWatchFile.EJustify.Other ) != 0;
+      // Other stays set while On is clear (the menu keeps it), and counts only while justifying.
+      this.bLogJustOther = this.bLogJustify && ( value & frWatchFile.EJustify.Other ) != 0;
       this.eLogJustify_ = value;
     }
   } // eLogJustify
