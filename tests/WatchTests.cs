@@ -106,12 +106,15 @@ namespace WatchFile.Tests
     [Fact]
     public void ARegexKeepsOnlyTheMatchingNames()
     {
-      Watch("T3Regex", new[] { "-r", @"\.txt$" }, (oForm, sDir) =>
+      // 対象|除外: names ending in .txt, less those starting with x.
+      Watch("T3Regex", new[] { "-r", @"\.txt$|^x" }, (oForm, sDir) =>
       {
         File.WriteAllText(Path.Combine(sDir, "b.log"), "b");
+        File.WriteAllText(Path.Combine(sDir, "x.txt"), "x");
         File.WriteAllText(Path.Combine(sDir, "a.txt"), "a");
         Assert.True(UiRun.Pump(() => Log(oForm).Text.Contains("<a.txt>")), Log(oForm).Text);
         Assert.DoesNotContain("b.log", Log(oForm).Text);
+        Assert.DoesNotContain("x.txt", Log(oForm).Text);
       });
     }
 
