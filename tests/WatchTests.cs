@@ -21,10 +21,6 @@ namespace WatchFile.Tests
       string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
       Directory.CreateDirectory(sDir);
       File.Delete(sIni);
-      // The form disposes CMy.Process when it closes, as the process then ends; a later start in
-      // this same process needs it back.
-      Action actProcess = () => typeof(CMy).GetField("Process", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.Diagnostics.Process.GetCurrentProcess());
-      actProcess();
       try
       {
         var saArgs = new[] { "-id", sId, "-init", "-p", sDir }.Concat(saOpt).Concat(new[] { "-go" }).ToArray();
@@ -36,7 +32,6 @@ namespace WatchFile.Tests
       }
       finally
       {
-        actProcess();
         Directory.Delete(sDir, true);
         File.Delete(sIni);
       }
