@@ -905,8 +905,9 @@ namespace WatchFile
                 oMailFrom = (sFrom == "" ? MailFrom() : new MailAddress(sFrom)); // 送信元
 
                 // The connection is kept idle only briefly, for cnLogOneLine milliseconds, so it
-                // is not held open between sends.
-                oSmtpClient.ServicePoint.MaxIdleTime = cnLogOneLine; //念のためほんの少しだけ持っている
+                // is not held open between sends. Mono's SmtpClient has no ServicePoint.
+                if (Type.GetType("Mono.Runtime") == null)
+                    oSmtpClient.ServicePoint.MaxIdleTime = cnLogOneLine; //念のためほんの少しだけ持っている
             }
             catch
             {
