@@ -266,9 +266,9 @@ namespace WatchFile
 			{
 				oMail = new System.Net.Mail.MailMessage();
 				oMail.From = oMailFrom;
-				foreach(MailAddress oMailAddress in oMailStgs.loMailTo)
+				foreach(MailAddress oMailAddress in oMailStgs.bError ? oMailStgs.loMailErrorTo : oMailStgs.loMailTo)
 					oMail.To.Add(oMailAddress);
-				foreach(MailAddress oMailAddress in oMailStgs.loMailBcc)
+				foreach(MailAddress oMailAddress in oMailStgs.bError ? oMailStgs.loMailErrorBcc : oMailStgs.loMailBcc)
 					oMail.Bcc.Add(oMailAddress);
 				if(oMailStgs.loReplyTo != null)
 				{
