@@ -630,7 +630,7 @@ private static class CWatchQualifyMon
            }
 
 
-    private                 static readonly  char[]    EnvSep       = { ';' };
+    private                 static readonly  char[]    EnvSep       = { ';', Path.PathSeparator };
 
 
 
