@@ -1,0 +1,172 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace WatchFile.Tests
+{
+  public class NotifyTests
+  {
+    // Debian's aiosmtpd on a free loopback port; each mail received is printed as RCPT/SUBJECT/BODY lines, then END.
+    const string csSmtp = @"
+import sys, email, email.policy
+from aiosmtpd.controller import Controller
+class H:
+    async def handle_DATA(self, server, session, env):
+        m = email.message_from_bytes(env.content, policy=email.policy.default)
+        print('RCPT ' + ' '.join(env.rcpt_tos))
+        print('SUBJECT ' + str(m['subject']))
+        print('BODY ' + m.get_body(('plain',)).get_content().replace('\r\n', '|'))
+        print('END', flush=True)
+        return '250 OK'
+c = Controller(H(), hostname='127.0.0.1', port=int(sys.argv[1]))
+c.start()
+print('READY', flush=True)
+sys.stdin.read()
+";
+
+    sealed class Smtp : IDisposable
+    {
+      internal int nPort;
+      readonly Process oProc;
+      readonly StringBuilder sb = new StringBuilder();
+      internal Smtp()
+      {
+        var oListener = new TcpListener(IPAddress.Loopback, 0);
+        oListener.Start();
+        nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+        oListener.Stop();
+        var oInfo = new ProcessStartInfo("/usr/bin/python3", "-c \"" + csSmtp.Replace("\"", "\\\"") + "\" " + nPort)
+          { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+        oProc = Process.Start(oInfo);
+        oProc.OutputDataReceived += (s, e) => { lock (sb) sb.Append(e.Data).Append('\n'); };
+        oProc.BeginOutputReadLine();
+        Assert.True(SpinWait.SpinUntil(() => Text.Contains("READY"), 20000), "the SMTP server did not start");
+      }
+      internal string Text { get { lock (sb) return sb.ToString(); } }
+      public void Dispose() { oProc.Kill(); oProc.WaitForExit(5000); oProc.Dispose(); }
+    }
+
+    // Runs the program; a message box that stops the window is closed from another thread and its text returned.
+    static string Run(string[] saArgs, Action<frWatchFile> act)
+    {
+      string sBox = null;
+      using (new System.Threading.Timer(_ =>
+      {
+        try
+        {
+          foreach (Form oBox in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+            oBox.BeginInvoke((Action)(() => { sBox = UiRun.Field<string>(oBox, "msgbox_text"); oBox.Close(); }));
+        }
+        catch (InvalidOperationException) { }
+      }, null, 3000, 1000))
+        UiRun.Main(saArgs, act);
+      return sBox;
+    }
+
+    static object Call(object o, string sName, params object[] oaArg)
+    {
+      return o.GetType().GetMethod(sName, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, oaArg);
+    }
+
+    static string Ini(string sId)
+    {
+      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
+    }
+
+    static string Dir(string sId)
+    {
+      string sDir = Path.Combine(Path.GetTempPath(), sId);
+      if (Directory.Exists(sDir)) Directory.Delete(sDir, true);
+      Directory.CreateDirectory(Path.Combine(sDir, "w"));
+      File.Delete(Ini(sId));
+      return sDir;
+    }
+
+    [Fact]
+    public void CommandGetsItsArgumentsAsWritten()
+    {
+      string sDir = Dir("T5Cmd");
+      string sOut = Path.Combine(sDir, "args.txt"), sScript = Path.Combine(sDir, "args.sh");
+      File.WriteAllText(sScript, "#!/bin/sh\nfor a in \"$@\"; do echo \"[$a]\"; done >> " + sOut + "\n");
+      Process.Start("chmod", "+x " + sScript).WaitForExit();
+      string sWatch = Path.Combine(sDir, "w");
+      Assert.Null(Run(new[] { "-id", "T5Cmd", "-p", sWatch, "-ex", sScript, "-ea", "$Rel$ \"x y\" $Abs$ $PID$" }, oForm =>
+      {
+        Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+        File.WriteAllText(Path.Combine(sWatch, "a.txt"), "a");
+        UiRun.Pump(() => File.Exists(sOut) && File.ReadAllText(sOut).Contains("]\n["), 15000);
+        Thread.Sleep(500);
+        Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+      }));
+      File.Delete(Ini("T5Cmd"));
+      Assert.Equal("[a.txt]\n[x y]\n[" + Path.Combine(sWatch, "a.txt") + "]\n[" + Process.GetCurrentProcess().Id + "]\n", File.ReadAllText(sOut));
+    }
+
+    [Fact]
+    public void CommandIsFoundByNameThroughPath()
+    {
+      var oSearch = typeof(frWatchFile).GetMethod("SearchExeFile", BindingFlags.NonPublic | BindingFlags.Static);
+      Assert.Equal("/bin/sh", oSearch.Invoke(null, new object[] { "/bin/sh", null, null }));
+      Assert.True(File.Exists((string)oSearch.Invoke(null, new object[] { "sh", null, null })));
+    }
+
+    [Fact]
+    public void TwoChangesWithinTheDelayMakeOneMail()
+    {
+      string sWatch = Path.Combine(Dir("T5Mail"), "w");
+      using (var oSmtp = new Smtp())
+      {
+        Assert.Null(Run(new[] { "-id", "T5Mail", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
+          "-ms", "127.0.0.1", "-pt", oSmtp.nPort.ToString(), "+ss", "-an", "-mc", "5000,2" }, oForm =>
+        {
+          Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+          File.WriteAllText(Path.Combine(sWatch, "one.txt"), "1");
+          Thread.Sleep(300);
+          File.WriteAllText(Path.Combine(sWatch, "two.txt"), "2");
+          UiRun.Pump(() => oSmtp.Text.Contains("END"), 20000);
+          UiRun.Pump(() => false, 1000);
+          Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+        }));
+        File.Delete(Ini("T5Mail"));
+        string sMail = oSmtp.Text;
+        Assert.Single(sMail.Split(new[] { "END" }, StringSplitOptions.None), s => s.Contains("RCPT"));
+        Assert.Contains("RCPT to@example.com\n", sMail);
+        Assert.Contains("SUBJECT T5Mail: 変化を検出しました\n", sMail);
+        Assert.Contains("<one.txt>", sMail);
+        Assert.Contains("<two.txt>", sMail);
+      }
+    }
+
+    [Fact]
+    public void ErrorMailGoesToTheErrorRecipients()
+    {
+      string sWatch = Path.Combine(Dir("T5Err"), "w");
+      using (var oSmtp = new Smtp())
+      {
+        Assert.Null(Run(new[] { "-id", "T5Err", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
+          "-ms", "127.0.0.1", "-pt", oSmtp.nPort.ToString(), "+ss", "-an" }, oForm =>
+        {
+          typeof(frWatchFile).GetField("bMailError", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oForm, true);
+          var oMailError = UiRun.Field<object>(oForm, "oMailError");
+          oMailError.GetType().GetField("sTo", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(oMailError, "err@example.com");
+          Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+          Call(oForm, "LogError", "T5 error");
+          UiRun.Pump(() => oSmtp.Text.Contains("END"), 20000);
+          UiRun.Pump(() => false, 1000);
+          Call(oForm, "btWatch_Click", null, EventArgs.Empty);
+        }));
+        File.Delete(Ini("T5Err"));
+        Assert.Contains("RCPT err@example.com\n", oSmtp.Text);
+        Assert.Contains("SUBJECT T5Err: エラーを検出しました\n", oSmtp.Text);
+      }
+    }
+  }
+}
