@@ -378,7 +378,7 @@ namespace WatchFile
         case "コマンド起動タイミング":
         case "監視バッファー・サイズ":
         case "時間経過で通知済み解除":
-        case "ini(設定と履歴)ファイル":
+        case "ini(設定)ファイル":
         case "[ファイル][フォルダ]切替":
         case "動作1":
         case "動作2":

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace WatchFile.Tests
+{
+  public class MenuTests
+  {
+    static void Run(string sId, Action<frWatchFile> act)
+    {
+      string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
+      File.Delete(sIni);
+      try { UiRun.Main(new[] { "-id", sId }, act); }
+      finally { File.Delete(sIni); }
+    }
+
+    // Opens the detail menu as the middle button does and returns the item whose text starts so.
+    static ToolStripMenuItem OpenDetailItem(frWatchFile oForm, string sStart, out ContextMenuStrip oMenu)
+    {
+      var oCt = oMenu = UiRun.Field<ContextMenuStrip>(oForm, "oCtMenu");
+      oForm.ShowContextMenu(oForm.PointToScreen(new System.Drawing.Point(20, 60)), true);
+      UiRun.Pump(() => oCt.Visible);
+      return oCt.Items.OfType<ToolStripMenuItem>().First(o => o.Text.StartsWith(sStart));
+    }
+
+    // Clicks through the program's menu handler; a message box it shows is closed, as Escape would.
+    static void Click(frWatchFile oForm, object oSender, ToolStripItem oItem)
+    {
+      EventHandler oIdle = (s, e) =>
+      {
+        foreach (Form oBox in Application.OpenForms.OfType<Form>().Where(o => o.Modal).ToList()) oBox.Close();
+      };
+      Application.Idle += oIdle;
+      try
+      {
+        typeof(frWatchFile).GetMethod("oCtMenu_ItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+          .Invoke(oForm, new[] { oSender, new ToolStripItemClickedEventArgs(oItem) });
+        Application.DoEvents();
+      }
+      finally { Application.Idle -= oIdle; }
+    }
+
+    [Fact]
+    public void TheCloseButtonItemSetsTheCloseButtonAction()
+    {
+      string sSet = null;
+      Run("T7Close", oForm =>
+      {
+        ContextMenuStrip oMenu;
+        var oSub = OpenDetailItem(oForm, "閉じるボタンの動作", out oMenu);
+        Click(oForm, oSub.DropDown, oSub.DropDownItems.Cast<ToolStripItem>().First(o => o.Text.StartsWith("監視中時は確認する")));
+        sSet = UiRun.Field<object>(oForm, "eBtClose").ToString();
+        oMenu.Close();
+      });
+      Assert.Equal("ConfirmIfWatching", sSet);
+    }
+
+    [Fact]
+    public void TheIniParentItemKeepsTheMenuOpen()
+    {
+      bool bOpen = false;
+      Run("T7Ini", oForm =>
+      {
+        ContextMenuStrip oMenu;
+        var oIni = OpenDetailItem(oForm, "ini(設定)ファイル", out oMenu);
+        Click(oForm, oMenu, oIni);
+        bOpen = oMenu.Visible;
+        oMenu.Close();
+      });
+      Assert.True(bOpen, "clicking the parent item closed the menu");
+    }
+
+    [Fact]
+    public void TheHelpTabHasTheNameAndVersion()
+    {
+      string sHelp = null;
+      Run("T7Help", oForm => sHelp = UiRun.Field<RichTextBox>(oForm, "rtHelp").Text);
+      Assert.Contains(CMy.Product + " Version " + CMy.Version, sHelp);
+      Assert.DoesNotContain("%ABOUT%", sHelp);
+      Assert.DoesNotContain("%URIHELP%", sHelp);
+    }
+  }
+}
