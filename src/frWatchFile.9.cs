@@ -65,6 +65,9 @@ namespace WatchFile
             catch (Exception ex)
             {
                 if (Program.bDevEnv) { MsgBoxA.MBox("frWatchFile_Load(): GetMethod(ShowContextMenu) failed.\r\n" + ex.Message); } // 失敗してもアプリは動きます。
+            }
+            if (oMiNiShowCtm == null)
+            {
                 oCtMenuNi.Opening += new System.ComponentModel.CancelEventHandler(oCtMenuNi_Opening);
                 oCtMenuNi_Opening(null, null);
             }

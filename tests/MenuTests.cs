@@ -74,6 +74,22 @@ namespace WatchFile.Tests
     }
 
     [Fact]
+    public void TheTrayMenuIsBuiltWhenItOpens()
+    {
+      string[] saItems = null;
+      Run("T7Tray", oForm =>
+      {
+        var oMenu = UiRun.Field<ContextMenuStrip>(oForm, "oCtMenuNi");
+        oMenu.Items.Clear();
+        oMenu.Show(oForm.PointToScreen(new System.Drawing.Point(20, 60)));
+        UiRun.Pump(() => oMenu.Visible);
+        saItems = oMenu.Items.Cast<ToolStripItem>().Select(o => o.Text).ToArray();
+        oMenu.Close();
+      });
+      Assert.Contains(saItems, s => s.StartsWith("通知領域アイコン"));
+    }
+
+    [Fact]
     public void TheHelpTabHasTheNameAndVersion()
     {
       string sHelp = null;
