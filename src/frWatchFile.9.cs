@@ -86,10 +86,10 @@ namespace WatchFile
             // ヘルプ生成。
             string rtfTemplate = Properties.Resources.Information;
             string sPdf = "file:" + Application.ProductName + ".pdf";
-            string sApp = Process.GetCurrentProcess().MainModule.FileVersionInfo.FileDescription
+            string sApp = FileVersionInfo.GetVersionInfo(typeof(frWatchFile).Assembly.Location).FileDescription
                 + "（" + Application.ProductName + " Version " + Application.ProductVersion
                 + (Program.bDevEnv ? " Build " + CMy.BuildDate.ToString("yyyy/MM/dd HH:mm") : "") + "）";
-            rtHelp.Rtf = rtfTemplate.Replace("%ABOUT%", sApp).Replace("%URIHELP%", sPdf);
+            rtHelp.Rtf = rtfTemplate.Replace("%ABOUT%", System.Text.RegularExpressions.Regex.Replace(sApp, "[^\\x00-\\x7F]", m => "\\u" + (short)m.Value[0] + "?")).Replace("%URIHELP%", sPdf);
             this.rtLog.AllowDrop = true;
             rtLog.DragEnter += new DragEventHandler(FolderFileDragEnter);
             rtLog.DragDrop += new DragEventHandler(FolderFileDragDrop);

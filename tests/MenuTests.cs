@@ -94,7 +94,7 @@ namespace WatchFile.Tests
     {
       string sHelp = null;
       Run("T7Help", oForm => sHelp = UiRun.Field<RichTextBox>(oForm, "rtHelp").Text);
-      Assert.Contains(CMy.Product + " Version " + CMy.Version, sHelp);
+      Assert.Contains(CMy.Title + "（" + CMy.Product + " Version " + CMy.Version, sHelp);
       Assert.DoesNotContain("%ABOUT%", sHelp);
       Assert.DoesNotContain("%URIHELP%", sHelp);
     }
