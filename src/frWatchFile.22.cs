@@ -373,6 +373,9 @@ namespace WatchFile {
 
 			EStatus sts = EStatus.Condition;
 			Action act = () => {
+				CWinCmdExec oExec = new CWinCmdExec(){ oForm = this, cmd = lCmd, sWm = sWm, opt = lOpt, sts = sts, cds = oCds };
+				oExec.Exec();
+				sts = oExec.sts;
 			};
 
 			// UI スレッドで実行する
