@@ -1394,7 +1394,7 @@ namespace WatchFile
                 // For WatchLog, the text after the command is read as follows. Its first character
                 // is a delimiter, and the log name runs up to the next occurrence of that
                 // delimiter. For example ",|abc|,1,2" gives the log "abc" and leaves ",1,2". The
-                // remainder then has "0,0" put in front, so after splitting, the options line up
+                // remainder then has "0" put in front, so after splitting, the options line up
                 // at indices 1 and 2.
                 string sWc = saArg[1].Substring (saWork[0].Length + 1);
                 if (sWc.Length < 2)
@@ -1416,7 +1416,7 @@ namespace WatchFile
                   sError = null;
                   return;
                 }
-                saWork = ("0,0" + sWc.Substring (nLog + 1)).Split (caComma);
+                saWork = ("0" + sWc.Substring (nLog + 1)).Split (caComma);
                 nWordMax = saWork.Length;
               }
               if (nWordMax > 3)

@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Xunit;
+
+namespace WatchFile.Tests
+{
+  public class WinCmdTests
+  {
+    /// <summary>Starts the window with its own -id and a fresh folder, and removes both afterwards.</summary>
+    static void Run(string sId, string[] saMore, Action<frWatchFile, string> act)
+    {
+      string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName, sId + ".ini");
+      string sDir = Path.Combine(Path.GetTempPath(), sId);
+      File.Delete(sIni);
+      Directory.CreateDirectory(sDir);
+      // closing the window disposes CMy.Process (one window per process): other starts need it back
+      Action NewProcess = () => typeof(CMy).GetField("Process", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.Diagnostics.Process.GetCurrentProcess());
+      NewProcess();
+      var saArgs = new string[] { "-id", sId, "-p", sDir };
+      Array.Resize(ref saArgs, 4 + saMore.Length);
+      saMore.CopyTo(saArgs, 4);
+      try { UiRun.Main(saArgs, oForm => act(oForm, sDir)); }
+      finally { NewProcess(); File.Delete(sIni); Directory.Delete(sDir, true); }
+    }
+
+    static bool bWatching(frWatchFile oForm) => UiRun.Field<bool>(oForm, "bWatching");
+
+    [Fact]
+    public void WmAppWatchStartsWatching()
+    {
+      Run("T6WmApp", new string[0], (oForm, sDir) =>
+      {
+        Assert.False(bWatching(oForm));
+        // as Program.sSendWinCmd sends "-sw Watch,1"
+        var m = Message.Create(oForm.Handle, 0x8000, (IntPtr)(int)EWinCmd.Watch, (IntPtr)1);
+        Assert.Equal(EStatus.Done, oForm.ExecuteWinCmd(ref m));
+        Assert.True(bWatching(oForm));
+        // already watching: nothing to change
+        Assert.Equal(EStatus.Condition, oForm.ExecuteWinCmd(ref m));
+      });
+    }
+
+    [Fact]
+    public void WmCopyDataWritesTheLineToTheLog()
+    {
+      Run("T6CopyData", new string[0], (oForm, sDir) =>
+      {
+        var oCds = new Program.COPYDATASTRUCT { dwData = IntPtr.Zero, cbData = 22, lpData = "T6 log line" };
+        IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(oCds));
+        try
+        {
+          Marshal.StructureToPtr(oCds, p, false);
+          var m = Message.Create(oForm.Handle, 0x4A, IntPtr.Zero, p);
+          Assert.Equal(EStatus.Done, oForm.ExecuteWinCmd(ref m));
+        }
+        finally { Marshal.DestroyStructure(p, typeof(Program.COPYDATASTRUCT)); Marshal.FreeHGlobal(p); }
+        var rtLog = UiRun.Field<RichTextBox>(oForm, "rtLog");
+        Assert.True(UiRun.Pump(() => rtLog.Text.Contains("T6 log line")), rtLog.Text);
+      });
+    }
+
+    [Fact]
+    public void GoWithPathWatchesAtOnce()
+    {
+      Run("T6Go", new[] { "-go" }, (oForm, sDir) =>
+      {
+        Assert.True(UiRun.Pump(() => bWatching(oForm)));
+        Assert.Equal(sDir, UiRun.Field<ComboBox>(oForm, "cmPath").Text);
+      });
+    }
+
+    /// <summary>GetArgument as Main calls it, before any window.</summary>
+    static string sParseSw(string sValue)
+    {
+      Program.sArgs = new[] { "-sw", sValue };
+      Program.CWinCmd.Command = -1; Program.CWinCmd.Log = null; Program.CWinCmd.Opt = Program.CWinCmd.Pid = 0;
+      bool bInit = false, bHelp = false;
+      string sId = null, sErr;
+      frWatchFile.GetArgument(null, ref bInit, ref sId, ref bHelp, out sErr);
+      return sErr;
+    }
+
+    [Fact]
+    public void SwParsesCommandOptAndPid()
+    {
+      try
+      {
+        Assert.Null(sParseSw("watch,1,4321"));
+        Assert.Equal((int)EWinCmd.Watch, Program.CWinCmd.Command);
+        Assert.Equal(1, Program.CWinCmd.Opt);
+        Assert.Equal(4321, Program.CWinCmd.Pid);
+
+        Assert.Null(sParseSw("WatchLog,|a,b|,0,4321"));
+        Assert.Equal((int)EWinCmd.Log, Program.CWinCmd.Command);
+        Assert.Equal("a,b", Program.CWinCmd.Log);
+        Assert.Equal(4321, Program.CWinCmd.Pid);
+
+        Assert.Null(sParseSw("17,/text/"));
+        Assert.Equal("text", Program.CWinCmd.Log);
+
+        Assert.NotNull(sParseSw("WatchLog,|text|,1"));   // Log takes opt 0 only
+        Assert.NotNull(sParseSw("Watch,3"));
+        Assert.NotNull(sParseSw("18"));
+        Assert.NotNull(sParseSw("Watch,1,2,3"));
+      }
+      finally
+      {
+        Program.sArgs = new string[0];
+        Program.CWinCmd.Command = -1; Program.CWinCmd.Log = null; Program.CWinCmd.Opt = Program.CWinCmd.Pid = 0;
+      }
+    }
+  }
+}
