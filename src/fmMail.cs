@@ -460,7 +460,6 @@ namespace WatchFile {
 
 
         private void btOk_Click(object sender, EventArgs e) {
-            DialogResult = DialogResult.OK;
             // Write-back only happens for a modal dialog. A field that was null was hidden, so it
             // stays null. sAttach is never written back.
             if (!bShow && oMailResult != null) {
@@ -480,6 +479,9 @@ namespace WatchFile {
                     oMailResult.sBody = rtBody.Text;
                 }
             }
+            // Set after the write-back: under Mono setting it closes a modal dialog at once, and
+            // MailClosing reads the text written back above.
+            DialogResult = DialogResult.OK;
             Close();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -22,7 +23,7 @@ namespace WatchFile.Tests
       var saArgs = new string[] { "-id", sId, "-p", sDir };
       Array.Resize(ref saArgs, 4 + saMore.Length);
       saMore.CopyTo(saArgs, 4);
-      try { UiRun.Main(saArgs, oForm => act(oForm, sDir)); }
+      try { UiRun.Main(saArgs, oForm => act(oForm, sDir), 60000); }
       finally { NewProcess(); File.Delete(sIni); Directory.Delete(sDir, true); }
     }
 
@@ -69,6 +70,39 @@ namespace WatchFile.Tests
       {
         Assert.True(UiRun.Pump(() => bWatching(oForm)));
         Assert.Equal(sDir, UiRun.Field<ComboBox>(oForm, "cmPath").Text);
+      });
+    }
+
+    static object Call(object o, string sName, params object[] oaArgs) => o.GetType().GetMethod(sName, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, oaArgs);
+
+    [Fact]
+    public void QuitTimeFromTheMenuStartsTheTimer()
+    {
+      Run("T6QuitMenu", new string[0], (oForm, sDir) =>
+      {
+        // a second thread types into the menu's input dialog and presses OK, then closes any box left open
+        bool bDone = false;
+        var oThread = new System.Threading.Thread(() =>
+        {
+          for (int n = 0; !bDone; n++)
+          {
+            System.Threading.Thread.Sleep(300);
+            if (bDone) break;
+            int k = n;
+            oForm.BeginInvoke((Action)(() =>
+            {
+              if (bDone) return;
+              var fm = UiRun.Field<Form>(oForm, "oFmInputString");
+              if (k == 0) { UiRun.Field<TextBox>(fm, "tbFrom").Text = "+1h"; Call(fm, "btOk_Click", null, EventArgs.Empty); }
+              else foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).DefaultIfEmpty(fm).ToArray()) f.Close();
+            }));
+          }
+        });
+        oThread.Start();
+        Call(oForm, "oCtMenu_ItemClicked", null, new ToolStripItemClickedEventArgs(new ToolStripMenuItem("日時を設定する")));
+        bDone = true;
+        oThread.Join();
+        Assert.True(UiRun.Field<Timer>(oForm, "tmQuit").Enabled);
       });
     }
 
