@@ -146,7 +146,7 @@ namespace WatchFile.Tests
         });
         Assert.Contains("ファイル作成 <j.txt>", File.ReadAllText(sRec));
       }
-      finally { File.Delete(sRec); }
+      finally { File.Delete(sRec); File.Delete(Path.ChangeExtension(sRec, null) + "S.log"); }
     }
   }
 }
