@@ -16,7 +16,7 @@ namespace WatchFile
     internal fmCmdReciever(frWatchFile oForm)
     {
       oOwner          = oForm;
-      Text            = sTitle(System.Diagnostics.Process.GetCurrentProcess().Id);
+      Text            = sTitle(CMy.Process.Id);
       ShowInTaskbar   = false;
       FormBorderStyle = FormBorderStyle.None;
       Opacity         = 0;
