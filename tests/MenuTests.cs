@@ -11,7 +11,7 @@ namespace WatchFile.Tests
   {
     static void Run(string sId, Action<frWatchFile> act)
     {
-      string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
+      string sIni = UiRun.Ini(sId);
       File.Delete(sIni);
       try { UiRun.Main(new[] { "-id", sId }, act); }
       finally { File.Delete(sIni); }

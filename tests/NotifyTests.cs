@@ -76,17 +76,13 @@ sys.stdin.read()
       return o.GetType().GetMethod(sName, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, oaArg);
     }
 
-    static string Ini(string sId)
-    {
-      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
-    }
 
     static string Dir(string sId)
     {
       string sDir = Path.Combine(Path.GetTempPath(), sId);
       if (Directory.Exists(sDir)) Directory.Delete(sDir, true);
       Directory.CreateDirectory(Path.Combine(sDir, "w"));
-      File.Delete(Ini(sId));
+      File.Delete(UiRun.Ini(sId));
       return sDir;
     }
 
@@ -106,7 +102,7 @@ sys.stdin.read()
         Thread.Sleep(500);
         Call(oForm, "btWatch_Click", null, EventArgs.Empty);
       }));
-      File.Delete(Ini("T5Cmd"));
+      File.Delete(UiRun.Ini("T5Cmd"));
       Assert.Equal("[a.txt]\n[x y]\n[" + Path.Combine(sWatch, "a.txt") + "]\n[" + Process.GetCurrentProcess().Id + "]\n", File.ReadAllText(sOut));
     }
 
@@ -135,7 +131,7 @@ sys.stdin.read()
           UiRun.Pump(() => false, 1000);
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
         }));
-        File.Delete(Ini("T5Mail"));
+        File.Delete(UiRun.Ini("T5Mail"));
         string sMail = oSmtp.Text;
         Assert.Single(sMail.Split(new[] { "END" }, StringSplitOptions.None), s => s.Contains("RCPT"));
         Assert.Contains("RCPT to@example.com\n", sMail);
@@ -163,7 +159,7 @@ sys.stdin.read()
           UiRun.Pump(() => false, 1000);
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
         }));
-        File.Delete(Ini("T5Err"));
+        File.Delete(UiRun.Ini("T5Err"));
         Assert.Contains("RCPT err@example.com\n", oSmtp.Text);
         Assert.Contains("SUBJECT T5Err: エラーを検出しました\n", oSmtp.Text);
       }

@@ -11,10 +11,6 @@ namespace WatchFile.Tests
 {
   public class SettingsTests
   {
-    static string sIni(string sId)
-    {
-      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
-    }
 
     static string sNewDir(string sName)
     {
@@ -28,7 +24,7 @@ namespace WatchFile.Tests
     public void RecordFileGetsALineForEachChangeAndTheSummaryFileItsStartAndEnd()
     {
       string sWatch = sNewDir("T4Watch"), sRec = sNewDir("T4Rec");
-      File.Delete(sIni("T4Rec"));
+      File.Delete(UiRun.Ini("T4Rec"));
       try
       {
         UiRun.Main(new[] { "-id", "T4Rec", "-p", sWatch, "-go" }, oForm =>
@@ -47,14 +43,14 @@ namespace WatchFile.Tests
         Assert.Contains("ファイル記録開始", sSum);
         Assert.Contains("ファイル記録終了", sSum);
       }
-      finally { File.Delete(sIni("T4Rec")); }
+      finally { File.Delete(UiRun.Ini("T4Rec")); }
     }
 
     [Fact]
     public void SettingsWrittenAtCloseComeBackAtTheNextStartUnlessInit()
     {
       string sWatch = sNewDir("T4IniWatch");
-      File.Delete(sIni("T4Ini"));
+      File.Delete(UiRun.Ini("T4Ini"));
       try
       {
         UiRun.Main(new[] { "-id", "T4Ini" }, oForm =>
@@ -63,7 +59,7 @@ namespace WatchFile.Tests
           UiRun.Field<TextBox>(oForm, "tbName").Text = "*.txt";
           UiRun.Field<CheckBox>(oForm, "cxVertical").Checked = true;
         });
-        Assert.Contains("File=False,False,True,*.txt", File.ReadAllLines(sIni("T4Ini")));
+        Assert.Contains("File=False,False,True,*.txt", File.ReadAllLines(UiRun.Ini("T4Ini")));
         string sPath = null, sName = null; bool bVertical = false;
         UiRun.Main(new[] { "-id", "T4Ini" }, oForm =>
         {
@@ -79,7 +75,7 @@ namespace WatchFile.Tests
         });
         Assert.Equal(new object[] { "", false }, new object[] { sName, bVertical });
       }
-      finally { File.Delete(sIni("T4Ini")); }
+      finally { File.Delete(UiRun.Ini("T4Ini")); }
     }
 
     /// <summary>
@@ -121,7 +117,7 @@ namespace WatchFile.Tests
     [Fact]
     public void BadCmdRunAndAdjustIntervalAskToGoOnWithTheDefault()
     {
-      string sFile = sIni("T4Bad");
+      string sFile = UiRun.Ini("T4Bad");
       Directory.CreateDirectory(Path.GetDirectoryName(sFile));
       File.WriteAllLines(sFile, new[] { "[AppName]", "CmdRun=Bogus", "[Summary]", "AdjustInterval=True" });
       try

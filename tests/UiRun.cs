@@ -49,6 +49,12 @@ namespace WatchFile.Tests
       typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { saArgs });
     }
 
+    /// <summary>The INI file that the program keeps for the id.</summary>
+    internal static string Ini(string sId)
+    {
+      return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CMy.Product, sId + ".ini");
+    }
+
     /// <summary>A field of the form (or of any object), read by name.</summary>
     internal static T Field<T>(object o, string sName)
     {

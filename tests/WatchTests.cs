@@ -18,7 +18,7 @@ namespace WatchFile.Tests
     static void Watch(string sId, string[] saOpt, Action<frWatchFile, string> act)
     {
       string sDir = Path.Combine(Path.GetTempPath(), sId + "-" + Guid.NewGuid().ToString("N"));
-      string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WatchFile", sId + ".ini");
+      string sIni = UiRun.Ini(sId);
       Directory.CreateDirectory(sDir);
       File.Delete(sIni);
       try

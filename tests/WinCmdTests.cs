@@ -13,7 +13,7 @@ namespace WatchFile.Tests
     /// <summary>Starts the window with its own -id and a fresh folder, and removes both afterwards.</summary>
     static void Run(string sId, string[] saMore, Action<frWatchFile, string> act)
     {
-      string sIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CMy.Product, sId + ".ini");
+      string sIni = UiRun.Ini(sId);
       string sDir = Path.Combine(Path.GetTempPath(), sId);
       File.Delete(sIni);
       Directory.CreateDirectory(sDir);
