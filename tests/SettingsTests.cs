@@ -11,7 +11,6 @@ namespace WatchFile.Tests
 {
   public class SettingsTests
   {
-
     static string sNewDir(string sName)
     {
       string sDir = Path.Combine(Path.GetTempPath(), sName);
