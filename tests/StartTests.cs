@@ -1,3 +1,5 @@
+using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace WatchFile.Tests
@@ -8,13 +10,23 @@ namespace WatchFile.Tests
     public void MainShowsTheWindowAndLogsTheStart()
     {
       string sLog = null;
-      UiRun.Main(new string[0], oForm =>
+      int nSummaryWidth = -1;
+      string sIni = UiRun.Ini("T2Start");
+      File.Delete(sIni);
+      try
       {
-        var rtLog = UiRun.Field<System.Windows.Forms.RichTextBox>(oForm, "rtLog");
-        UiRun.Pump(() => rtLog.Text.Contains("起動"));
-        sLog = rtLog.Text;
-      });
+        UiRun.Main(new[] { "-id", "T2Start" }, oForm =>
+        {
+          var rtLog = UiRun.Field<RichTextBox>(oForm, "rtLog");
+          UiRun.Pump(() => rtLog.Text.Contains("起動"));
+          sLog = rtLog.Text;
+          nSummaryWidth = UiRun.Field<SplitContainer>(oForm, "oSplitContainer").Panel2.Width;
+        });
+      }
+      finally { File.Delete(sIni); }
       Assert.Contains("起動", sLog);
+      // With no INI the summary pane keeps the designer's split: 337 of 537, less the 4-pixel splitter.
+      Assert.Equal(537 - 337 - 4, nSummaryWidth);
     }
   }
 }
