@@ -309,7 +309,7 @@ namespace WatchFile {
 				EnableControl(false);
 				SetBtFileAndFolder();
 				UpdateWatchHistory();
-				SetIcon(cxIcon.Checked ? EIcon.Watching : EIcon.Watching, true, null);
+				SetIcon(EIcon.Watching, true, null);
 				PrepLogJustify(); SetLogJustify();
 				StartUpdate();
 
