@@ -1035,16 +1035,13 @@ namespace WatchFile
 		private void RepSplitterDistance()
 		{
 			int		nDistance;
-			int		nExtent;
 			if( oSplitContainer.Orientation == Orientation.Vertical )
 			{
 				nDistance = oSplitContainer.Size.Width - nVerticalWidth;
-				nExtent = oSplitContainer.Size.Width;
 			}
 			else
 			{
 				nDistance = oSplitContainer.Size.Height - nHorizontalHeight;
-				nExtent = oSplitContainer.Size.Height;
 			}
 
 			// bDisable suppresses the splitter-event handlers while the distance is set here.
@@ -1054,14 +1051,6 @@ namespace WatchFile
 
 			try
 			{
-				// コンテナに収まらない距離（負の距離に代わる 3000 も）は、Windows と同じく受け付けず分割をそのままにする。
-				int		nSet = nDistance >= 0 ? nDistance : 3000;
-				if( nSet < oSplitContainer.Panel1MinSize ||
-					nSet > nExtent - oSplitContainer.Panel2MinSize - oSplitContainer.SplitterWidth )
-				{
-					throw new ArgumentOutOfRangeException( "SplitterDistance" );
-				}
-
 				// A negative distance means the saved pane size is larger than the container; a
 				// large value is used instead.
 				if( nDistance >= 0 )

@@ -333,16 +333,16 @@ namespace WatchFile
 			// loaded. Each single-pane size subtracts the other panel and the splitter from the
 			// full form size.
 			szMinMain.Height			= this.Height;
-			szMinMain.Width				= this.Width - oSplitContainer.Panel2.Width - oSplitContainer.SplitterWidth;
+			szMinMain.Width				= this.Width - oSplitContainer.Panel2.Size.Width - oSplitContainer.SplitterWidth;
 			szMinSummary.Height			= this.Height;
-			szMinSummary.Width			= this.Width - oSplitContainer.Panel1.Width - oSplitContainer.SplitterWidth;
-			szMinBothHorizontal.Height	= this.Height + oSplitContainer.SplitterWidth + oSplitContainer.Panel2.Height;
+			szMinSummary.Width			= this.Width - oSplitContainer.Panel1.Size.Width - oSplitContainer.SplitterWidth;
+			szMinBothHorizontal.Height	= this.Height + oSplitContainer.SplitterWidth + oSplitContainer.Panel2.Size.Height;
 			szMinBothHorizontal.Width	= szMinMain.Width;
 
-			nMinMainVertical			= oSplitContainer.Panel1.Width;
-			nMinSummaryVertical			= oSplitContainer.Panel2.Width;
-			nMinMainHorizontal			= oSplitContainer.Panel1.Height;
-			nMinSummaryHorizontal		= oSplitContainer.Panel2.Height;
+			nMinMainVertical			= oSplitContainer.Panel1.Size.Width;
+			nMinSummaryVertical			= oSplitContainer.Panel2.Size.Width;
+			nMinMainHorizontal			= oSplitContainer.Panel1.Size.Height;
+			nMinSummaryHorizontal		= oSplitContainer.Panel2.Size.Height;
 
 
 			//--------  まず設定値を読み込んでおく  --------
