@@ -1519,7 +1519,8 @@ namespace WatchFile
         // units are accepted.
         string sUnit = sQuitInput.Substring (sQuitInput.Length - 1).ToLower ();
         sError = "現在からの相対時間を読み取れません。";
-        if (!Double.TryParse (sQuitInput.Substring (1, 
+        if (sQuitInput.Length < 2 ||
+            !Double.TryParse (sQuitInput.Substring (1, 
                                                     sQuitInput.Length - 2),
                              out Double nTime))
         {
