@@ -415,9 +415,16 @@ namespace WatchFile
             }
             if (oThis != null)
             {
-              ReadMailMessage (saArg[nI],
-                               out oThis.oMailSpecific.sSubject,
-                               out oThis.oMailSpecific.sBody);
+              try
+              {
+                ReadMailMessage (saArg[nI],
+                                 out oThis.oMailSpecific.sSubject,
+                                 out oThis.oMailSpecific.sBody);
+              }
+              catch
+              {
+                return;         // 指定誤り
+              }
               // bMailSpec is set whenever an argument is given, and it is true if either the
               // subject or the body ended up non-empty.
               bMailSpec = oThis.oMailSpecific.sSubject != "" ||
