@@ -527,13 +527,13 @@ namespace WatchFile
             }
             if (oThis != null)
             {
-              // A value that does not parse, or that does not hold two numbers, is skipped with
-              // continue and is not reported. Negative values are assigned first and only then
-              // rejected, so a rejected value is left in the fields.
+              // A value that does not parse, or that does not hold two numbers, is reported.
+              // Negative values are assigned first and only then rejected, so a rejected value is
+              // left in the fields.
               if (!bParseIntArray (saArg[nI], 0, 0, ref lnWork) ||
                   lnWork.Count != 2)
               {
-                continue;       // 指定誤り
+                return;         // 指定誤り
               }
               oThis.nLogDiskFree = lnWork[0];
               oThis.nLogCheck    = lnWork[1];
