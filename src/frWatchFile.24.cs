@@ -678,7 +678,7 @@ private static class CWatchQualifyMon
                           // between the two.
                           var eTarget = opt==0 ? FormWindowState.Normal : opt==1 ? FormWindowState.Minimized : eState==FormWindowState.Minimized ? FormWindowState.Normal : FormWindowState.Minimized;
                           if( eTarget != eState )
-                          { if    ( eState == FormWindowState.Normal )   oForm.WindowState = FormWindowState.Minimized;
+                          { if    ( eTarget == FormWindowState.Minimized )   oForm.WindowState = FormWindowState.Minimized;
                             else                                          oForm.ShowFrWatchFile( );     // フォーム表示
                             sts = EStatus.Done;
                           }
