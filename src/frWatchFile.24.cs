@@ -788,7 +788,7 @@ private static class CWatchQualifyMon
                             if( nSep_h >= 0 )   sErr_h = sErr_h.Substring( 0, nSep_h );
                             WriteError("表示失敗。" + sErr_h, ref c);
                           }
-                          sts = sErr_h == null ? EStatus.Done : EStatus.Condition;
+                          sts = sErr_h == null ? EStatus.Done : EStatus.Error;
                           break;
 
                      case EWinCmd.Clear       :     // 消去
