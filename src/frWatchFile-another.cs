@@ -1289,8 +1289,7 @@ namespace WatchFile
                         if (nPathIndex == nCnt)
                         {
                             // The edit slot is skipped when there is nothing saved. The loop still
-                            // ends, because nCnt is greater than 0, so a real entry is always
-                            // reached.
+                            // ends, because a lap back to nOri stops it below.
                             if (sNameSave == null) { continue; }
                             tbName.Text = sNameSave;
                             oHis = null;
@@ -1306,6 +1305,7 @@ namespace WatchFile
                         {
                             break;
                         }
+                        if (nPathIndex == nOri) { oHis = null; break; } // 同条件のものがない
                     }
                     if (oHis != null)
                     {

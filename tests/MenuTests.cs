@@ -98,5 +98,30 @@ namespace WatchFile.Tests
       Assert.DoesNotContain("%ABOUT%", sHelp);
       Assert.DoesNotContain("%URIHELP%", sHelp);
     }
+
+    [Fact]
+    public void ShiftUpWithNoHistoryOfTheSameKindLeavesTheName()
+    {
+      string sId = "T11ShiftUp", sDir = Path.Combine(Path.GetTempPath(), sId), sName = null;
+      Directory.CreateDirectory(sDir);
+      File.Delete(UiRun.Ini(sId));
+      try
+      {
+        UiRun.Main(new[] { "-id", sId, "-init", "-p", sDir, "-go" }, oForm =>
+        {
+          Assert.True(UiRun.Pump(() => UiRun.Field<bool>(oForm, "bWatching")), "the watch did not start");
+          // Stopped and switched to regex, the one history entry (a name, not a regex) is not of the same kind.
+          Action<string, object[]> call = (s, a) => typeof(frWatchFile).GetMethod(s, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oForm, a);
+          call("btWatch_Click", new object[] { null, EventArgs.Empty });
+          call("laName_DoubleClick", new object[] { null, EventArgs.Empty });
+          var tbName = UiRun.Field<TextBox>(oForm, "tbName");
+          tbName.Text = "abc";
+          call("tbName_KeyDown", new object[] { tbName, new KeyEventArgs(Keys.Up | Keys.Shift) });
+          sName = tbName.Text;
+        }, 20000);
+      }
+      finally { Directory.Delete(sDir, true); File.Delete(UiRun.Ini(sId)); }
+      Assert.Equal("abc", sName);
+    }
   }
 }
