@@ -213,6 +213,7 @@ namespace WatchFile
                     // because RemoveAt throws on index -1.
                     int nSel = cmPath.SelectedIndex;
                     cmPath.Items.RemoveAt(nSel);
+                    nPathIndex = 0; // 履歴のカーソルを先頭にする
                     break;
 
                 case "監視履歴を全て消去する":

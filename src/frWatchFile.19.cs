@@ -310,6 +310,7 @@ namespace WatchFile
             // everything from nb onward.
             cmPath.Items.RemoveAt(nb);
           }
+          nPathIndex = 0; // 履歴のカーソルを先頭にする
         }
         // The limit is stored even when nothing is deleted, for example when raising it.
         nHistory = nb;

@@ -123,5 +123,39 @@ namespace WatchFile.Tests
       finally { Directory.Delete(sDir, true); File.Delete(UiRun.Ini(sId)); }
       Assert.Equal("abc", sName);
     }
+
+    [Fact]
+    public void LoweringTheHistoryLimitKeepsUpInTheName()
+    {
+      string sId = "T11HistLimit", sDir = Path.Combine(Path.GetTempPath(), sId);
+      File.Delete(UiRun.Ini(sId));
+      try
+      {
+        UiRun.Main(new[] { "-id", sId, "-init" }, oForm =>
+        {
+          Action<string, object[]> call = (s, a) => typeof(frWatchFile).GetMethod(s, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oForm, a);
+          var cmPath = UiRun.Field<ComboBox>(oForm, "cmPath");
+          var tbName = UiRun.Field<TextBox>(oForm, "tbName");
+          foreach (string s in new[] { "a", "b", "c" })
+          {
+            cmPath.Text = Directory.CreateDirectory(Path.Combine(sDir, s)).FullName;
+            call("btWatch_Click", new object[] { null, EventArgs.Empty });
+            call("btWatch_Click", new object[] { null, EventArgs.Empty });
+          }
+          call("tbName_KeyDown", new object[] { tbName, new KeyEventArgs(Keys.Down) });
+          call("tbName_KeyDown", new object[] { tbName, new KeyEventArgs(Keys.Down) });
+          // 記憶最大数 1, confirmed with OK, leaves one entry.
+          ContextMenuStrip oMenu;
+          var oMax = OpenDetailItem(oForm, "監視履歴", out oMenu).DropDownItems.OfType<ToolStripMenuItem>().First(o => o.Text.StartsWith("記憶最大数"));
+          EventHandler oIdle = (s, e) => { foreach (Form oBox in Application.OpenForms.OfType<Form>().Where(o => o.Modal).ToList()) oBox.DialogResult = DialogResult.OK; };
+          Application.Idle += oIdle;
+          try { call("HistoryItemClicked", new object[] { oMax, new ToolStripItemClickedEventArgs(oMax.DropDownItems.Cast<ToolStripItem>().First(o => o.Text.StartsWith("1"))) }); }
+          finally { Application.Idle -= oIdle; }
+          Assert.Equal(1, cmPath.Items.Count);
+          call("tbName_KeyDown", new object[] { tbName, new KeyEventArgs(Keys.Up) });
+        });
+      }
+      finally { Directory.Delete(sDir, true); File.Delete(UiRun.Ini(sId)); }
+    }
   }
 }
