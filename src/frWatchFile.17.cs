@@ -118,15 +118,14 @@ namespace WatchFile
                     try
                     {
                         Clipboard.SetData(DataFormats.Text, sSelect);
+                        // The selection is removed only once it is on the clipboard.
+                        ReplaceText(oControl, false, "");
                     }
                     catch (Exception ex)
                     {
                         if (nReportLevel != 0)
                             ProgramError("TextBoxItemClicked() Clipboard.SetData() " + ex.Message);
                     }
-                    // The selection is removed even if copying to the clipboard failed, so the
-                    // text can be lost.
-                    ReplaceText(oControl, false, "");
                     break;
 
                 case csMenuCopyAll:
