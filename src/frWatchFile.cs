@@ -276,17 +276,19 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         this.laElapse.Text).Append("\r\n");
       if ( this.bSuspended ) { osbSummary.Append(this.lvSummary.Groups[0].Header).Append("\r\n"); }
       int cnCol = this.lvSummary.Columns.Count;
+      int[] naCol = new int[cnCol];     // 表示位置の列
+      foreach ( ColumnHeader oCol in this.lvSummary.Columns ) { naCol[oCol.DisplayIndex] = oCol.Index; }
       for ( int nCol = 0 ; nCol < cnCol ; nCol++ ) {
         if ( nCol != 0 ) { osbSummary.Append('\t'); }
         // Headers are written in on-screen column order; DisplayIndex is used to pick the column.
-        int n1 = this.lvSummary.Columns[nCol].DisplayIndex;
+        int n1 = naCol[nCol];
         osbSummary.Append(this.lvSummary.Columns[n1].Text);
       }
       osbSummary.Append("\r\n");
       for ( int i1 = 0 ; i1 < cnItem ; i1++ ) {
-        osbSummary.Append(this.lvSummary.Items[i1].SubItems[0].Text);
+        osbSummary.Append(this.lvSummary.Items[i1].SubItems[naCol[0]].Text);
         for ( int nCol = 1 ; nCol < cnCol ; nCol++ ) {
-          osbSummary.Append('\t').Append(this.lvSummary.Items[i1].SubItems[this.lvSummary.Columns[nCol].DisplayIndex].Text);
+          osbSummary.Append('\t').Append(this.lvSummary.Items[i1].SubItems[naCol[nCol]].Text);
         }
         osbSummary.Append("\r\n");
       }
