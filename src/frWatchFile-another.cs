@@ -1008,8 +1008,8 @@ namespace WatchFile
             sPat = null;
             sDe = null;
             sCo = null;
-            // Splitting is limited to 3 parts, so any later delimiters stay inside the comment.
-            string[] aName = sIn.Split(new char[] { cDelimiterName }, 3);
+            // At most 3 parts (2 for a plain name), so any later delimiters stay inside the comment.
+            string[] aName = sIn.Split(new char[] { cDelimiterName }, bReg ? 3 : 2);
             if (!bReg)
             {
                 // 正規表現なし
