@@ -471,7 +471,7 @@ private void VariableItemClicked(object sender, ToolStripItemClickedEventArgs e)
 					return;
 				}
 				List<string> sLines = new List<string>();
-				for( int cnt = 0; cnt < saKeyTip.Length; ++cnt ) {
+				for( int cnt = 0; cnt < sKey.Length; ++cnt ) {
 					sLines.Add(sKey[cnt] + ": " + cEnvMark + sKey[cnt] + cEnvMark);
 				}
 				sLines.Add("");

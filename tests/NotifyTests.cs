@@ -164,5 +164,32 @@ sys.stdin.read()
         Assert.Contains("SUBJECT T5Err: エラーを検出しました\n", oSmtp.Text);
       }
     }
+
+    [Fact]
+    public void ShiftPutsEveryEnvironmentVariableIntoTheMailBody()
+    {
+      string sBody = null;
+      File.Delete(UiRun.Ini("T8EnvAll"));
+      Run(new[] { "-id", "T8EnvAll" }, oForm =>
+      {
+        var oFmMail = (Form)Call(oForm, "oNewFmMail", new System.Drawing.Size(0, 0), new System.Drawing.Point(0, 0));
+        typeof(frWatchFile).GetField("oFmMail", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oForm, oFmMail);
+        var rtBody = UiRun.Field<RichTextBox>(oFmMail, "rtBody");
+        var oMenu = UiRun.Field<ContextMenuStrip>(oFmMail, "ctMenu");
+        Call(oForm, "TextBoxMenuOpening", oMenu, new System.ComponentModel.CancelEventArgs(), rtBody);
+        var oEnv = oMenu.Items.OfType<ToolStripMenuItem>().First(o => o.Text.StartsWith("環境変数記入"));
+        // Shift held as the X11 keyboard of Mono's Windows Forms records it.
+        var oKb = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var baKeys = UiRun.Field<byte[]>(oKb, "key_state_table");
+        baKeys[(int)Keys.ShiftKey] = 0x80;
+        try { Call(oForm, "VariableItemClicked", oEnv, new ToolStripItemClickedEventArgs(oEnv.DropDownItems.Cast<ToolStripItem>().First(o => o.Text.StartsWith("変数名: 変数")))); }
+        finally { baKeys[(int)Keys.ShiftKey] = 0; }
+        sBody = rtBody.Text;
+        oFmMail.Dispose();
+      });
+      File.Delete(UiRun.Ini("T8EnvAll"));
+      foreach (string sKey in Environment.GetEnvironmentVariables().Keys)
+        Assert.Contains(sKey + ": %" + sKey + "%", sBody);
+    }
   }
 }
