@@ -461,8 +461,9 @@ namespace WatchFile {
 
         private void btOk_Click(object sender, EventArgs e) {
             // Write-back only happens for a modal dialog. A field that was null was hidden, so it
-            // stays null. sAttach is never written back.
-            if (!bShow && oMailResult != null) {
+            // stays null. sAttach is never written back, and nothing is from the compact read-only
+            // header, which fills no text box.
+            if (!bShow && oMailResult != null && !(bSimpleHeader && ReadOnly)) {
                 if (oMailResult.sFrom != null) {
                     oMailResult.sFrom = tbFrom.Text;
                 }

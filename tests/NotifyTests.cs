@@ -191,5 +191,32 @@ sys.stdin.read()
       foreach (string sKey in Environment.GetEnvironmentVariables().Keys)
         Assert.Contains(sKey + ": %" + sKey + "%", sBody);
     }
+
+    // Shows the dialog as its callers do, lets act work on it once it is up, and closes it if act did not.
+    static void ShowDialog(fmMail oFm, fmMail.CMail oMail, Action act)
+    {
+      EventHandler oIdle = null;
+      oIdle = (s, e) => { if (!oFm.Visible) return; Application.Idle -= oIdle; act(); if (oFm.Visible) oFm.Close(); };
+      Application.Idle += oIdle;
+      oFm.ShowDialog(null, "T8", "T8", oMail);
+    }
+
+    [Fact]
+    public void OkOnTheCompactHeaderKeepsTheHeader()
+    {
+      var oMail = new fmMail.CMail { sFrom = "from@example.com", sTo = "to@example.com", sSubject = "s", sBody = "b" };
+      File.Delete(UiRun.Ini("T8Compact"));
+      Run(new[] { "-id", "T8Compact" }, oForm =>
+      {
+        var oFm = (fmMail)Call(oForm, "oNewFmMail", new System.Drawing.Size(0, 0), new System.Drawing.Point(0, 0));
+        oFm.ReadOnly = true; oFm.bSimpleHeader = true;
+        ShowDialog(oFm, oMail, () => UiRun.Field<Button>(oFm, "btOk").PerformClick());
+        oFm.Dispose();
+      });
+      File.Delete(UiRun.Ini("T8Compact"));
+      Assert.Equal("from@example.com", oMail.sFrom);
+      Assert.Equal("to@example.com", oMail.sTo);
+      Assert.Equal("s", oMail.sSubject);
+    }
   }
 }
