@@ -103,6 +103,7 @@ namespace WatchFile {
             if (WindowState == FormWindowState.Minimized) WindowState = FormWindowState.Normal;
             if (sTitle != null) Text = sTitle;
             if (sMsg != null) laMsg.Text = sMsg;
+            laInfo.Text = oMail.sInfo;
 
             // 表示位置
             nTop = laMsg.Bottom + laMsg.Top;
@@ -158,7 +159,8 @@ namespace WatchFile {
                 }
                 tbFrom.Text = oMail.sFrom;
                 // The form is shrunk to end just under the single input box, plus the button/info
-                // strip.
+                // strip; the minimum size left by an earlier use would stop it shrinking.
+                MinimumSize = Size.Empty;
                 ClientSize = new Size(ClientSize.Width, tbFrom.Bottom + nButtonSp + nOtherHeigth());
             }
             else {
@@ -174,7 +176,6 @@ namespace WatchFile {
             // resizing is blocked there.
             FormBorderStyle = (!bSimpleHeaderShow && bInputString) ? FormBorderStyle.FixedDialog : FormBorderStyle.Sizable;
             bool bInfo = oMail.sInfo != null && oMail.sInfo != "";
-            laInfo.Text = oMail.sInfo;
 
             nRtBodyHeightMin = nRichTextBoxLineHeght(rtBody);
 

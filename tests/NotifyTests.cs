@@ -218,5 +218,25 @@ sys.stdin.read()
       Assert.Equal("to@example.com", oMail.sTo);
       Assert.Equal("s", oMail.sSubject);
     }
+
+    [Fact]
+    public void TheInputBoxTakesNoRoomForAnEarlierInfo()
+    {
+      int nGap = -1, nButtonSp = 0;
+      File.Delete(UiRun.Ini("T8Info"));
+      Run(new[] { "-id", "T8Info" }, oForm =>
+      {
+        var oFm = (fmMail)Call(oForm, "oNewInputString");
+        ShowDialog(oFm, new fmMail.CMail { sFrom = "a", sInfo = "1\r\n2\r\n3\r\n4" }, () => { });
+        ShowDialog(oFm, new fmMail.CMail { sFrom = "b" }, () =>
+        {
+          nGap = UiRun.Field<Button>(oFm, "btOk").Top - UiRun.Field<TextBox>(oFm, "tbFrom").Bottom;
+          nButtonSp = UiRun.Field<int>(oFm, "nButtonSp");
+        });
+        oFm.Dispose();
+      });
+      File.Delete(UiRun.Ini("T8Info"));
+      Assert.Equal(nButtonSp, nGap);
+    }
   }
 }
