@@ -260,7 +260,7 @@ namespace WatchFile
                             { alTip.Add(asAll[i].Substring(0, 40) + "..."); }
                             if (++i >= 8)
                             {
-                                if (i != asAll.Length - 1)
+                                if (i < asAll.Length)
                                 { alTip.Add("..."); }
                                 break;
                             }
