@@ -272,7 +272,8 @@ namespace WatchFile
                     {
                         case "通知しない":
                             eErrorSound = CheckState.Unchecked;
-                            return;
+                            sSound = "";
+                            break;
                         case "エラーだけ通知する":
                             eErrorSound = CheckState.Indeterminate;
                             bAck = true;
