@@ -202,7 +202,7 @@ namespace WatchFile {
 				}
 				cmPath.Items.Add(new clHistory(texargs[2], c, name, dt, s));
 			}
-			if (b) {
+			if (b && n < cnHistoryMax) {
 				if (!bDefaultIniValue()) {
 					return;
 				}

@@ -131,5 +131,21 @@ namespace WatchFile.Tests
       }
       finally { File.Delete(sFile); }
     }
+
+    [Fact]
+    public void AFullHistoryIsReadWithoutAsking()
+    {
+      string sFile = UiRun.Ini("T9Hist");
+      Directory.CreateDirectory(Path.GetDirectoryName(sFile));
+      File.WriteAllLines(sFile, new[] { "[AppName]", "History=100,False,Checked,Name" }
+        .Concat(Enumerable.Range(0, 100).Select(i => "Hist" + i.ToString("000") + "=0|3FFF|/tmp/T9Hist" + i + "|False|")));
+      try
+      {
+        bool bShown;
+        Assert.Empty(MainAnswering(new[] { "-id", "T9Hist" }, DialogResult.No, out bShown));
+        Assert.True(bShown);
+      }
+      finally { File.Delete(sFile); }
+    }
   }
 }
