@@ -925,16 +925,18 @@ namespace WatchFile {
 					oProcess = Process.Start(new ProcessStartInfo(sPath, sArgsExp) {
 						WindowStyle = oCmdStgs.bCmdMinimize ? ProcessWindowStyle.Minimized : ProcessWindowStyle.Normal
 					});
-					oProcess.EnableRaisingEvents = true;
-					// Exited raises only with EnableRaisingEvents set; the process is tracked for
-					// the concurrency limit.
-					oProcess.Exited += oRun_Exited;
-					lock(loCommand)
-						loCommand.Add(oProcess);
+					if(oProcess != null) {
+						oProcess.EnableRaisingEvents = true;
+						// Exited raises only with EnableRaisingEvents set; the process is tracked for
+						// the concurrency limit.
+						oProcess.Exited += oRun_Exited;
+						lock(loCommand)
+							loCommand.Add(oProcess);
+					}
 				}
 
 				nCmdCount++;
-				sMsg = "外部コマンド起動\u3000" + (bDebugCmd ? "Debug" : oProcess.ProcessName + " PID:"
+				sMsg = "外部コマンド起動\u3000" + (bDebugCmd ? "Debug" : oProcess == null ? sPath : oProcess.ProcessName + " PID:"
 					+ oProcess.Id) + " 起動数:" + nCmdCount.ToString("#,0");
 			} catch(Win32Exception oWe) {
 				sExpMsg = oWe.Message;
