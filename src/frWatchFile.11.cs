@@ -202,7 +202,7 @@ namespace WatchFile
 				AddMenuItem( oMiMails, oSmtpClient.Host.ToString(), null, false, false, true );
 				System.Net.ICredentialsByHost oCred= oSmtpClient.Credentials;
 				RadioButton oRb= oCred == null ? rbAnonymous:
-					oCred is System.Net.NetworkCredential ? rbUserPass: rbSystem;
+					oCred is System.Net.NetworkCredential && oCred != System.Net.CredentialCache.DefaultNetworkCredentials ? rbUserPass: rbSystem;
 				// 認証
 				oMiMails= AddMenuItem( oMiHisto, grCredential.Text +" "+ oRb.Text, null, false, false, true );
 				( (ToolStripDropDownMenu)oMiMails.DropDown ).ShowImageMargin= false;
@@ -217,7 +217,7 @@ namespace WatchFile
 				}
 
 				// 送信タイミング
-				if ( bMailAttach || ! bMailSpec ) {
+				if ( oMailStgs.bMailAttach || ! oMailStgs.bMailSpec ) {
 					AddMenuItem( oMiHisto, "送信タイミング "+ sDelayStr(oMailStgs.nMailDelay),
 						null, false, false, true );
 				}
