@@ -454,7 +454,7 @@ namespace WatchFile {
 			if (bGetIniStr(csAppName, csMailError)) {
 				texargs = sIniLastStr.Split(new[] { ',' }, 2);
 				b = true;
-				if (texargs.Length == 2 && bool.TryParse(texargs[0], out bool c) && m >= 0) {
+				if (texargs.Length == 2 && bool.TryParse(texargs[0], out bool c)) {
 					bMailError = c;
 					s = Regex.Unescape(texargs[1]);
 					texargs = s.Split(new[] { '\n' }, 3);
