@@ -553,6 +553,7 @@ namespace WatchFile
         // A stopped thread only reaches here after its loop has broken out.
         case System.Threading.ThreadState.Stopped:
           bPlaySoundReady = false;
+          oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER) { IsBackground = true, Name = "PlaySound" };
           oPlaySound.Start();
           return;
         // The thread is awake and will find the new entry on its next pass through the loop, so it
