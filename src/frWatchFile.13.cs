@@ -556,12 +556,12 @@ namespace WatchFile
           oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER) { IsBackground = true, Name = "PlaySound" };
           oPlaySound.Start();
           return;
-        // The thread is awake and will find the new entry on its next pass through the loop, so it
-        // needs no wake-up.
-        case System.Threading.ThreadState.Background: break; //再生中か再生直後。ループで拾う。
+        // An awake thread that has found the queue empty is about to sleep, so it is woken as a
+        // sleeping one is.
+        case System.Threading.ThreadState.Background: //再生中か再生直後。
         case System.Threading.ThreadState.Background | System.Threading.ThreadState.WaitSleepJoin:
-          // Interrupt only when the thread has announced that it is about to sleep; clearing the
-          // flag first keeps several quick calls from raising more than one interrupt.
+          // Interrupt only when the thread has found the queue empty; clearing the flag first
+          // keeps several quick calls from raising more than one interrupt.
           if (bPlaySoundReady)
           {
             bPlaySoundReady = false;
@@ -588,7 +588,7 @@ namespace WatchFile
         lock (quPlaySound)
         {
           bQueued = quPlaySound.Count != 0;
-          if (bQueued) sWhatNow = quPlaySound.Dequeue();
+          if (bQueued) sWhatNow = quPlaySound.Dequeue(); else bPlaySoundReady = true;
         }
         if (bQueued)
         {
@@ -605,10 +605,9 @@ namespace WatchFile
         //鳴らすものが無いので待つ。
         try
         {
-          // The flag is set just before the sleep; an interrupt that arrives before Sleep starts
-          // is kept pending by the runtime and ends the sleep at once, so no enqueued sound is
-          // lost.
-          bPlaySoundReady = true;
+          // The flag is set under the lock when the queue is found empty; an interrupt that
+          // arrives before Sleep starts is kept pending by the runtime and ends the sleep at once,
+          // so no enqueued sound is lost.
           Thread.Sleep(System.Threading.Timeout.Infinite);
         }
         catch (ThreadInterruptedException) {}
