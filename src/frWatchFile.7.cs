@@ -141,7 +141,7 @@ namespace WatchFile {
 			}
 			if (bGetIniStr(csAppName, csFile)) {
 				b = true;
-				texargs = sIniLastStr.Split(',');
+				texargs = sIniLastStr.Split(new[] { ',' }, 4);
 				n = 0;
 				if (texargs.Length == 4) {
 					if (bool.TryParse(texargs[n++], out bRegex)) {

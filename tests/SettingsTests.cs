@@ -147,5 +147,19 @@ namespace WatchFile.Tests
       }
       finally { File.Delete(sFile); }
     }
+
+    [Fact]
+    public void ANameWithACommaComesBackAtTheNextStart()
+    {
+      File.Delete(UiRun.Ini("T9Comma"));
+      try
+      {
+        UiRun.Main(new[] { "-id", "T9Comma", "-n", "a,b.txt" }, oForm => { });
+        bool bShown;
+        Assert.Empty(MainAnswering(new[] { "-id", "T9Comma" }, DialogResult.No, out bShown));
+        Assert.Contains("File=False,False,True,a,b.txt", File.ReadAllLines(UiRun.Ini("T9Comma")));
+      }
+      finally { File.Delete(UiRun.Ini("T9Comma")); }
+    }
   }
 }
