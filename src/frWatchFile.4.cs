@@ -477,10 +477,10 @@ namespace WatchFile {
 					nLogQueueOverflow = 0;
 				}
 				if(sLimit != null) {
-					// The limit message touches the form, so it is marshalled to the UI thread
-					// when called from a watcher thread.
+					// The limit message touches the form, so it is posted to the UI thread, without
+					// waiting under the lock, when called from a watcher thread.
 					if(InvokeRequired)
-						Invoke(new dlgWriteManageMessage(WriteManageMessage), sLimit);
+						BeginInvoke(new dlgWriteManageMessage(WriteManageMessage), sLimit);
 					else
 						WriteManageMessage(sLimit);
 				}

@@ -148,5 +148,24 @@ namespace WatchFile.Tests
       }
       finally { File.Delete(sRec); File.Delete(Path.ChangeExtension(sRec, null) + "S.log"); }
     }
+
+    [Fact]
+    public void AnOverflowFromAWatcherThreadLeavesTheQueueFreeForTheWindow()
+    {
+      // A log buffer of one item, paused: a second item from another thread, as from a watcher,
+      // overflows it and shows the limit message, while the window can still log.
+      Watch("T12Overflow", new string[0], (oForm, sDir) =>
+      {
+        typeof(frWatchFile).GetField("nLogQueueSize", cbAny).SetValue(oForm, 1);
+        typeof(frWatchFile).GetField("bLogPause", cbAny).SetValue(oForm, true);
+        var oLogInfo = typeof(frWatchFile).GetMethod("LogInfo", cbAny);
+        oLogInfo.Invoke(oForm, new object[] { "a" });
+        var oThread = new System.Threading.Thread(() => oLogInfo.Invoke(oForm, new object[] { "b" }));
+        oThread.Start();
+        oThread.Join(1000);
+        oLogInfo.Invoke(oForm, new object[] { "c" });
+        Assert.True(UiRun.Pump(() => Log(oForm).Text.Contains("記録バッファー使用数が 1 件を超えました。")), Log(oForm).Text);
+      });
+    }
   }
 }
