@@ -856,12 +856,13 @@ namespace WatchFile
 			if (oLogDequeue == null)
 				return;
 
-			// A thread that has finished is started again, but a thread that has never started
-			// reports Unstarted, which this switch does not handle. A sleeping background thread
-			// is woken only after it has reported ready.
+			// A thread that has finished is replaced by a new one, as a thread starts only once,
+			// but a thread that has never started reports Unstarted, which this switch does not
+			// handle. A sleeping background thread is woken only after it has reported ready.
 			switch (oLogDequeue.ThreadState) {
 				case ThreadState.Stopped:
 					bLogDequeueReady	= false;
+					oLogDequeue	= new Thread(new ThreadStart(DequeueLog), WM_USER) { IsBackground = true, Name = "DequeueLog" };
 					oLogDequeue.Start();
 					break;
 				case ThreadState.WaitSleepJoin | ThreadState.Background:
