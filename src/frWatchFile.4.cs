@@ -442,7 +442,7 @@ namespace WatchFile {
 				return;
 			
 			//-----記録するログを管理
-			naDetect[(int)oLogItem.eType]++;
+			System.Threading.Interlocked.Increment(ref naDetect[(int)oLogItem.eType]);
 			dtLogLatest = oLogItem.dtDate;
 
 			//-----ログ待ちバッファーに入れるかを決定
