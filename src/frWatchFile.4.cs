@@ -104,6 +104,9 @@ namespace WatchFile {
 		internal string sElapsedTime(TimeSpan oSpan) => sElapsedTime(oSpan, 0);
 		internal string sElapsedTime(TimeSpan oSpan, int nDigit, bool bForceSec = false) {
 			StringBuilder sb = new StringBuilder();
+			// The span in whole milliseconds is first rounded to nDigit decimals, so 59.5 seconds
+			// or more carries into the minute.
+			oSpan = TimeSpan.FromTicks((long)Math.Round(oSpan.Ticks / 10000 / Math.Pow(10, 3 - nDigit), MidpointRounding.AwayFromZero) * (long)Math.Pow(10, 3 - nDigit) * 10000);
 
 			string s2d = "0";
 			// Hours appear only when the span has whole hours or days, and then minutes are padded
@@ -119,8 +122,7 @@ namespace WatchFile {
 			s2d = "00";
 			if(nDigit > 0)
 				s2d = "00." + "".PadRight(nDigit, '0');
-			// Seconds and milliseconds are joined into one double so nDigit controls the decimals;
-			// with nDigit 0 the value is rounded by the format and can show 60.
+			// Seconds and milliseconds are joined into one double so nDigit controls the decimals.
 			sb.Append((oSpan.Seconds + oSpan.Milliseconds * 0.001).ToString(s2d));
 			// The total in brackets is added only past one minute; up to one hour it is given in
 			// seconds, and past that in minutes, with seconds added only when bForceSec is set.
