@@ -688,10 +688,10 @@ namespace WatchFile
       bool bx = true, by = true;
       oLocAdj = oLoc;
       if (oLocAdj.X < oArea.Left) oLocAdj.X = oArea.Left;
-      else if (oLocAdj.X + oSize.Width > oArea.Right) oLocAdj.X = oArea.Right - oSize.Width;
+      else if (oLocAdj.X + oSize.Width > oArea.Right) oLocAdj.X = Math.Max(oArea.Left, oArea.Right - oSize.Width);
       else bx = false;
       if (oLocAdj.Y < oArea.Top) oLocAdj.Y = oArea.Top;
-      else if (oLocAdj.Y + oSize.Height > oArea.Bottom) oLocAdj.Y = oArea.Bottom - oSize.Height;
+      else if (oLocAdj.Y + oSize.Height > oArea.Bottom) oLocAdj.Y = Math.Max(oArea.Top, oArea.Bottom - oSize.Height);
       else by = false;
       return bx | by;
     }
