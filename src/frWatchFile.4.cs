@@ -106,7 +106,8 @@ namespace WatchFile {
 			StringBuilder sb = new StringBuilder();
 			// The span in whole milliseconds is first rounded to nDigit decimals, so 59.5 seconds
 			// or more carries into the minute.
-			oSpan = TimeSpan.FromTicks((long)Math.Round(oSpan.Ticks / 10000 / Math.Pow(10, 3 - nDigit), MidpointRounding.AwayFromZero) * (long)Math.Pow(10, 3 - nDigit) * 10000);
+			long nUnit = (long)Math.Pow(10, 3 - nDigit);		// 丸める単位(ミリ秒)
+			oSpan = TimeSpan.FromMilliseconds(Math.Round((double)(oSpan.Ticks / TimeSpan.TicksPerMillisecond) / nUnit, MidpointRounding.AwayFromZero) * nUnit);
 
 			string s2d = "0";
 			// Hours appear only when the span has whole hours or days, and then minutes are padded
