@@ -1,410 +1,765 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
-using System.Text.RegularExpressions;
-using System.Windows;
-using System.Windows.Forms;
 using System.Management;
+using System.Net.Mail;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Library;
 
-#pragma warning disable IDE1006//可視性で警告を行わない.     命名スタイル
+namespace WatchFile
+{
+	public partial class frWatchFile	: Form
+	{
+		internal
+		frWatchFile(					bool				bInitialize)
+		{
+			int						iP = 0;
 
-namespace WatchFile {
-public partial class frWatchFile : System.Windows.Forms.Form {
-  /// <summary> コントローラを初期化しデーターを設定し,表示項目も初期化する. </summary>
-  private void SummaryInit() {
-    // Ensure a time unit is selected before anything uses SelectedIndex.
-    if ( this.cmTimeUnit.SelectedIndex < 0 ) { this.cmTimeUnit.SelectedIndex = 0; }
-    this.naPrev = new int[saType.Length];
-    this.naDelta = new int[saType.Length];
-    this.laElapse.Text = "時間";
-    ndDigit_ValueChanged(null, null);
-    ndDelta_ValueChanged(null, null);
-    this.tmUpdate.Interval = (int)(this.ndUpdate.Value * cnLogOneLine);
-    this.tmDelta.Interval = (int)(this.ndDelta.Value * cnLogOneLine);
-    bool b1 = this.cxMain.Checked;
-    bool b2 = this.cxSummary.Checked;
-    if ( !b1 ) { this.oSplitContainer.Panel1Collapsed = true; }
-    if ( !b2 ) { this.oSplitContainer.Panel2Collapsed = true; }
-    if ( b1 && b2 ) { this.RepSplitterDistance(); }
-    // A pane's checkbox is locked while it is the only visible pane, so both panes can never be
-    // hidden.
-    this.cxMain.Enabled = !b1 || b2;
-    this.cxSummary.Enabled = !b2 || b1;
-    // Vertical layout only applies when both panes are shown.
-    this.cxVertical.Enabled = b1 && b2;
-    this.SetFormPaneMinSize();
-  } // SummaryInit()
+			rAverageSpan		= 60;
+			saSound			= new string[]{ "Default", "CriticalBatteryAlarm", "DeviceConnect", "DeviceDisconnect", "DeviceFail", "LowBatteryAlarm", "MailBeep", "SystemAsterisk", "SystemExclamation","SystemExit", "SystemHand", "SystemNotification", "SystemQuestion",	"WindowsLogoff", "WindowsLogon", "WindowsUnlock", "Alarm", "Alarm2", "Alarm3", "Alarm4", "Alarm5", "Alarm6", "Alarm7", "Alarm8", "Alarm9", "Alarm10", "Call", "Call2", "Call3", "Call4", "Call5", "Call6", "Call7", "Call8", "Call9", "Call10" };
+			saHistConfig		= new string[]{ "表示しない",	"呼び出し時にパスの行に表示",	"呼び出し時に名前/対象行に表示",	"常にパスの行に表示する",	"常に名前/対象行に表示する" };
+			sAppName			= Application.ProductName;
+			eSysTrayIcon		= CheckState.Indeterminate;
+			eUpdateIni			= CheckState.Indeterminate;
+			nLogCharMax			= cnLogCharMax;
+			bMailConfig			= true;
+			oSmtpClient			= new SmtpClient();
+			dLogDelRate			= 0.1;
+			// The major and minor OS version numbers are packed into one int, using cnLogOneLine
+			// as the multiplier, so that versions can be compared as plain integers.
+			iOsVersion			= ( Environment.OSVersion.Version.Major * cnLogOneLine + Environment.OSVersion.Version.Minor );
+			nMailCharMax		= cnRtbMaxMin;
+			nMailDelay			= 3000;	// 3秒。
+			nMailInhibit		= 3600;	// 1時間。
+			nCmdInhibit			= 60;	// 1分。
 
-  private void StartUpdate() {
-    int n2 = this.naDetect.Length;
-    // naPrev and naDelta are cleared using naDetect's length, so all three must be at least that
-    // long.
-    foreach( int[] na in new int[][] { this.naDetect, this.naPrev, this.naDelta } ) {
-      for ( int i = 0 ; i < n2 ; i += 1 ) { na[i] = 0; }
-    }
-    this.ResetRegexCount();
-    this.bSuspended = false;
-    this.tsSuspend = TimeSpan.Zero;
-    this.ttInfo.SetToolTip(this.laElapse, null);
-    this.lvSummary.Groups.Clear();
-    // Both bases start at the watch start, so snapped update ticks align with it.
-    this.dUpdateBase = this.dtWatchStart; this.dDeltaBase = this.dtWatchStart;
-    this.bDelta = false;
-    this.UpdateSummary(true, false);
-    this.tmUpdate.Start();
-    this.tmDelta.Start();
-    if ( this.bLogFile ) {
-      this.WriteLogSummary("サマリ開始"
-        ,true
-      );
-    }
-  }  // StartUpdate()
+			bReWatchStopImed	= true;
+			nReWatchDelay		= 60;	// 1分。
 
-  private void StopUpdate() {
-    this.tmUpdate.Stop();
-    this.tmDelta.Stop();
-    this.UpdateSummary(false, false);
-    if ( this.bLogFile ) {
-      this.WriteLogSummary("サマリ停止"
-        ,true
-      );
-      if ( this.bRegex ) { this.LogRegexSummary(true); }
-    }
-  }  // StopUpdate()
+			dtInhRunCmd			= DateTime.MinValue;
+			dtInhMail			= DateTime.MinValue;
 
-  private void WriteLogSummary(string sMsg, bool bInfo) {
-    string sItem = System.DateTime.Now.ToString("MM/dd HH:mm:ss") + '\t' + sMsg;
-    if ( bInfo ) { sItem += '\t' + this.cmPath.Text + '\t' + this.laName.Text + '\t' + this.tbName.Text + '\t'
-        + sWatchConfigCode() + '\t' + this.sWatchText;
-    }
-    this.WriteLogFile(this.oWriterSummary, sItem, true);
-  } // WriteLogSummary()
+			oaIcon = new Icon[]{ Properties.Resources.WatchFileFB, Properties.Resources.WatchFileFG, Properties.Resources.WatchFileFO, Properties.Resources.WatchFileFY };
+			nHistory = 10;
+			mtDelta = new Mutex();
+			mtLvSummary = new Mutex();
+			bDisable = true;
+			nVerticalWidth			= -1;
+			nHorizontalHeight		= -1;
+			sEncoding				= "utf-8";
+			bForceRaise				= true;
+			bAdjustIntervalDeltat	= true;
+			bAdjustIntervalUpdate	= true;
+			sPathSep				= Path.DirectorySeparatorChar.ToString();
+			nLogDiskFree			= 300;
+			nLogCheck				= cnLogOneLine;
 
-  /// <summary>現在の積算カウント値を平均値に変換しサマリを更新する.</summary>
-  /// <param name="bClear">リストの消去指定。true のとき全行を消去.</param>
-  /// <param name="bNoAdjust">調整を抑止指定 ( 終端処理 )</param>
-  /// <remarks> Remark on UpdateSummary
-  /// 平均値は常に、監視開始時刻(dtWatchStart)から計測中断時間を減じたものを分母に使う。
-  /// </remarks>
-  private void UpdateSummary(bool bClear, bool bNoAdjust) {
-    // No work is done while hidden or before a watch has ever started (zero ticks).
-    if ( !this.Visible ) { return; }
-    System.DateTime dt3 = this.dtWatchStart;
-    if ( dt3.Ticks == 0 ) { return; }
-    // Lock order is mtLvSummary, then mtDelta. The release at the end is in reverse order, and
-    // other users must keep the same order.
-    this.mtLvSummary.WaitOne();
-    this.lvSummary.BeginUpdate();
-    if ( bClear ) { this.lvSummary.Items.Clear(); }
-    bool b2 = this.cxDisplayZero.Checked, bAllZero
-    , bErrEach = this.cxErrorEach.Checked;
-    double rMinutes = 0;
-    string sAverage = "- ", sDelta = "- ";
-    System.DateTime dtStop;
-    if ( this.bWatching ) {
-      System.DateTime dtNow = System.DateTime.Now;
-      dtStop = dtNow;
-      decimal nd = this.ndUpdate.Value;
-      // Snapping is skipped for the final update (bNoAdjust), when the option is off, and for a
-      // 0.1 s interval.
-      if ( !bNoAdjust && this.bAdjustIntervalUpdate && nd != 0.1M ) {
-        double r1 = (double)nd;
-        // Snap the stop time to the nearest whole multiple of the update interval counted from
-        // dUpdateBase, so the elapsed time moves in even steps. With a 2 s interval and 7.3 s
-        // elapsed, 7.3/2 rounds to 4, giving base+8 s.
-        dtStop = this.dUpdateBase.AddSeconds(Math.Round((dtStop - this.dUpdateBase).TotalSeconds / r1, 0) * r1);
-        if ( r1 > 1 ) {
-          // Re-arm the timer for the next snapped tick and cap it at one interval. With the snap
-          // at base+8 s and now at base+7.3 s, this gives 2.7 s, which is capped to 2000 ms.
-          int n = (int)(dtStop.AddSeconds(r1) - dtNow).TotalMilliseconds;
-          if ( n > r1 * 1000 ) { n = (int)(r1 * 1000); }
-          this.tmUpdate.Interval = n;
-        }
-      }
-    } else {
-      dtStop = this.dtWatchStop;
-    }
-    // Show milliseconds only when the update interval is below one second.
-    int nMsZero = this.ndUpdate.Value < 1 ? 1 : 0;
-    TimeSpan tsAll = dtStop - dt3;
-    // Suspended time is removed from the denominator. The tooltip below shows the full wall-clock
-    // elapsed time.
-    TimeSpan tsActual = tsAll - this.tsSuspend;
-    this.laElapse.Text = "時間 " + sElapsedTime(tsActual, nMsZero, false);
-    if ( this.tsSuspend != TimeSpan.Zero ) {
-      this.ttInfo.SetToolTip(this.laElapse, "経過時間: " + sElapsedTime(tsAll, 0, false));
-    }
-    // This is the number of averaging units, not always minutes. With 90 s of active time and a 60
-    // s span it is 1.5, so 30 events average 20 per minute.
-    rMinutes = tsActual.TotalSeconds / this.rAverageSpan;
-    // With no active time there is no divisor, so averages keep "- " instead of dividing by zero.
-    bAllZero = rMinutes == 0;
-    int nTotalType = 0;
-    int nItems = this.lvSummary.Items.Count, nPos = 0;
-    this.mtDelta.WaitOne();
-    bool bColor = this.cxColor.CheckState == CheckState.Checked;
-    for ( int j = 0 ; j < frWatchFile.saType.Length ; j++ ) {
-      string sItem = frWatchFile.saType[j];
-      // The total row's sum only covers rows emitted before it, because nTotalType is accumulated
-      // as the loop passes them.
-      if ( j == (int)frWatchFile.EType.Total ) { // 合計総数表示　Display total sum of each count
-        if ( b2 || nTotalType != 0 ) {
-          if ( !bAllZero ) { sAverage = ((double)nTotalType / rMinutes).ToString(this.sAverageFormat); }
-          if ( this.bDelta ) { sDelta = this.naDelta[(int)frWatchFile.EType.Total].ToString("#,0"); }
-          this.UpdateItem(nPos, nItems, sItem, sDelta, sAverage, nTotalType.ToString("#,0"));
-          if ( bColor ) { this.lvSummary.Items[nPos].BackColor = oaColor[j]; }
-          nPos += 1;
-        }
-        continue;
-      } else if ( this.bWatchEach ) { //各アクション毎
-        // Moving j to Change and then continuing skips the summary rows: the loop resumes at FileCreate.
-        if ( j == (int)frWatchFile.EType.Create ) { j = (int)frWatchFile.EType.Change; continue;
-        } else if ( j >= (int)frWatchFile.EType.Create && j <= (int)frWatchFile.EType.Security ) {
-          // Each per-action type is shown only if its bit is set in uWatchConfig, counting down
-          // from bit 15 by index.
-          if ( ( this.uWatchConfig & ( 0x8000u >> j ) ) == 0 ) { continue; }
-        } else if ( j == (int)frWatchFile.EType.ErrorFileName ) {
-          if ( bErrEach ) { continue; }
-        } else if ( j >= (int)frWatchFile.EType.ErrorFileName + 1 && j <= frWatchFile.cnPortNoTls
-        && ( this.uWatchConfig & ( 1u << frWatchFile.cnPortNoTls - j ) ) == 0 ) { continue;
-        }
-      } else {
-        switch ( (EType)j ) {
-        case EType.Rename: case EType.Create: case EType.Delete:
-          // Create, Delete and Rename are shown when the file or the folder item is watched:
-          // FileCreate|FolderCreate (0x900) shifted right by j gives the Delete and Rename pairs.
-          if ( ( this.uWatchConfig & ( 0x900u >> j ) ) == 0 ) { continue; }
-          break;
-        case EType.Change:
-          if ( ( this.uWatchConfig & 0x003F ) == 0 ) { continue; } //EChangeCtg に 0 設定時
-          break;
-        // Per-action rows are skipped as a block in summary mode; the ++ moves past Security.
-        case EType.FileCreate: j = (int)frWatchFile.EType.Security; continue;
-        case EType.ErrorFileName: j = frWatchFile.cnPortNoTls; continue;
-        }
-      }
+			oWatcher			= new FileSystemWatcher();
+			oWatcherFileName	= new FileSystemWatcher();
+			oWatcherDirectoryName	= new FileSystemWatcher();
+			oWatcherAttribute		= new FileSystemWatcher();
+			oWatcherSize			= new FileSystemWatcher();
+			oWatcherLastWrite		= new FileSystemWatcher();
+			oWatcherLastAccess		= new FileSystemWatcher();
+			oWatcherCreationTime	= new FileSystemWatcher();
+			oWatcherSecurity		= new FileSystemWatcher();
+			nCmdMax					= 10;
+			nMailMax				= 10;
+			eRtError				= ERtError.Auto;
+			nRtErrorHeight			= 1;
+			bErrorClearStart		= true;
+			bErrorClearBt			= true;
+			nRtErrorMax				= 10000;
+			oRtErrorBgColor			= Color.Lavender;
+			bViewAdjCol				= true;
+			bViewAdjLine			= true;
+			eViewAdjust_			= EViewAdjust.Both;
+			nMailAttMax				= 1;
+			nMailAttMargin			= 5;
+			lMailAttSizeMax			= 102400L;
+			oMailSpecific			= new fmMail.CMail(){ sSubject = "", sBody = "" };
+			bShowTabOnOff			= true;
+			nTabPage				= -1;
+			oFmMailSize				= new Size(0, 0);
+			oFmMailLoc				= new Point(0, 0);
+			oFmMailViewSize			= new Size(0, 0);
+			oFmMailViewLoc			= new Point(0, 0);
+			bExpandEnv				= true;
+			cOnMark					= '●';
+			cOnDebug				= '◆';
+			oMailError				= new fmMail.CMail() { sFrom = null, sReplyTo = null, sTo = "", sSubject = "", sBody = "" };
+			oFmCmdViewSize			= new System.Drawing.Size(0, 0);
+			oFmCmdViewLoc			= new System.Drawing.Point(0, 0);
+			// These sound names are picked by index from saSound, so inserting or reordering
+			// entries there silently changes the defaults.
+			sCmdViewSound			= saSound[25];	// "Alarm10"
+			sMailViewSound			= saSound[18];	// "Alarm3"
+			sPlaySound				= saSound[20];	// "Alarm5"
+			bPlaySoundClear			= true;
+			eErrorSound				= CheckState.Indeterminate;
+			sErrorSound				= saSound[22];	// "Alarm7"
+			bPlaySoundTimer			= true;
+			nPlaySoundTimer			= 60;
+			cDelimiterName			= csDelimiterName[0];
+			bShowAllowMenu			= true;
+			bShortCut				= true;
+			nIconTimer				= 60000;
+			eRegexOpt				= RegexOptions.IgnoreCase | RegexOptions.Compiled;
+			bSoundAck				= true;
+			eTipSysTrayIcon			= CheckState.Checked;
+			bSoundSelect			= true;
+			eHistDate				= CheckState.Checked;
+			eHistConfig				= EHistConfig.Name;
+			eTitleText				= ETitle.Id | ETitle.Bracket | ETitle.Watching;
+			bMouseMiddle			= true;
+			eLogJustify_			= EJustify.On;
+			bLogJustify				= true;
+			naLogJustTab			= new int[ 2 ];
+			naLogJustify			= new int[ 16 ];
 
-      // 変数に数値を代入する。
-      int nTypePos = j;
-      int nEachCount;
-      int nTypeDelta;
-      // Unless errors are listed individually, all error types through ErrorSecurity are merged into
-      // one row. Moving j to ErrorSecurity makes the loop continue after the merged range.
-      if ( !bErrEach && j == (int)frWatchFile.EType.ErrorFileName ) {
-        nEachCount = 0; nTypeDelta = 0;
-        for ( int i = j ; i <= (int)frWatchFile.EType.ErrorSecurity ; i++ ) {
-          nEachCount += this.naDetect[i]; nTypeDelta += this.naDelta[i];
-        }
-        j = (int)frWatchFile.EType.ErrorSecurity;
-      } else {
-        nEachCount = this.naDetect[j];
-        nTypeDelta = this.naDelta[j];
-      }
-      if ( nEachCount != 0 || b2 ) {
-        string sSum = nEachCount.ToString("#,0");
-        // sAverage and sDelta carry over between rows, so they only stay "- " while bAllZero or
-        // !bDelta hold.
-        if ( !bAllZero ) { sAverage = ((double)( nEachCount / rMinutes )).ToString(this.sAverageFormat); }
-        if ( this.bDelta ) { sDelta = nTypeDelta.ToString("#,0"); }
-        this.UpdateItem(nPos, nItems, sItem, sDelta, sAverage, sSum);
-        if ( bColor ) { this.lvSummary.Items[nPos].BackColor = this.oaColor[nTypePos]; }
-        nPos += 1;
-        // Error rows are never added to the total.
-        if ( j < (int)frWatchFile.EType.ErrorFileName ) { nTotalType += nEachCount; } // Total sum
-      }
-    }
-    this.lvSummary.EndUpdate();
-    this.mtDelta.ReleaseMutex();
-    this.mtLvSummary.ReleaseMutex();
-  } // UpdateSummary(bool, bool)
+			eLogSepDefault			= ESeparate.Bar | ESeparate.BlkTime | ESeparate.BlkNumber | ESeparate.SpcTime | ESeparate.ItemName | ESeparate.Imediate;
+			nLogSeparate			= cnLogOneLine;
+			bLogStopAutoUse			= true;
 
-  private void UpdateItem(int nPos, int nItems, string sItem, string sDelta, string sAverage, string sSum) {
-    if ( nPos < nItems ) {
-      this.UpdateSubItem(nPos, 0, sItem);
-      this.UpdateSubItem(nPos, 1, sDelta);
-      this.UpdateSubItem(nPos, 2, sAverage);
-      this.UpdateSubItem(nPos, 3, sSum);
-    } else {
-      this.lvSummary.Items.Add(new ListViewItem(new string[] { sItem, sDelta, sAverage, sSum }));
-      // Rows added while suspended are put into the first group so they show under its header.
-      if ( this.bSuspended ) { this.lvSummary.Items[nPos].Group = this.lvSummary.Groups[0]; }
-    }
-  } // UpdateItem()
+			bLogQueue				= true;
+			quLogQueue				= new Queue<CLogItem>();
+			nLogQueueSize			= cnLogCharMax;
+			nLogQueueSkip			= cnLogOneLine;
+			nLogQueueLeave			= 10;
+			bMngMsgDate				= true;
+			bLogQueueOvfError		= true;
+			bLogResumeUse			= true;
+			nLogResume				= 10;
+			bLogPauseLogPa			= true;
+			bLogPauseLogRe			= true;
+			bLogStopLogSt			= true;
+			bLogStopLogRe			= true;
+			bBtColor				= true;
+			eWatchQualifyMon		= CheckState.Indeterminate;
+			nBtSetAll				= 66;
+			bHighlightPath			= true;
+			bCopyPathAbs			= true;
+			eCopyPath				= CheckState.Indeterminate;
+			ePathMenu				= EPathMenu.Open | EPathMenu.OpenFolder | EPathMenu.CopyPath | EPathMenu.ShellMenu;
 
-  private void UpdateSubItem(int nPos, int nColumn, string sValue) {
-    // The text is assigned only when it differs, which avoids redrawing unchanged cells on every
-    // tick.
-    if ( this.lvSummary.Items[nPos].SubItems[nColumn].Text != sValue ) {
-      this.lvSummary.Items[nPos].SubItems[nColumn].Text = sValue;
-    }
-  } // UpdateSubItem()
+			bConfigDesc				= true;
+			bConfigAbbr				= true;
+			dtWatchStart			= DateTime.MinValue;
+			dtWatchStop				= DateTime.MinValue;
 
-  private void SetUpdateTimer() {
-    bool b1 = this.tmUpdate.Enabled;
-    if ( b1 ) { this.tmUpdate.Stop(); }
-    this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * 1000.0);
-    if ( b1 ) { this.tmUpdate.Start(); }
-    // Resetting the base makes later snapping count from the moment the interval changed.
-    this.dUpdateBase = System.DateTime.Now;
-  } // SetUpdateTimer()
+			saKeyTip				= new string[]
+				{"監視対象のパス", "監視対象の名前/対象", "名前または対象", "監視設定（10進数）", "監視設定（16進数）", "監視設定（文字列）", "監視設定（文字列非短縮）", "監視開始日時", "変化検出日時", "変化、または、エラーのタイプ", "変化、または、エラーのタイプ番号", "変化対象のパス\r\nエラーの場合はエラー内容", "名前変更の場合は旧名\r\n他の場合は\"\"", "InfoA の絶対パス", "InfoA の相対パス", "InfoA のパス部分", "InfoA のファイル名部分（拡張子を含む）", "InfoA のファイル名部分（拡張子を含まない）", "InfoA の拡張子", "InfoA のファイル・サイズ", "InfoA のファイル・サイズ数値", "InfoA の作成日時", "InfoA の書き込み日時", "ファイル添付指定時に検出した\r\nファイル、フォルダのリスト", "ウインドウ・ハンドル", "プロセス番号", "識別名", "ホスト名", "マシン名", "IPアドレスV4", "IPアドレスV6", "ユーザ名"};
+			loCommand				= new List<Process>();
+			mtMail					= new Mutex();
+			sbMailBody				= new StringBuilder( 4096 );
+			quMail					= new Queue<MailMessage>();
+			lsMailAttach			= new List<string>();
+			loCmdDispose			= new List<Process>();
+			bErrorIconAuto			= true;
+			nErrorIcon				= 60000;
+			dtDetectIcon			= DateTime.MinValue;
+			dtErrorIcon				= DateTime.MinValue;
 
-  /// <summary>平均算出単位秒数 rAverageSpan の設定.</summary>
-  private void SetAverageSpan() {
-    // Seconds per unit in the order of cmTimeUnit's entries. For example, 5 with index 1 gives 300
-    // s.
-    double[] raUnit = { 1, 60, 3600, 24*3600.0 };
-    int n1 = this.cmTimeUnit.SelectedIndex;
-    // With no selection the first unit is used, and it is also selected in the combo.
-    if ( n1 < 0 ) { n1 = 0; this.cmTimeUnit.SelectedIndex = n1; }
-    this.rAverageSpan = (double)this.ndAverage.Value * raUnit[n1];
-  } // SetAverageSpan()
+			sTtRtLog				= "";	// ロード後に "Ctrl + R" が追加される。
+			lsIniFile				= new List<string>();
+			daClearTime				= new double[]{ 5, 10, 30, 60, 120, 180, 300, 600, 1800, 3600, 21600, 86400 };
+			quPlaySound				= new Queue<string>();
 
-  /// <summary>データー転送用にモニター部の内容を一括し Clipboard に複写する.</summary>
-  /// <param name="bTestOnly"> モニター内容に複写対象項目が行項目あるかどうか確認のみ行う. </param>
-  /// <returns>複写対象項目(行）がなかった場合,false を返す.</returns>
-  private bool bCopySummary(bool bTestOnly) {
-    this.mtLvSummary.WaitOne();
-    int cnItem = this.lvSummary.Items.Count;
-    // The return value only reports whether any row exists, so a test-only call copies nothing.
-    bool bRet = cnItem != 0;
-    if ( !bTestOnly ) {
-      System.Text.StringBuilder osbSummary = new System.Text.StringBuilder();
-      osbSummary.Append(this.laUpdate.Text).Append(":").Append(((float)this.ndUpdate.Value).ToString()).Append(
-        this.laUpdateUnit.Text).Append("\t").Append(
-        this.laAverage.Text).Append(':').Append(this.ndAverage.Value.ToString("#,0")).Append(this.cmTimeUnit.Text).Append("\t").Append(
-        this.laDelta.Text).Append(':').Append(ndDelta.Value).Append(this.laDeltaUnit.Text).Append("\r\n監視開始:").Append(
-        this.dtWatchStart.ToString("yyyy/MM/dd HH:mm:ss")).Append("\t").Append(
-        this.laElapse.Text).Append("\r\n");
-      if ( this.bSuspended ) { osbSummary.Append(this.lvSummary.Groups[0].Header).Append("\r\n"); }
-      int cnCol = this.lvSummary.Columns.Count;
-      int[] naCol = new int[cnCol];     // 表示位置の列
-      foreach ( ColumnHeader oCol in this.lvSummary.Columns ) { naCol[oCol.DisplayIndex] = oCol.Index; }
-      for ( int nCol = 0 ; nCol < cnCol ; nCol++ ) {
-        if ( nCol != 0 ) { osbSummary.Append('\t'); }
-        // Headers are written in on-screen column order; DisplayIndex is used to pick the column.
-        int n1 = naCol[nCol];
-        osbSummary.Append(this.lvSummary.Columns[n1].Text);
-      }
-      osbSummary.Append("\r\n");
-      for ( int i1 = 0 ; i1 < cnItem ; i1++ ) {
-        osbSummary.Append(this.lvSummary.Items[i1].SubItems[naCol[0]].Text);
-        for ( int nCol = 1 ; nCol < cnCol ; nCol++ ) {
-          osbSummary.Append('\t').Append(this.lvSummary.Items[i1].SubItems[naCol[nCol]].Text);
-        }
-        osbSummary.Append("\r\n");
-      }
-      // The clipboard can be held by another process. The failure is reported only when
-      // nReportLevel is non-zero.
-      try {
-        Clipboard.SetText(osbSummary.ToString());
-      } catch ( System.Exception e ) {
-        if ( this.nReportLevel != 0 )
-        { this.ProgramError("bCopySummary() Clipboard.SetText(): " + e.Message); }
-      }
-    }
-    this.mtLvSummary.ReleaseMutex();
-    return bRet;
-  } // bCopySummary()
-} // frWatchFile()
+			bUseNotepad				= true;
+			oColorNormal			= Color.FromName( "Window" );
+			oColorActive			= Color.FromName( "GradientActiveCaption" );
+			oColorHighlight			= Color.FromKnownColor( KnownColor.MenuHighlight );
 
-partial class frWatchFile {
+			dtTooltipRegex			= DateTime.MinValue;
+			uConfigNormal			= 8191u;
+			sMenuSpaceSc			= "";
+			nRegexMatch				= -1;
+			daMenuBuffer			= new double[]{ 4, 8, 16, 32, 64, 128, 256, 512, 1024 };
+			oLaLinePen				= new Pen( Color.LightGray );
+			loWatchPathRel			= new List<CWatchPathRel>();
 
-  protected override System.Windows.Forms.CreateParams CreateParams {
-    [System.Security.Permissions.SecurityPermission(
-      System.Security.Permissions.SecurityAction.Demand,Flags = System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
-    get {
-      CreateParams cp = base.CreateParams;
-      this.bBtCloseDisabled = this.eBtClose == frWatchFile.EBtClose.Disable;
-      if ( this.bBtCloseDisabled ) { cp.ClassStyle |= 0x0200; } //0x200=CS_NOCLOSE
-      return cp;
-    }
-  }
+			InitializeComponent();
+			if( Program.DpiScaling )
+				CorrectLayoutDpiScaling();
 
-  private bool bPlaySound {
-    get { return this.bPlaySound_; }
-    set {
-      // Clearing the flag cancels any pending auto-reset timer.
-      if ( !value ) { this.tmPlaySound.Stop(); }
-      string sTimeOut = null;
-      string sToolPlaySound = "右クリックで専用メニューを表示します。";
-      if ( value && this.bPlaySoundTimer ) {
-        // The auto-reset time is shown both as a span and as the clock time at which it fires.
-        this.tmPlaySound.Interval = this.nPlaySoundTimer * cnLogOneLine;
-        this.tmPlaySound.Start();
-        sToolPlaySound = null;
-        sTimeOut = string.Format("{0}で ({1:HH:mm:ss} に)\r\n通知済みを解除予定。",
-          sLucidTime(nPlaySoundTimer), System.DateTime.Now.AddSeconds(nPlaySoundTimer) );
-      }
-      this.ttGeneral.SetToolTip(this.cxPlaySound, sToolPlaySound);
-      this.ttInfo.SetToolTip(this.cxPlaySound, sTimeOut);
-      this.bPlaySound_ = value;
-    }
-  }
+			grWatchItem.MouseUp		+= new MouseEventHandler( ControlMouseUp );
+			grRun.MouseUp			+= new MouseEventHandler( ControlMouseUp );
+			grCredential.MouseUp	+= new MouseEventHandler( ControlMouseUp );
 
-  private bool bRegexCase {
-    // True means case-sensitive, which is when IgnoreCase (bit 1) is clear.
-    get { return ( this.eRegexOpt & RegexOptions.IgnoreCase ) == 0; }
-    set { this.eRegexOpt = (RegexOptions)(value ? (int)this.eRegexOpt & ~1 : (int)this.eRegexOpt | 1); }
-  }
+			laLineV.BorderStyle		= BorderStyle.None;
+			laLineH.BorderStyle		= BorderStyle.None;
 
-  private bool bRegexCompile {
-    get { return ( this.eRegexOpt & RegexOptions.Compiled ) != 0; }
-    // Bit 8 is RegexOptions.Compiled.
-    set { this.eRegexOpt = (RegexOptions)(value ? (int)this.eRegexOpt | 0x8 : (int)this.eRegexOpt & ~0x8); }
-  }
+			sMyName					= Program.sMyName;
+			rtError.BackColor		= oRtErrorBgColor;
+			tbError.BackColor		= rtError.BackColor;
 
-  /// <summary>Gets or sets view adjust mode of Column and Line.</summary>
-  private frWatchFile.EViewAdjust eViewAdjust {
-    get { return this.eViewAdjust_; }
-    set {
-      this.eViewAdjust_ = value;
-      this.bViewAdjCol = ( value & frWatchFile.EViewAdjust.Column ) != 0;
-      this.bViewAdjLine = ( value & frWatchFile.EViewAdjust.Line ) != 0;
-    }
-  }
+			rtError.Tag				= (int)0;
+			rtLog.Tag				= (int)0;
 
-  /// ログ位置合わせ形式
-  private frWatchFile.EJustify eLogJustify {
-    get { return this.eLogJustify_; }
-    set {
-      this.bLogJustify = ( value & frWatchFile.EJustify.On ) != 0;
-      // Other stays set while On is clear (the menu keeps it), and counts only while justifying.
-      this.bLogJustOther = this.bLogJustify && ( value & frWatchFile.EJustify.Other ) != 0;
-      this.eLogJustify_ = value;
-    }
-  } // eLogJustify
 
-  /// 項目位置合わせ書式
-  private frWatchFile.ESeparate eLogSeparate {
-    get { return this.eLogSeparate_; }
-    set {
-      this.eLogSeparate_ = value;
-      this.bSepNone = ( value & frWatchFile.ESeparate.LocMask ) == 0;
-      this.bSepLeft = ( value & frWatchFile.ESeparate.Left ) != 0;
-      this.bSepMiddle = ( value & frWatchFile.ESeparate.Middle ) != 0;
-      this.bSepBar = ( value & frWatchFile.ESeparate.Bar ) != 0;
-      this.bSepBlkTime = ( value & frWatchFile.ESeparate.BlkTime ) != 0;
-      this.bSepBlkNumber = ( value & frWatchFile.ESeparate.BlkNumber ) != 0;
-      this.bSepSpcTime = ( value & frWatchFile.ESeparate.SpcTime ) != 0;
-      // This reads the property back, so the field must already be assigned above.
-      this.bSepNoItem = ( this.eLogSeparate & ( frWatchFile.ESeparate.BlkTime | frWatchFile.ESeparate.BlkNumber
-        | frWatchFile.ESeparate.SpcTime ) ) == 0;
-      this.bSepRigTime = ( value & frWatchFile.ESeparate.RigorTime ) != 0;
-      this.bSepItemName = ( value & frWatchFile.ESeparate.ItemName ) != 0;
-      this.bSepFile = ( value & frWatchFile.ESeparate.File ) != 0;
-      this.bSepImediate = ( value & frWatchFile.ESeparate.Imediate ) != 0;
-    }
-  } // eLogSeparate
+			//--------  RichTextBox  --------
+			cxSubFolder.Controls.Add( laSubFolder );
+			laSubFolder.Dock		= DockStyle.Fill;
+			nBtSetAllQualify		= btSetAll.Left;
+			eLogSeparate			= eLogSepDefault;
+			GetLogJustify();
+			SetLogJustify();
+			tbError.Controls.Add( rtError );
+			rtError.Dock			= DockStyle.Fill;
+			tbLog.Controls.Add( rtLog );
+			rtLog.Dock				= DockStyle.Fill;
 
-  private bool bLogStateClick {
-    get { return this.bLogStateClick_; }
-    set {
-      string sLogCountCaption = value ?
-      "クリックで現在値を記録・表示します。\r\n(ここ)： 記録バッファー使用状況\r\nパス： 属性等の対象限定除外数\r\n対象： 対象抽出状況"
-      : null;
-      this.ttGeneral.SetToolTip(this.laWatch, sLogCountCaption);
-      this.bLogStateClick_ = value;
-    }
-  }
+			rtHelp					= new ReadOnlyRichTextBox();
+			rtHelp.BackColor		= SystemColors.Control;
+			rtHelp.BorderStyle		= BorderStyle.None;
+			rtHelp.ContextMenuStrip	= oCtMenu;
+			rtHelp.Dock				= DockStyle.Fill;
+			rtHelp.ReadOnly			= true;
+			rtHelp.LinkClicked		+= new LinkClickedEventHandler( rtHelp_LinkClicked );
+			rtHelp.MouseUp			+= new MouseEventHandler( ControlMouseUp );
+			pgHelp.Controls.Add( rtHelp );
 
-} // partial frWatchFile
+
+			oCulInfoJa.DateTimeFormat.Calendar = new JapaneseCalendar();
+			int				i = 0;
+			// Help page numbers are assigned in tab order across both tab controls from a single
+			// running index; Program.naHelpPage must hold at least as many entries as the two
+			// controls have tabs in total.
+			foreach( TabControl oCtrl in new TabControl[]{ taWatchFile, taSummary } )
+				foreach( TabPage oPage in oCtrl.TabPages )
+					oPage.Tag	= Program.naHelpPage[ i++ ];
+
+			tmViewAdjLog.Tag			= (bool)false;
+			tmViewAdjError.Tag			= (bool)false;
+			oTabItemSize				= taWatchFile.ItemSize;
+
+			// Notepad is looked for first in the Windows folder, and then in the system directory.
+			sPathNotepad	= Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Windows ), "notepad.exe" );
+			if( !File.Exists( sPathNotepad ) )
+				sPathNotepad	= Path.Combine( Environment.SystemDirectory, "notepad.exe" );
+
+
+			//--------  TabControl  --------
+			InitValAndLogVal();
+
+			// The slot order of these arrays is relied on elsewhere, so they must keep step with
+			// the watcher and checkbox roles.
+			oaWatchers	= new FileSystemWatcher[]
+			{
+				oWatcher, oWatcherFileName, oWatcherDirectoryName, oWatcherAttribute, oWatcherSize,
+				oWatcherLastWrite, oWatcherLastAccess, oWatcherCreationTime, oWatcherSecurity
+			};
+
+			oaWatchItem	= new CheckBox[]
+			{
+				cxFileCreate, cxFileDelete, cxFileRename, cxDirCreate, cxDirDelete,
+				cxDirRename, cxAttributes, cxSize, cxLastWrite, cxLastAccess, cxCreationTime, cxSecurity
+			};
+
+			oaRadio	= new RadioButton[]
+			{
+				rbAnonymous, rbUserPass, rbSystem
+			};
+
+			oaDirectory	= new CheckBox[]
+			{
+				cxDirectoryName, cxDirCreate, cxDirDelete, cxDirRename
+			};
+
+			oaItemFile	= new CheckBox[]
+			{
+				cxFileCreate, cxFileDelete, cxFileRename
+			};
+
+			oaItemDir	= new CheckBox[]
+			{
+				cxDirCreate, cxDirDelete, cxDirRename
+			};
+
+			oaCtMenu	= new ContextMenuStrip[]
+			{
+				oCtMenu, oCtMenuSummary, oCtMenuNi
+			};
+
+			oaForbid		= new Control[]
+			{
+				tbName, tbRunCmd, tbRunArg, cxCmdMinimize, cxUseTls, tbPort,
+				tbMailTo, tbSmtpServer, grCredential, tbUser, tbPassword, tbMailFrom
+			};
+
+			oaEnableControl	 = new Control[]
+			{
+				cmPath, grWatchItem, cxEach, btSetAll,
+				btNormalSettings, cmBufferSize
+			};
+
+			oScreen	= Screen.PrimaryScreen.Bounds;
+
+			naDetect	= new int[ saType.Length ];
+			nTbLogBottom	= pgWatch.Height - tbLog.Bottom;
+
+			// Each Tag keeps the control's starting value, so later code can tell whether the user
+			// has changed it.
+			ndUpdate.Tag		= ndUpdate.Value		= ndUpdate.Value;
+			ndAverage.Tag		= ndAverage.Value;
+			cmTimeUnit.Tag		= cmTimeUnit.SelectedIndex;
+			ndDigit.Tag			= ndDigit.Value;
+			ndDelta.Tag			= ndDelta.Value;
+			cxDisplayZero.Tag	= cxDisplayZero.Checked;
+			cxErrorEach.Tag		= cxErrorEach.Checked;
+
+			saBufferSize		= new string[]{ "共通設定", "個別設定", "まとめて検出", cxFileName.Text, cxDirectoryName.Text, cxAttributes.Text, cxSize.Text, cxLastWrite.Text, cxLastAccess.Text, cxCreationTime.Text, cxSecurity.Text };
+			SetCmBufferSizeText();
+
+			oaColor			= new Color[ saType.Length ];
+			ResetColor();
+			ResetBtColor();
+
+			cmPath.Text			= Path.GetPathRoot( Application.ExecutablePath );
+
+
+			//--------  フォーム、分割コンテナ幅調整用  --------
+			szMinBothVertical			= Size;
+			// The minimum form sizes come from the designer layout before any ini settings are
+			// loaded. Each single-pane size subtracts the other panel and the splitter from the
+			// full form size.
+			szMinMain.Height			= this.Height;
+			szMinMain.Width				= this.Width - oSplitContainer.Panel2.Size.Width - oSplitContainer.SplitterWidth;
+			szMinSummary.Height			= this.Height;
+			szMinSummary.Width			= this.Width - oSplitContainer.Panel1.Size.Width - oSplitContainer.SplitterWidth;
+			szMinBothHorizontal.Height	= this.Height + oSplitContainer.SplitterWidth + oSplitContainer.Panel2.Size.Height;
+			szMinBothHorizontal.Width	= szMinMain.Width;
+
+			nMinMainVertical			= oSplitContainer.Panel1.Size.Width;
+			nMinSummaryVertical			= oSplitContainer.Panel2.Size.Width;
+			nMinMainHorizontal			= oSplitContainer.Panel1.Size.Height;
+			nMinSummaryHorizontal		= oSplitContainer.Panel2.Size.Height;
+
+
+			//--------  まず設定値を読み込んでおく  --------
+			SetAppData();
+
+			// The default log path has to be resolved before the ini file is read, because
+			// settings read from it may refer to that path.
+			sFullDefaultLogFile = sParseLogFilePath( null );
+
+			SetIniFile();
+
+			// On an initialize request the ini file is deleted instead of read. On any failure
+			// bInitializeError is set and construction stops early, leaving the watchers
+			// unstarted, and the caller must check that flag.
+			if( bInitialize )
+			{
+				string		sErr;
+				RemoveIniFile( out sErr );
+
+				if( sErr != null )
+				{
+					MsgBoxA.MBox( "設定を初期化（ini ファイルを削除）できません。\r\n" + "\r\n" + sErr );
+					bInitializeError = true;
+					return;
+				}
+			}
+			else
+			{
+				ReadReproduceIni();
+				if( bInitializeError )
+					return;
+			}
+
+
+			//--------  起動オプション  --------
+			bool		bOption1	= false;
+			string		sOption		= null;
+			bool		bOption2	= false;
+			string		sErrArg;
+			GetArgument( this, ref bOption1, ref sOption, ref bOption2, out sErrArg );
+			// An invalid command-line argument also aborts construction through bInitializeError,
+			// after the message has been shown.
+			bInitializeError = sErrArg != null;
+			if( bInitializeError )
+			{
+				MsgBoxA.MBox( sErrArg );
+				return;
+			}
+
+			SetForDpiScalingIf();
+
+
+			//--------  ここはフォーム作成メソッドの後半で.  --------
+			if( nViewAdjust > 0 )
+			{
+				tmViewAdjLog.Interval	= nViewAdjust;
+				tmViewAdjError.Interval	= nViewAdjust;
+			}
+			tmLogSep.Interval			= nLogSeparate;
+			RegexSetting( bRegex );
+			SetTbPort();
+			SetTbLogFile();
+
+			SetLogResume();
+			SetBtSetAllAndQualify();
+			cmQualify.SelectedIndex	= (int)eWatchQualifySet;
+
+			// 監視スレッドが開始される前.
+			WriteLog( new CLogItem(){ oLog = "起動", bCaught = false, bError = false, eType = EType.Information, dtDate = Program.dtStart } );
+
+			Icon	= oaIcon[ 0 ];
+			if( bShowTabOnOff )
+				SetTabTextOnAll();
+			cxTopMost.Enabled =cxRaise.Checked;
+
+
+			//--------  イベントハンドラ  --------
+			oWatcher.Created					+= new FileSystemEventHandler( onCreated );
+			oWatcher.Deleted					+= new FileSystemEventHandler( onDeleted );
+			oWatcher.Renamed					+= new RenamedEventHandler( onRenamed );
+			oWatcher.Changed					+= new FileSystemEventHandler( onChanged );
+			oWatcherFileName.Created			+= new FileSystemEventHandler( onCreatedFileName );
+			oWatcherFileName.Renamed			+= new RenamedEventHandler( onRenamedFileName );
+			oWatcherFileName.Deleted			+= new FileSystemEventHandler( onDeletedFileName );
+			oWatcherDirectoryName.Created		+= new FileSystemEventHandler( onCreatedDirectory );
+			oWatcherDirectoryName.Renamed		+= new RenamedEventHandler( onRenamedDirectory );
+			oWatcherDirectoryName.Deleted		+= new FileSystemEventHandler( onDeletedDirectory );
+			oWatcherAttribute.Changed			+= new FileSystemEventHandler( onChangedAttribute );
+			oWatcherSize.Changed				+= new FileSystemEventHandler( onChangedSize );
+			oWatcherLastWrite.Changed			+= new FileSystemEventHandler( onChangedLastWrite );
+			oWatcherLastAccess.Changed			+= new FileSystemEventHandler( onChangedLastAccess );
+			oWatcherCreationTime.Changed		+= new FileSystemEventHandler( onChangedCreationTime );
+			oWatcherSecurity.Changed			+= new FileSystemEventHandler( onChangedSecurity );
+
+			oWatcher.Error						+= new ErrorEventHandler( onErrored );
+			oWatcherFileName.Error				+= new ErrorEventHandler( onErroredFileName );
+			oWatcherDirectoryName.Error			+= new ErrorEventHandler( onErroredDirectory );
+			oWatcherAttribute.Error				+= new ErrorEventHandler( onErroredAttribute );
+			oWatcherSize.Error					+= new ErrorEventHandler( onErroredSize );
+			oWatcherLastWrite.Error				+= new ErrorEventHandler( onErroredLastWrite );
+			oWatcherLastAccess.Error			+= new ErrorEventHandler( onErroredLastAccess );
+			oWatcherCreationTime.Error			+= new ErrorEventHandler( onErroredCreationTime );
+			oWatcherSecurity.Error				+= new ErrorEventHandler( onErroredSecurity );
+
+
+			//--------  その他の初期化  --------
+			oWatcherFileName.NotifyFilter		= NotifyFilters.FileName;
+			oWatcherDirectoryName.NotifyFilter	= NotifyFilters.DirectoryName;
+			oWatcherAttribute.NotifyFilter		= NotifyFilters.Attributes;
+			oWatcherSize.NotifyFilter			= NotifyFilters.Size;
+			oWatcherLastWrite.NotifyFilter		= NotifyFilters.LastWrite;
+			oWatcherLastAccess.NotifyFilter		= NotifyFilters.LastAccess;
+			oWatcherCreationTime.NotifyFilter	= NotifyFilters.CreationTime;
+			oWatcherSecurity.NotifyFilter		= NotifyFilters.Security;
+
+
+			//--------  スレッド開始  --------
+			oLogDequeue						= new Thread( new ThreadStart( DequeueLog ), WM_USER );
+			oLogDequeue.IsBackground		= true;
+			oLogDequeue.Name				= "DequeueLog";
+			oLogDequeue.Start();
+
+
+			//--------  その他  --------
+			rtHelp.MouseMiddle				= bMouseMiddle ? new ReadOnlyRichTextBox.DlgMouseMiddle( rtHelpMouseMiddle ) : null;
+			oSmtpClient.SendCompleted		+= new SendCompletedEventHandler( MailCompleted );
+			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out iP );
+			SummaryInit();
+
+			// The most recent history entry, item 0, is restored as the current watch target only
+			// if its name passes bReadNameInput.
+			if( cmPath.Items.Count > 0 )
+			{
+				clHistory		oHs			= (clHistory)cmPath.Items[ 0 ];
+				string			sName		= oHs.sName;
+				string			sExpand, sAfterPath, sCommentRead, sErrRead;
+				if( bReadNameInput( oHs.bRegex, ref sName, out sAfterPath, out sExpand, out sCommentRead, out sErrRead ) )
+				{
+					bWatchRegex	= oHs.bRegex;
+					sWatchPath	= oHs.sPath;
+					sWatchName	= sName;
+					// The saved watch setting is a hexadecimal string. A parse failure only
+					// produces a message in the development environment, and uWatchConfig is then
+					// left at 0.
+					if( !uint.TryParse( oHs.sConfig, NumberStyles.HexNumber, null, out uWatchConfig ) && Program.bDevEnv )
+						MsgBoxA.MBox( "frWatchFile(): UInt32.TryParse(uWatchConfig) failed." );
+					sPattern	= sAfterPath;
+					sDeselect	= sExpand;
+					sComment	= sCommentRead;
+				}
+			}
+
+			Text = sTitleBarText( eTitleText );
+			SetTip();
+		}
+
+
+		////		////		////		////		////		////		////		////		////		////		////		////
+
+		// デザイン中はアセンブリがロードされていないので出来ない. ただしデザイン中にまず実行する必要がある.
+		private void
+		ResetColor()
+		{
+			// Must run before any log line is coloured, since oaColor is indexed by (int)EType and
+			// sized to saType.Length; each EType value used here must stay below that length.
+			Color		crBack		= rtLog.BackColor;
+			Color		crCreate	= Color.FromArgb( 11659702 );
+			foreach( EType eType in new EType[]{ EType.Create, EType.FileCreate, EType.FolderCreate, EType.DateCreate } )
+			{
+				int		n	= (int)eType;
+				oaColor[ n ]	= crCreate;
+			}
+
+			Color		crDel		= Color.FromArgb( 13158600 );
+			foreach( EType eType in new EType[]
+			{
+				EType.Delete, EType.FileDelete, EType.FolderDelete
+			} )
+			{
+				int		n				= (int)eType;
+				oaColor[ n ]	= crDel;
+			}
+
+			Color		crRenam		= Color.FromArgb( 15723700 );
+			foreach( EType eType in new EType[]
+			{
+				EType.Rename, EType.FileRename, EType.FolderRename
+			} )
+			{
+				int		n				= (int)eType;
+				oaColor[ n ]	= crRenam;
+			}
+
+			oaColor[ (int)EType.Attribute ]	= crBack;
+
+			oaColor[ (int)EType.Size ]			= Color.FromArgb( 11974124 );
+			oaColor[ (int)EType.DateWrite ]			= Color.FromArgb( 12769528 );
+			oaColor[ (int)EType.DateAccess ]		= crBack;
+			oaColor[ (int)EType.DateCreate ]	= Color.FromArgb( 14610101 );
+			oaColor[ (int)EType.Security ]		= Color.FromArgb( 16308418 );
+			oaColor[ (int)EType.Change ]		= crBack;
+
+			Color		crOch	= Color.FromArgb( 16777088 );
+			// Walks the enum by value from Error to Information inclusive, so every member declared
+			// between them gets the same colour; inserting or reordering members in EType changes
+			// which types this loop covers.
+			for( EType eType = EType.Error; (int)eType <= (int)EType.Information; eType++ )
+			{
+				oaColor[ (int)eType ]	= crOch;
+			}
+			oaColor[ (int)EType.Total ]		= Color.FromArgb( 12189695 );
+
+			for( int i = 0; i < oaColor.Length; i++ )
+				oaColor[ i ]	= Color.FromArgb( oaColor[ i ].ToArgb() | unchecked( (int)0xff000000 ) );
+		}
+
+		private void
+		RegexSetting(				bool				bValue )
+		{
+			bool	bOldValue	= bRegex;
+			bRegex				= bValue;
+			sTooltipRegex		= csTooltipRegex.Replace( '§', cDelimiterName );
+			string	sTt			= ( bRegex ? sTooltipRegex
+				+ "\r\n" + "\r\n" + "・ 監視時を除きこのラベルのダブル・クリックで「正規表現で対象を指定する」が切り替わります。"
+				+ "\r\n" + "・ テキスト・ボックスの右クリック・メニューから表示させると長時間表示できます。" : "ラベルのダブル・クリックで「正規\r\n表現で対象を指定する」が切り\r\n替わります。(監視時を除く)" );
+			laName.Text			= ( bRegex ? csRegexMark : csNotRegexMark );
+			laName.BorderStyle	= (BorderStyle)( bRegex ? 2 : 0 );
+			ttGeneral.SetToolTip( laName, sTt );
+			ttGeneral.SetToolTip( tbName, bRegex ? csTipTbNameRegex : csTipTbName );
+
+			if( bRegex )
+			{
+				// The tooltip is shown again only for whatever time is left before dtTooltipRegex.
+				// If that time has passed, or is 1 ms or less, nothing is shown.
+				double		dRemain		= ( dtTooltipRegex - DateTime.Now ).TotalMilliseconds;
+				if( 1 < dRemain )
+					ShowTipRegex( (int)dRemain );	// dRemain は計算する前にメソッド内で DateTime.Now を取る為不正値にはならない.
+				// nRegexMatch is reset to -1 only when regex mode is switched on, not when it is
+				// already on, so the cached match state stays valid across repeated calls.
+				if( bRegex != bOldValue )
+					nRegexMatch	= -1;
+			}
+			else
+				HideTooltipRegex();
+		}
+
+		private void
+		SetCmBufferSizeText()
+		{
+			int			nCmIndex	= cmBufferSize.SelectedIndex;
+			// The items are rebuilt only when the count no longer matches naBufferSize; otherwise
+			// they are replaced in place so that the selected index survives. bDisable is raised
+			// for the duration so that selection-change handlers ignore these programmatic edits.
+			bool		bCreate		= !( cmBufferSize.Items.Count == naBufferSize.Length );
+
+			bool		bD			= bDisable;
+			bDisable				= true;
+
+			if( bCreate )
+				cmBufferSize.Items.Clear();
+			for( int i = 0; i < naBufferSize.Length; i++ )
+			{
+				string	item;
+				// Index 1 and the currently selected entry show only their label, without the byte
+				// count; every other entry appends its size formatted with thousands separators.
+				if( i != 1 && i != nCmIndex )
+					item	= saBufferSize[ i ] + " " + naBufferSize[ i ].ToString( "#,0" );
+				else
+					item	= saBufferSize[ i ];
+
+				if( bCreate )
+					cmBufferSize.Items.Add( item );
+				else
+					cmBufferSize.Items[ i ]	= item;
+			}
+			if( bCreate )
+				cmBufferSize.SelectedIndex	= nCmIndex;
+
+			bDisable				= bD;
+		}
+
+		private void
+		SetLogViewHeight(		bool?				bVisible	= null )
+		{
+			int			iLogTop	= tbName.Top - cmPath.Bottom;
+			int			iMaxEt	= ( tbName.Height - 4 ) * 3 + 5;
+
+			if( oSplitContainer.Panel1Collapsed )
+				return;
+
+			int			iEtMin	= tbName.Height + 1;
+
+			// RTL 毎の高さ決め.
+			bool		bDynEt	= !( nRtErrorHeight == -1000 );
+
+			// Error/Log 表示.
+			bool		bEt		= bVisible != null ?
+									( (bool)bVisible == true ) :
+									( nRtErrorHeight <= -999 ||
+									  eRtError == ERtError.Show ||
+									  eRtError == ERtError.Auto && rtError.Text != "" );
+
+			int			nEt, nLo;
+			if( bEt )
+			{
+				// Error 表示時再計算.
+				int		iEt;
+				// 上枠 + 余白 + [ 下余白 + 下枠 + 下余白 + Log + 下余白 + 下枠 ]
+				if( !bDynEt )
+					iEt		= pgWatch.Height - nTbLogBottom - tbName.Bottom - iLogTop;
+				else
+				{
+					// A positive nRtErrorHeight is a line count, e.g. 3 lines with a 20-pixel text
+					// box give (20 - 4) * 3 + DpiScl(5) pixels. A negative value is a share of the
+					// free height in units of cnLogOneLine, so -nRtErrorHeight / cnLogOneLine
+					// scales the available space.
+					iEt		= nRtErrorHeight > 0 ?
+						( tbName.Height - 4 ) * nRtErrorHeight + DpiScl( 5 ) :	// 指定行数.
+						( pgWatch.Height - nTbLogBottom - tbName.Bottom - iLogTop ) * -nRtErrorHeight / cnLogOneLine;
+
+					// The error box is never smaller than one text-box row, and when it is larger
+					// it is capped so that the log area below keeps at least that same minimum
+					// height.
+					if( iEt < iEtMin )
+						iEt = iEtMin;
+					else
+					{
+						int		iLoMin	= pgWatch.Height - nTbLogBottom - tbName.Bottom - iLogTop - iLogTop;
+						if( ( iLoMin - iEt ) < iEtMin )
+							iEt = iLoMin - iEtMin;
+					}
+
+				}
+				tbError.Height	= iEt;
+
+				rtError.ScrollBars	= rtError.Height > iMaxEt ?
+					RichTextBoxScrollBars.Both : RichTextBoxScrollBars.Vertical;
+			}
+			tbError.Visible			= bEt;
+
+			// Log 横揃え.
+			if( bDynEt )
+			{
+				int		iLogTop2=  bEt ? tbError.Bottom + iLogTop : tbName.Bottom + iLogTop;
+				tbLog.Top		= iLogTop2;
+				tbLog.Height	= pgWatch.Height - iLogTop2 - nTbLogBottom;
+			}
+
+			// Log 表示.
+			tbLog.Visible			= bDynEt;
+
+			// 表示域確定のときの　RTL 表示.
+			nEt	= bEt ? tbError.Height : 0;
+			nLo	= bDynEt ? tbLog.Height : 0;
+			// The scroll position is reset only when a box's height actually changes, which avoids
+			// jumping the view on every layout pass; nErrorHeight and nLogHeight hold the heights
+			// from the previous call.
+			if( nEt != nErrorHeight )
+				RtbLastLineFirstCol( rtError, false );
+			if( nLo != nLogHeight )
+				RtbLastLineFirstCol( rtLog, false );
+
+			// スクロール設定.
+			rtLog.ScrollBars		= cxWordWrap.Checked || nLo <= iMaxEt ?
+									RichTextBoxScrollBars.Vertical : RichTextBoxScrollBars.Both;
+			nErrorHeight			= nEt;
+			nLogHeight				= nLo;
+		}
+
+		private void
+		RtbScrollDown(				RichTextBox			oRtb,
+									bool				bForce )
+		{
+			// Auto-scroll is skipped unless forced when the caret sits more than Tag characters
+			// before the end, so a user reading older lines is not pulled down. Tag must hold an
+			// int, and it is set to 0 in the constructor.
+			if( !bViewAdjLine || !bForce && oRtb.SelectionStart < ( oRtb.TextLength - (int)oRtb.Tag ) )
+				return;
+			SendMessage( oRtb.Handle, WM_VSCROLL, 1, 0 );
+		}
+
+		// 分割コンテナ配置時.
+		private void
+		SetFormPaneMinSize()
+		{
+			bool		bVert	= oSplitContainer.Orientation == Orientation.Vertical;
+			bool		bMain	= !oSplitContainer.Panel1Collapsed;
+			bool		bSummary= !oSplitContainer.Panel2Collapsed;
+
+			Size		szNew;
+			if( bMain & bSummary )
+				szNew	= bVert ? szMinBothVertical : szMinBothHorizontal;
+			else
+				szNew	= bMain ? szMinMain : szMinSummary;
+			MinimumSize	= szNew;
+
+			// Changing Panel1MinSize and Panel2MinSize can move the splitter and raise layout
+			// events, so bDisable suppresses the handlers until the old value is restored.
+			bool		bOldDisable	= bDisable;
+			bDisable				= true;
+
+			// 分割コンテナ・パネルの最小幅.
+			if( bMain & bSummary )
+			{
+				oSplitContainer.Panel1MinSize	= bVert ? nMinMainVertical : nMinMainHorizontal;
+				oSplitContainer.Panel2MinSize	= bVert ? nMinSummaryVertical : nMinSummaryHorizontal;
+			}
+			else if( bMain )
+			{
+				// With one pane collapsed, the hidden pane's minimum is cleared so that it cannot
+				// stop the visible pane from using the full width.
+				oSplitContainer.Panel2MinSize	= 0;
+			}
+			else
+			{
+				oSplitContainer.Panel1MinSize	= 0;
+			}
+			bDisable				= bOldDisable;
+		}
+
+	}
 }
