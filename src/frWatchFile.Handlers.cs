@@ -911,9 +911,9 @@ namespace WatchFile
             string[][] eaTgt = new string[][] { saValCmd, saValMail, saLogValue };
             foreach (string[] eaVal in eaTgt)
             {
-                // The fixed values go at cnPortNoTls in the action arrays. In saLogValue they are
+                // The fixed values go at EValue.PID in the action arrays. In saLogValue they are
                 // moved to its tail, past the date blocks.
-                int nc = (eaVal == saLogValue ? saLogValue.Length - cnVal + cnPortNoTls : cnPortNoTls);
+                int nc = (eaVal == saLogValue ? saLogValue.Length - cnVal + (int)EValue.PID : (int)EValue.PID);
                 eaVal[nc++] = sPid;
                 eaVal[nc++] = sApp != null ? sApp : sUnknown;
                 eaVal[nc++] = sHE != null ? sHE : sUnknown;
