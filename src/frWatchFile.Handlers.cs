@@ -384,12 +384,12 @@ namespace WatchFile
             string sCode = sWatchConfigCode(out uConfig);
             string sTip = "監視設定値: " + sCode;
             // Bit 0x2000 is ignored when comparing with the normal configuration.
-            if ((uConfig & ~0x2000u) == uConfigNormal)
+            if ((uConfig & ~(uint)EConfig.SubFolder) == uConfigNormal)
             {
                 sTip = sTip + "（通常）";
             }
             // The low 12 bits hold the watch items; if all are zero, nothing is being watched.
-            if ((uConfig & 0xfffu) == 0u)
+            if ((uConfig & (uint)EConfig.AllItem) == 0u)
             {
                 sTip = sTip + "\r\n監視項目が 1 つも設定されていません。";
             }

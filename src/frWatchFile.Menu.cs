@@ -284,12 +284,12 @@ namespace WatchFile
     AddMenuWatch (cw.oMenu, cw.oSub);
 
     // Bit 0x2000 is ignored when comparing with the normal configuration.
-    uint uMask =  uConfig  & 0xffffdfff;   // ~0x2000
+    uint uMask =  uConfig  & ~(uint)EConfig.SubFolder;
     // The result is Checked when equal to normal, Indeterminate when only bit 0x1000 differs, and
     // Unchecked otherwise. Example: uConfigNormal ^ 0x1000, with or without 0x2000, is
     // Indeterminate.
     CheckState ucsConfigNormal =  uMask == uConfigNormal  ?  CheckState.Checked
-    :  (uMask ^ uConfigNormal) == 0x1000  ?  CheckState.Indeterminate
+    :  (uMask ^ uConfigNormal) == (uint)EConfig.Each  ?  CheckState.Indeterminate
     :  CheckState.Unchecked;
 
     cw.oSub = AddMenuItem (cw.oMenu, null,  "項目", "I",   ucsConfigNormal,   false, true);
