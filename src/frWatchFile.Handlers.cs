@@ -456,7 +456,7 @@ namespace WatchFile
             string sUnit, bool[] baEnable, string sFmt)
         {
             ToolStripMenuItem cmEnable = AddMenuItem(oCt, oMi, sMenu, sSc, bCheck, false, oNud.Enabled);
-            cmEnable.DropDownItemClicked += oClicked.Invoke;
+            cmEnable.DropDownItemClicked += oClicked;
             if (sUnit == null) { sUnit = ""; }
             // Items are compared by their formatted text, so values that round to the same text
             // count as equal.
