@@ -872,9 +872,9 @@ namespace WatchFile
             {
                 try
                 {
-                    IPAddress[] oAes = Dns.GetHostAddresses(sHE);
+                    IPAddress[] oaAdrs = Dns.GetHostAddresses(sHE);
                     bool bEnd = false;
-                    foreach (IPAddress oAdrs in oAes)
+                    foreach (IPAddress oAdrs in oaAdrs)
                     {
                         switch (oAdrs.AddressFamily)
                         {
@@ -908,19 +908,19 @@ namespace WatchFile
             saValCmd = new string[cnVal];
             saLogValue = new string[saLogKey.Length];
 
-            string[][] eaTgt = new string[][] { saValCmd, saValMail, saLogValue };
-            foreach (string[] eaVal in eaTgt)
+            string[][] saaTgt = new string[][] { saValCmd, saValMail, saLogValue };
+            foreach (string[] saVal in saaTgt)
             {
                 // The fixed values go at EValue.PID in the action arrays. In saLogValue they are
                 // moved to its tail, past the date blocks.
-                int nc = (eaVal == saLogValue ? saLogValue.Length - cnVal + (int)EValue.PID : (int)EValue.PID);
-                eaVal[nc++] = sPid;
-                eaVal[nc++] = sApp != null ? sApp : sUnknown;
-                eaVal[nc++] = sHE != null ? sHE : sUnknown;
-                eaVal[nc++] = sMN != null ? sMN : sUnknown;
-                eaVal[nc++] = sIp4 != null ? sIp4 : sUnknown;
-                eaVal[nc++] = sIp6 != null ? sIp6 : sUnknown;
-                eaVal[nc++] = sUN != null ? sUN : sUnknown;
+                int nc = (saVal == saLogValue ? saLogValue.Length - cnVal + (int)EValue.PID : (int)EValue.PID);
+                saVal[nc++] = sPid;
+                saVal[nc++] = sApp != null ? sApp : sUnknown;
+                saVal[nc++] = sHE != null ? sHE : sUnknown;
+                saVal[nc++] = sMN != null ? sMN : sUnknown;
+                saVal[nc++] = sIp4 != null ? sIp4 : sUnknown;
+                saVal[nc++] = sIp6 != null ? sIp6 : sUnknown;
+                saVal[nc++] = sUN != null ? sUN : sUnknown;
             }
 
             // 抽出しない項目のリスト、ログファイル名は入れない
