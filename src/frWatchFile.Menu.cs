@@ -156,48 +156,48 @@ namespace WatchFile
       //-------------------------------------
       if (oSourceControl == cxReWatch)
       {
-        CDelayMenu  cx = new CDelayMenu ();
-        cx.oHandler = cw;
+        CDelayMenu  oDelay = new CDelayMenu ();
+        oDelay.oHandler = cw;
 
         bool bSub = true;
         cw.oSub = AddMenuItem (cw.oMenu, "再開始までの時間", "T", false, false, bSub);
         cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.ReWatchDelay_ItemClicked);
 
         // The list must stay ascending. The loop below inserts nReWatchDelay at its sorted place.
-        int [] Items = new int []{  0,  1,  2,   5,  10,  30,  60,  120,  300,  600,  1800,  3600 };
+        int [] naDelaySec = new int []{  0,  1,  2,   5,  10,  30,  60,  120,  300,  600,  1800,  3600 };
         bool bSelch = false;
         // The counter is reset before the first item is added for this opening.
-        cx.nSc = 0;
-        foreach (int nSec in Items)
+        oDelay.nSc = 0;
+        foreach (int nSec in naDelaySec)
         {
           // Example: a delay of 7 gives 0,1,2,5,7,10,…; a delay of 10 adds 10 once; a delay of
           // 5000 is never reached here and is appended after 3600.
           if ( ! bSelch  &&  nSec >= nReWatchDelay)
           {
-            cx.AddDelayItem (nReWatchDelay);
+            oDelay.AddDelayItem (nReWatchDelay);
             bSelch = true;
             if (nSec == nReWatchDelay)       continue;
         // 等しい場合は、切り替え位置を追加してから、通常追加しない。
         // 等しくない場合は、切り替え位置を追加してから、通常追加する。
        }
-       cx.AddDelayItem (nSec);
+       oDelay.AddDelayItem (nSec);
      }
      if ( ! bSelch)
      {
-       cx.AddDelayItem (nReWatchDelay);
+       oDelay.AddDelayItem (nReWatchDelay);
      }
 
      // Values not in the list are typed here, in seconds or with a trailing M or H.
-     cx.tstb = new ToolStripTextBox 
+     oDelay.tstb = new ToolStripTextBox 
        {ToolTipText = "上記以外の場合、ここに値を入力して\r\n[Enter] を押します。単位は秒、または、\r\n末尾に M/H(分/時間) 1 文字で指定。"};
-     cx.tstb.KeyPress += new KeyPressEventHandler (cx.tstb_KeyPress);
+     oDelay.tstb.KeyPress += new KeyPressEventHandler (oDelay.tstb_KeyPress);
      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-     cw.oSub.DropDownItems.Add (cx.tstb);
+     cw.oSub.DropDownItems.Add (oDelay.tstb);
 
-     // cx.oHandler.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
+     // oDelay.oHandler.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
      // submenu.
-     AddMenuItem (cx.oHandler.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
-     ToolStripMenuItem oMi = AddMenuItem (cx.oHandler.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
+     AddMenuItem (oDelay.oHandler.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
+     ToolStripMenuItem oMi = AddMenuItem (oDelay.oHandler.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
      oMi.ToolTipText = "解除時は、再開始直前まで停止しません。";
 
      return;
