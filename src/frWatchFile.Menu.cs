@@ -288,11 +288,11 @@ namespace WatchFile
     // The result is Checked when equal to normal, Indeterminate when only bit 0x1000 differs, and
     // Unchecked otherwise. Example: uConfigNormal ^ 0x1000, with or without 0x2000, is
     // Indeterminate.
-    CheckState ucsConfigNormal =  uMask == uConfigNormal  ?  CheckState.Checked
+    CheckState eConfigNormal =  uMask == uConfigNormal  ?  CheckState.Checked
     :  (uMask ^ uConfigNormal) == (uint)EConfig.Each  ?  CheckState.Indeterminate
     :  CheckState.Unchecked;
 
-    cw.oSub = AddMenuItem (cw.oMenu, null,  "項目", "I",   ucsConfigNormal,   false, true);
+    cw.oSub = AddMenuItem (cw.oMenu, null,  "項目", "I",   eConfigNormal,   false, true);
     cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
     AddMenuWatchConfigGeneral (null, cw.oSub);
     AddMenuCheckBox (cw.oSub, cxEach, "E", false);
@@ -341,8 +341,8 @@ namespace WatchFile
 
   bool bRunCmd  = tbRunCmd.Text.Trim ().CompareTo ("") != 0;
   // The item shows as checked only when the box is on and a non-blank command exists.
-  bool bRuntivRunCmd = cxRunCmd.Checked  &&  bRunCmd;
-  cw.oSub = AddMenuItem (cw.oMenu, "動作1", "A",  bRuntivRunCmd, false, true);
+  bool bActiveRunCmd = cxRunCmd.Checked  &&  bRunCmd;
+  cw.oSub = AddMenuItem (cw.oMenu, "動作1", "A",  bActiveRunCmd, false, true);
   cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
   AddMenuCheckBox (cw.oSub, cxNormal, "N");
   oMenuItem = AddMenuCheckBox (cw.oSub, cxIcon, "I",  bMenuDetail);
@@ -378,7 +378,7 @@ namespace WatchFile
 
 
   bInclude = cxRunCmd.Enabled  &  bRunCmd;
-  oMenuItem = AddMenuItem (cw.oSub, "外部コマンドを起動する", "E",  bRuntivRunCmd, true, bInclude);
+  oMenuItem = AddMenuItem (cw.oSub, "外部コマンドを起動する", "E",  bActiveRunCmd, true, bInclude);
      if (bTipMenuInfo & bRunCmd)   oMenuItem.ToolTipText = laRunCmd.Text + ": " + tbRunCmd.Text;
      oMenuItem = AddMenuCheckBox (cw.oSub, cxCmdMinimize, "M");
      if (bTipMenuGeneral)     oMenuItem.ToolTipText = "コマンドにウインドウがある場合\r\n最小化して起動します。";
