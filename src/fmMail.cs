@@ -652,11 +652,11 @@ namespace WatchFile {
         /// </summary>
         private string sReplyTo(System.Net.Mail.MailMessage oMail) {
             if (oMail.ReplyToList == null || oMail.ReplyToList.Count == 0) return null;
-            var sBuild = new List<string>();
+            var lsAddr = new List<string>();
             foreach (System.Net.Mail.MailAddress o in oMail.ReplyToList) {
-                sBuild.Add(o.Address);
+                lsAddr.Add(o.Address);
             }
-            return string.Join(", ", sBuild.ToArray());
+            return string.Join(", ", lsAddr.ToArray());
         }
 
     }
