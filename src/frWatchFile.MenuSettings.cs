@@ -3,9 +3,9 @@ using System.IO;
 using System.Windows.Forms;
 
 namespace WatchFile {
-  #region frWatchFile (Dialog.cs)
+  #region frWatchFile
   public partial class frWatchFile:Form {
-    #region メソッド / メニュー (Menu.cs)
+    #region メソッド / メニュー
     #region メソッド / メニュー / 記録メニュー
      /// <summary>
      /// Builds the detailed-settings part of the pop-up menu. Each submenu's DropDownItemClicked
