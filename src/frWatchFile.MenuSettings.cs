@@ -234,7 +234,7 @@ namespace WatchFile {
         int i1           = 0;
         // The item text shows each delay in milliseconds, and the Tag holds the same number for
         // the handler. Access keys come from sSck in list order.
-        int[] anMs       = new int[]{ 20, 50, 100, 200, cnRtbMaxMin, cnLogOneLine };
+        int[] anMs       = new int[]{ 20, 50, 100, 200, 500, 1000 };
         foreach (int nMs in anMs) {
           AddMenuItem(oCtMnSet,$"遅延時間 {nMs} ミリ秒", sSck(i1++), nViewAdjust == nMs
                               , false, bAdjust).Tag = nMs;
