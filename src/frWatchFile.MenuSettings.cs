@@ -303,31 +303,31 @@ namespace WatchFile {
        oCtMnSet.DropDownItemClicked += QualifyItemClicked;
        // Attribute filtering can only be switched on while the watch item group on the page can be
        // edited.
-       bool b0      = grWatchItem.Enabled;
-       oCtMnItem    = AddMenuItem(oCtMnSet,"使用する","E", bWatchQualify, false, b0);
+       bool bEnable = grWatchItem.Enabled;
+       oCtMnItem    = AddMenuItem(oCtMnSet,"使用する","E", bWatchQualify, false, bEnable);
         if (bTipMenuGeneral)
           oCtMnItem.ToolTipText= $"設定するコンボ・ボックスを「項目」ページに\r\n表示します。";
-        b0           = bWatchQualify;
+        bEnable      = bWatchQualify;
        AddMenuItem(oCtMnSet,"除外を無視する","I", eWatchQualifyMon == CheckState.Unchecked
-                             ,                     true, b0);
+                             ,                     true, bEnable);
        oCtMnItem    = AddMenuItem(oCtMnSet,"除外を数える","C", eWatchQualifyMon == CheckState.Indeterminate
-                             ,                     false, b0);
+                             ,                     false, bEnable);
         if (bTipMenuGeneral)
           oCtMnItem.ToolTipText= $"限定時に対象にアクセスできずに除外した数を\r\n数えます。";
        oCtMnItem    = AddMenuItem(oCtMnSet,"除外を情報記録する","R", eWatchQualifyMon == CheckState.Checked
-                             ,                     false, b0);
+                             ,                     false, bEnable);
         if (bTipMenuGeneral)
           oCtMnItem.ToolTipText= $"除外を数えると共に情報として記録します。";
         oCtMnSet.DropDownItems.Add(new ToolStripSeparator());
-        b0      = bWatchQualify && eWatchQualifyMon != CheckState.Unchecked;
-        AddMenuLogStateClick(oCtMnSet,"「パス」クリックで除外数記録","K", b0);
+        bEnable = bWatchQualify && eWatchQualifyMon != CheckState.Unchecked;
+        AddMenuLogStateClick(oCtMnSet,"「パス」クリックで除外数記録","K", bEnable);
         // While watching, recording the excluded count also needs the qualify filter itself to be
         // active; otherwise the item stays enabled by the earlier condition.
         if (bWatching)
-          b0  = bWatchQualify &&  eWatchQualifyMon != CheckState.Unchecked
+          bEnable = bWatchQualify &&  eWatchQualifyMon != CheckState.Unchecked
                               && eWatchQualify != EQualify.None;
-       oCtMnItem    = AddMenuItem(oCtMnSet  ,"除外数を記録する","L", false,false, b0);
-        if (bTipMenuInfo && b0) {
+       oCtMnItem    = AddMenuItem(oCtMnSet  ,"除外数を記録する","L", false,false, bEnable);
+        if (bTipMenuInfo && bEnable) {
           oCtMnItem.ToolTipText = (!bTipMenuGeneral ? null : $"対象限定時に除外した数を記録します。\r\n")
                                 + CWatchQualifyMon.sWatchQualifyMon;
         }
