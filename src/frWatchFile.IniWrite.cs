@@ -447,7 +447,7 @@ namespace WatchFile
         private int nBufferSize(EBufferSize eItem)
         {
             bool bCommon = cmBufferSize.SelectedIndex == 0;
-            return naBufferSize[(int)(bCommon ? EBufferSize.Common : eItem)] * WM_USER;
+            return naBufferSize[(int)(bCommon ? EBufferSize.Common : eItem)] * 1024;
         }
 
         /// <summary>
