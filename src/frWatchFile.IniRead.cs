@@ -1031,7 +1031,7 @@ namespace WatchFile {
 			if (bGetIniStr(csSummary, csUpdateRate)) {
 				b = !int.TryParse(sIniLastStr, out m);
 				if (!b) {
-					decimal wert = (decimal)m * 0.001m;
+					decimal wert = m * 0.001m;
 					b = (wert < ndUpdate.Minimum || wert > ndUpdate.Maximum) ? true : false;
 					if (!b) {
 						ndUpdate.Value = wert;

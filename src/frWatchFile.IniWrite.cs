@@ -81,7 +81,7 @@ namespace WatchFile
             }
 
             if (int.TryParse(sIniLastStr, out int nValue) == true
-                && (decimal)nValue >= ndUpDown.Minimum && (decimal)nValue <= ndUpDown.Maximum)
+                && nValue >= ndUpDown.Minimum && nValue <= ndUpDown.Maximum)
             {
                 ndUpDown.Value = nValue;
                 return true;
