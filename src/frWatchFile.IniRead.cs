@@ -1031,10 +1031,10 @@ namespace WatchFile {
 			if (bGetIniStr(csSummary, csUpdateRate)) {
 				b = !int.TryParse(sIniLastStr, out m);
 				if (!b) {
-					decimal wert = m * 0.001m;
-					b = (wert < ndUpdate.Minimum || wert > ndUpdate.Maximum) ? true : false;
+					decimal dValue = m * 0.001m;
+					b = (dValue < ndUpdate.Minimum || dValue > ndUpdate.Maximum) ? true : false;
 					if (!b) {
-						ndUpdate.Value = wert;
+						ndUpdate.Value = dValue;
 					}
 				}
 				if (b) {
@@ -1048,14 +1048,14 @@ namespace WatchFile {
 				texargs = sIniLastStr.Split(',');
 				if (texargs.Length == 3) {
 					n = 0;
-					if (decimal.TryParse(texargs[n++], out decimal anvalue)
-					 && !(anvalue < ndAverage.Minimum || anvalue > ndAverage.Maximum)) {
-						ndAverage.Value = anvalue;
+					if (decimal.TryParse(texargs[n++], out decimal dValue)
+					 && !(dValue < ndAverage.Minimum || dValue > ndAverage.Maximum)) {
+						ndAverage.Value = dValue;
 						if (int.TryParse(texargs[n++], out m) && m >= 0 && m < cmTimeUnit.Items.Count) {
 							cmTimeUnit.SelectedIndex = m;
-							if (decimal.TryParse(texargs[n++], out anvalue)
-							 && !(anvalue < ndDigit.Minimum || anvalue > ndDigit.Maximum)) {
-								ndDigit.Value = anvalue;
+							if (decimal.TryParse(texargs[n++], out dValue)
+							 && !(dValue < ndDigit.Minimum || dValue > ndDigit.Maximum)) {
+								ndDigit.Value = dValue;
 								b = false;
 							}
 						}
