@@ -288,8 +288,7 @@ namespace WatchFile {
 				texargs = sIniLastStr.Split(',');
 				n = 0;
 				b = true;
-				int NumArg = 9;
-				if (texargs.Length == NumArg) {
+				if (texargs.Length == 9) {
 					if (bool.TryParse(texargs[n++], out bool c)) {
 						cxRunCmd.Checked = c;
 						if (bool.TryParse(texargs[n++], out c)) {
