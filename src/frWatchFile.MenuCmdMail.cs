@@ -114,14 +114,14 @@ namespace WatchFile
 			oMi0= AddMenuItem( oCt, oMi, "コマンド抑止時間", "I", false, false, bAllowSetCmd );
 			oMi0.DropDownItemClicked+= CmdInhibitItemClicked;
 			dTimes= new double[]{ 0, 1, 2, 5, 10, 30, 60, 120, 300, 600, 1800, 3600, 7200 };
-			AddMenuTimes( oMi0, dTimes, (double)nCmdInhibit, bAllowSetCmd, "0 秒" );
+			AddMenuTimes( oMi0, dTimes, nCmdInhibit, bAllowSetCmd, "0 秒" );
 			// Item 0 is the 0-second entry, which the tooltip explains means a single run.
 			if ( bTipMenuGeneral ) oMi0.DropDownItems[0].ToolTipText= "1 度だけ起動します。";
 			// コマンド同時実行数制限
 			oMi0= AddMenuItem( oCt, oMi, "コマンド同時実行数制限", "M", false, false, bAllowSetCmd );
 			oMi0.DropDownItemClicked+= nCmdMaxItemClicked;
 			dTimes= new double[]{ 1, 2, 3, 4, 5, 10, 20, 30 };
-			AddMenuNumbers( oMi0, dTimes, (double)nCmdMax, " プロセス", "#,0", null );
+			AddMenuNumbers( oMi0, dTimes, nCmdMax, " プロセス", "#,0", null );
 			// コマンド同時実行数を確認
 			AddMenuItem( oCt, oMi, "コマンド同時実行数を確認する", "N",
 				bCmdMax, false, bAllowSetCmd );
@@ -304,14 +304,14 @@ namespace WatchFile
 			oMi0= AddMenuItem( oCt, oMi, "メール抑止時間", "I", false, false, bAllowSetMai );
 			oMi0.DropDownItemClicked+= MailInhibitItemClicked;
 			dTimes= new double[]{ 0, 30, 60, 120, 300, 600, 1800, 3600, 7200 };
-			AddMenuTimes( oMi0, dTimes, (double)nMailInhibit, bAllowSetMai, "0 秒" );
+			AddMenuTimes( oMi0, dTimes, nMailInhibit, bAllowSetMai, "0 秒" );
 			// Item 0 is the 0-second entry, and zero means only one mail is sent.
 			if ( bTipMenuGeneral ) oMi0.DropDownItems[0].ToolTipText= "1 度だけメールします。";
 			// キュー保持数制限
 			oMi0= AddMenuItem( oCt, oMi, "キュー保持数制限", "Q", false, false, bAllowSetMai );
 			oMi0.DropDownItemClicked+= MailMaxItemClicked;
 			dTimes= new double[]{ 1, 2, 3, 4, 5, 10, 20, 30 };
-			AddMenuNumbers( oMi0, dTimes, (double)nMailMax, " メール", "#,0", null );
+			AddMenuNumbers( oMi0, dTimes, nMailMax, " メール", "#,0", null );
 			// キュー保持数を確認
 			AddMenuItem( oCt, oMi, "キュー保持数を確認する", "N",
 				bMailMax, false, bAllowSetMai );
@@ -341,12 +341,12 @@ namespace WatchFile
 			oMi0= AddMenuItem( oCt, oMi, "添付ファイル数制限", "N", false, false, bAllowSetMai );
 			oMi0.DropDownItemClicked+= MailAttMaxItemClicked;
 			dTimes= new double[]{ 1, 2, 3, 4, 5, 6, 7, 10, 20 };
-			AddMenuNumbers( oMi0, dTimes, (double)nMailAttMax, " ファイル", "#,0", null );
+			AddMenuNumbers( oMi0, dTimes, nMailAttMax, " ファイル", "#,0", null );
 			// 添付ファイル記憶余裕
 			oMi0= AddMenuItem( oCt, oMi, "添付ファイル記憶余裕", "M", false, false, bAllowSetMai );
 			oMi0.DropDownItemClicked+= MailAttMarginItemClicked;
 			dTimes= new double[]{ 0, 1, 2, 5, 10, 20, 30 };
-			AddMenuNumbers( oMi0, dTimes, (double)nMailAttMargin, " ファイル", "#,0", null );
+			AddMenuNumbers( oMi0, dTimes, nMailAttMargin, " ファイル", "#,0", null );
 			// 添付ファイル容量制限
 			oMi0= AddMenuItem( oCt, oMi, "添付ファイル容量制限", "S", false, false, bAllowSetMai );
 			oMi0.DropDownItemClicked+= MailAttSizeMaxItemClicked;
@@ -356,7 +356,7 @@ namespace WatchFile
 				1024, 2*1024, 5*1024, 10*1024, 20*1024, 50*1024,
 				100*1024, 200*1024, 500*1024,
 				1024*1024, 2*1024*1024, 5*1024*1024, 10*1024*1024 };
-			AddMenuNumbers( oMi0, dTimes, (double)lMailAttSizeMax, "B", "Lucid,1024,1", null );
+			AddMenuNumbers( oMi0, dTimes, lMailAttSizeMax, "B", "Lucid,1024,1", null );
 			#endregion
 
 			// ---
@@ -452,7 +452,7 @@ namespace WatchFile
 			// Seconds left until inhibition ends, e.g. last run 10:00:00 with a 300 s inhibit,
 			// checked at 10:03:20, gives 100; it goes negative once the period has passed.
 			double dElapsedSec=
-				( dtInhRunCmd.AddSeconds( (double)nSecInh ) - DateTime.Now ).TotalSeconds;
+				( dtInhRunCmd.AddSeconds( nSecInh ) - DateTime.Now ).TotalSeconds;
 			// With a positive inhibit time the reset is offered only while time remains; with zero
 			// or less, the single-run flag bCmdInhibit decides instead.
 			bool bInhibit= bTimerInh ? dElapsedSec > 0: bCmdInhibit;
@@ -474,7 +474,7 @@ namespace WatchFile
 			// Seconds remaining in the mail inhibit period, measured from dtInhMail; the tooltip
 			// below shows dtMail as the mail time.
 			double dElapsedSec=
-				( dtInhMail.AddSeconds( (double)nSecInh ) - DateTime.Now ).TotalSeconds;
+				( dtInhMail.AddSeconds( nSecInh ) - DateTime.Now ).TotalSeconds;
 			// Same rule as for commands: a timer while the inhibit time is positive, otherwise the
 			// one-shot flag bMailInhibit.
 			bool bInhibit= bTimerInh ? dElapsedSec > 0: bMailInhibit;
@@ -497,7 +497,7 @@ namespace WatchFile
 			AddMenuItem( oMi0, "解除する", "R", bErrorIconAuto, false, bErrorIcon );
 			oMi0.DropDownItems.Add( new ToolStripSeparator() );
 			// 自動解除（表示）時間
-			double dSec= (double)nErrorIcon*0.001;
+			double dSec= nErrorIcon*0.001;
 			AddMenuTimes( oMi0, daClearTime, dSec, bErrorIcon && bErrorIconAuto, "0 秒" );
 		}
 
@@ -679,7 +679,7 @@ namespace WatchFile
 			}
 			if ( bIconTimer && eStateSave == EIcon.Detected ) {
 				// 現在時刻から表示時間を計算
-				double dTime= ( dtDetectIcon.AddMilliseconds( (double)nIconTimer ) - DateTime.Now ).TotalMilliseconds;
+				double dTime= ( dtDetectIcon.AddMilliseconds( nIconTimer ) - DateTime.Now ).TotalMilliseconds;
 				// The new, shorter time has already elapsed, so the icon is cleared at once rather
 				// than starting a timer with an interval of zero or less.
 				if ( dTime <= 0 ) {		// 表示終了
