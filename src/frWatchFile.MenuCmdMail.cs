@@ -451,16 +451,16 @@ namespace WatchFile
 			bool bTimerInh= nSecInh > 0;
 			// Seconds left until inhibition ends, e.g. last run 10:00:00 with a 300 s inhibit,
 			// checked at 10:03:20, gives 100; it goes negative once the period has passed.
-			double dElapsedSec=
+			double dRemainSec=
 				( dtInhRunCmd.AddSeconds( nSecInh ) - DateTime.Now ).TotalSeconds;
 			// With a positive inhibit time the reset is offered only while time remains; with zero
 			// or less, the single-run flag bCmdInhibit decides instead.
-			bool bInhibit= bTimerInh ? dElapsedSec > 0: bCmdInhibit;
+			bool bInhibit= bTimerInh ? dRemainSec > 0: bCmdInhibit;
 			ToolStripMenuItem oMi0=
 				AddMenuItem( oCt, oMi, "コマンド抑止をリセットする", sSc, false, false, bInhibit );
 			if ( bTipMenuInfo && bInhibit && bTimerInh ) {
 				oMi0.ToolTipText=
-					"あと "+ dElapsedSec.ToString("#,0") +" 秒（抑止時間 "+ nSecInh.ToString("#,0") +" 秒）\r\n"+
+					"あと "+ dRemainSec.ToString("#,0") +" 秒（抑止時間 "+ nSecInh.ToString("#,0") +" 秒）\r\n"+
 					"実行日時 "+ dtInhRunCmd.ToString("M/d HH:mm:ss");
 			}
 		}
@@ -473,17 +473,17 @@ namespace WatchFile
 			bool bTimerInh= nSecInh > 0;
 			// Seconds remaining in the mail inhibit period, measured from dtInhMail; the tooltip
 			// below shows dtMail as the mail time.
-			double dElapsedSec=
+			double dRemainSec=
 				( dtInhMail.AddSeconds( nSecInh ) - DateTime.Now ).TotalSeconds;
 			// Same rule as for commands: a timer while the inhibit time is positive, otherwise the
 			// one-shot flag bMailInhibit.
-			bool bInhibit= bTimerInh ? dElapsedSec > 0: bMailInhibit;
+			bool bInhibit= bTimerInh ? dRemainSec > 0: bMailInhibit;
 			ToolStripMenuItem oMi0=
 				AddMenuItem( oCt, oMi, "メール抑止をリセットする", sSc, false, false, bInhibit );
 			if ( bTipMenuInfo && bInhibit && bTimerInh ) {
 				oMi0.ToolTipText= String.Format(
 					"あと {0:#,0} 秒（抑止時間 {1:#,0} 秒）\r\nメール日時 {2:M/d HH:mm:ss}",
-					dElapsedSec, nSecInh, dtMail );
+					dRemainSec, nSecInh, dtMail );
 			}
 		}
 
