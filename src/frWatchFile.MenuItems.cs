@@ -59,15 +59,15 @@ namespace WatchFile
         }
         private void DebugItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            const string smcm = "Cmd を Debug する";
-            const string smdbug = "Mail を Debug する";
-            const string smhoukoku = "MailCompleted(Success)";
-            const string smhoukoku1 = "MailCompleted(Error)";
-            const string smhoukoku2 = "MailCompleted(Cancel)";
+            const string sMenuDebugCmd = "Cmd を Debug する";
+            const string sMenuDebugMail = "Mail を Debug する";
+            const string sMenuMailSuccess = "MailCompleted(Success)";
+            const string sMenuMailError = "MailCompleted(Error)";
+            const string sMenuMailCancel = "MailCompleted(Cancel)";
 
             // Menu から呼んだ時の動作
             string sMenu = sMenuClicked(e);
-            if (sMenu == smcm || sMenu == smdbug)
+            if (sMenu == sMenuDebugCmd || sMenu == sMenuDebugMail)
             {
                 // Only the mail entry starts with 'M', which tells the two toggle entries apart.
                 if (sMenu[0] == 'M')
@@ -79,12 +79,12 @@ namespace WatchFile
                     SetTabTextOnAll();
                 SetBtFileAndFolder();
             }
-            else if (sMenu == smhoukoku || sMenu == smhoukoku1 || sMenu == smhoukoku2)
+            else if (sMenu == sMenuMailSuccess || sMenu == sMenuMailError || sMenu == sMenuMailCancel)
             {
                 // Feeds MailCompleted a synthetic result so the success, error and cancel paths
                 // can be exercised without sending.
-                System.Exception? ex = sMenu == smhoukoku1 ? new System.Exception("DebugItemClicked(): Error") : null;
-                var eMail = new AsyncCompletedEventArgs(ex, sMenu == smhoukoku2, null);
+                System.Exception? ex = sMenu == sMenuMailError ? new System.Exception("DebugItemClicked(): Error") : null;
+                var eMail = new AsyncCompletedEventArgs(ex, sMenu == sMenuMailCancel, null);
                 MailCompleted(oSmtpClient, eMail);
             }
         }
