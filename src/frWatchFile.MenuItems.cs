@@ -596,8 +596,8 @@ namespace WatchFile
             // non-null oCt wins, otherwise oMi must be non-null. The optional separator is added
             // first so it sits directly above the new item.
             ToolStripMenuItem obt = new();
-            bool bNull = oCt != null;
-            if (bSep) (bNull ? oCt!.Items : oMi!.DropDownItems).Add(new ToolStripSeparator());
+            bool bContext = oCt != null;
+            if (bSep) (bContext ? oCt!.Items : oMi!.DropDownItems).Add(new ToolStripSeparator());
             string sSub = sMenu;
             // A trailing "..." is taken off, the access key appended, and "..." put back, so
             // "Save..." with key "S" becomes "Save(&S)..." rather than "Save...(&S)".
@@ -610,7 +610,7 @@ namespace WatchFile
             obt.Text = sSub;
             obt.CheckState = eState;
             obt.Enabled = bEnable;
-            (bNull ? oCt!.Items : oMi!.DropDownItems).Add(obt);
+            (bContext ? oCt!.Items : oMi!.DropDownItems).Add(obt);
             return obt;
         }
     }
