@@ -360,10 +360,10 @@ namespace WatchFile
         {
             ToolStripMenuItem? oCMenu = null; // Selected 返値
             // A format of "Lucid,border,mode" switches to sLucidSize; the second and third fields
-            // are parsed as ints and missing ones keep WM_USER and 1. A non-numeric field makes
+            // are parsed as ints and missing ones keep 1024 and 1. A non-numeric field makes
             // int.Parse throw.
             bool bLucid = sFormat.StartsWith("Lucid");
-            int nTBorder = WM_USER; int nUMode = 1;
+            int nTBorder = 1024; int nUMode = 1;
             if (bLucid)
             {
                 string[] sSplit = sFormat.Split(',');
