@@ -352,8 +352,8 @@ namespace WatchFile
         /// Adds one item per value in daMenu, checked where its formatted text equals the current
         /// value's. If the current value matches no entry, an extra checked "C" item carrying
         /// dCurrent is inserted before the first larger value, or appended at the end. Returns the
-        /// checked item, or null when daMenu is empty and… never, since the trailing add always
-        /// sets it.
+        /// checked item, which always exists, since the current value is added when no entry
+        /// matches it.
         /// </summary>
         private ToolStripMenuItem? AddMenuNumbers(ToolStripMenuItem oSub, double[] daMenu, double dCurrent, string sUnit, 
             string sFormat = "#,0", bool[]? baEnable = null)
