@@ -152,8 +152,8 @@ namespace WatchFile
             ContextMenuStrip? oCMenu = oMenu as ContextMenuStrip;
             ToolStripMenuItem? oTMenu = oMenu as ToolStripMenuItem;
             ToolStripMenuItem oParent;
-            bool bTrue = bSoundRequired(sCurrent);
-            string sGetSound = bTrue ? sCurrent : sCurrent == "" ? "" : sCurrent.Substring(1);
+            bool bSoundOn = bSoundRequired(sCurrent);
+            string sGetSound = bSoundOn ? sCurrent : sCurrent == "" ? "" : sCurrent.Substring(1);
             switch (eMenu)
             {
                 case ESoundMenu.Detect:
@@ -179,10 +179,10 @@ namespace WatchFile
                     AddMenuItem(oParent, "情報も通知する", "$", eErrorSound == CheckState.Checked, false, bEnable).Tag = sErrorSound;
                     break;
                 case ESoundMenu.ViewCmd: case ESoundMenu.ViewMail:
-                    oParent = AddMenuItem(oTMenu, "確認時に音で通知", "B", bTrue, false, bEnable);
+                    oParent = AddMenuItem(oTMenu, "確認時に音で通知", "B", bSoundOn, false, bEnable);
                     // Toggling this item swaps between the plain name and the '!'-marked name, so
                     // the tag holds the opposite of the current state.
-                    AddMenuItem(oParent, "通知する", "!", bTrue, false, bEnable).Tag = bTrue ? "!" + sCurrent : sGetSound;
+                    AddMenuItem(oParent, "通知する", "!", bSoundOn, false, bEnable).Tag = bSoundOn ? "!" + sCurrent : sGetSound;
                     break;
                 default: return null;
             }
@@ -205,7 +205,7 @@ namespace WatchFile
                 ToolStripMenuItem obt = AddMenuItem(oParent, sSound, sSck(j), false, false, bEnable);
                 // The matching sound shows Checked when enabled and Indeterminate when stored with
                 // the '!' mark.
-                obt.CheckState = sSound != sGetSound ? CheckState.Unchecked : bTrue ? CheckState.Checked : CheckState.Indeterminate;
+                obt.CheckState = sSound != sGetSound ? CheckState.Unchecked : bSoundOn ? CheckState.Checked : CheckState.Indeterminate;
                 // For detection sounds the tag carries the '!' mark whenever cxPlaySound is
                 // unchecked, so choosing a sound keeps the switch state.
                 obt.Tag = eMenu == ESoundMenu.Detect ? cxPlaySound.Checked ? sSound : "!" + sSound : sSound;
