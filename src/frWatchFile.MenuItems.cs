@@ -131,16 +131,16 @@ namespace WatchFile
             bool bEnable = (oCt != null ? oCt.Items.Count : oMi.DropDownItems.Count) != 0;
             ToolStripMenuItem obt = AddMenuItem(oCt, oMi, "[ファイル][フォルダ]切替", "X", false, bEnable);
             obt.CheckState = eCmdMailBt; obt.DropDownItemClicked += CmdMailBtItemClicked;
-            ToolStripMenuItem menu =
+            ToolStripMenuItem oMiItem =
             AddMenuItem(obt, "切り替えない", "N", eCmdMailBt == CheckState.Unchecked, false, true);
-            menu.Tag = CheckState.Unchecked;
-            menu =
+            oMiItem.Tag = CheckState.Unchecked;
+            oMiItem =
             AddMenuItem(obt, "監視時切り替える", "W", eCmdMailBt == CheckState.Indeterminate, false, true);
-            menu.Tag = CheckState.Indeterminate;
-            menu =
+            oMiItem.Tag = CheckState.Indeterminate;
+            oMiItem =
             AddMenuItem(obt, "切り替える", "S", eCmdMailBt == CheckState.Checked, false, true);
-            menu.Tag = CheckState.Checked;
-            if (bTipMenuGeneral) menu.ToolTipText = "ボタンを[コマンド][メール]に切り替えます。";
+            oMiItem.Tag = CheckState.Checked;
+            if (bTipMenuGeneral) oMiItem.ToolTipText = "ボタンを[コマンド][メール]に切り替えます。";
         }
         /// <summary>
         /// Builds a sound sub-menu for the given context and returns its parent item, or null for
