@@ -541,7 +541,7 @@ namespace WatchFile
       {
         // The player thread is created lazily on the first queued sound and is a background
         // thread, so it never keeps the process alive at exit.
-        oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER);
+        oPlaySound = new Thread(new ThreadStart(this.PlaySound), 1024);
         oPlaySound.IsBackground = true;
         oPlaySound.Name = "PlaySound";
         oPlaySound.Start();
@@ -553,7 +553,7 @@ namespace WatchFile
         // A stopped thread only reaches here after its loop has broken out.
         case System.Threading.ThreadState.Stopped:
           bPlaySoundReady = false;
-          oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER) { IsBackground = true, Name = "PlaySound" };
+          oPlaySound = new Thread(new ThreadStart(this.PlaySound), 1024) { IsBackground = true, Name = "PlaySound" };
           oPlaySound.Start();
           return;
         // An awake thread that has found the queue empty is about to sleep, so it is woken as a
@@ -625,8 +625,8 @@ namespace WatchFile
     {
       // Zero means no error and gives an empty string rather than a system message.
       if (nError == 0) return "";
-      StringBuilder oMsg = new StringBuilder(WM_USER);
-      // The buffer holds WM_USER characters; a longer system message is not fully written.
+      StringBuilder oMsg = new StringBuilder(1024);
+      // The buffer holds 1024 characters; a longer system message is not fully written.
       FormatMessage(0x1000u /*FORMAT_MESSAGE_FROM_SYSTEM*/, IntPtr.Zero, (uint)nError, 0u, oMsg, oMsg.Capacity, IntPtr.Zero);
       return oMsg.ToString();
     }
