@@ -650,7 +650,7 @@ namespace WatchFile
       oFmMail.Icon = Icon;
       // A zero width means no saved size, so a default size is used and the position is left to
       // Windows.
-      oFmMail.Size = oSize.Width > 0 ? oSize : new Size(cnRtbMaxMin, 300);
+      oFmMail.Size = oSize.Width > 0 ? oSize : new Size(500, 300);
       if (oSize.Width > 0)
       {
         oFmMail.StartPosition = FormStartPosition.Manual; oFmMail.Location = oLoc;
