@@ -481,7 +481,7 @@ namespace WatchFile
       {
         oFmMailView = oNewFmMail(oFmMailViewSize, oFmMailViewLoc);
         oFmMailView.TooltipActive = bTipInfo;
-        oFmMailView.SetTooltipLaMsg(ttInfo.GetToolTip((Control)cxSendMail));
+        oFmMailView.SetTooltipLaMsg(ttInfo.GetToolTip(cxSendMail));
         oFmMailView.oDlgHelp = delegate { Program.ShowHelp(29); };
       }
       oFmMailView.ReadOnly = true;
