@@ -461,15 +461,15 @@ namespace WatchFile
       DateTime dtNow = DateTime.Now;
       // Interval is the remaining time to the planned quit, clipped to int.MaxValue ms (about 24.8
       // days); for example +3.5h gives 12,600,000 ms.
-      double nwms = (dtQuitWatchFile - dtNow).TotalMilliseconds;
-      int nSetInterval = nwms < int.MaxValue ? (int)nwms : int.MaxValue;
+      double dRemainMs = (dtQuitWatchFile - dtNow).TotalMilliseconds;
+      int nSetInterval = dRemainMs < int.MaxValue ? (int)dRemainMs : int.MaxValue;
       // A time already past, or zero ms away, quits at once through the tick handler instead of
       // starting the timer.
       if (nSetInterval > 0)
       {
         tmQuit.Interval = nSetInterval;
         tmQuit.Start();
-        LogInfo(string.Format("終了予定日時{0}{1:yyyy/MM/dd HH:mm:ss.f}（{2:#,0.0} 秒後）", "　", dtQuitWatchFile, nwms * 0.001));
+        LogInfo(string.Format("終了予定日時{0}{1:yyyy/MM/dd HH:mm:ss.f}（{2:#,0.0} 秒後）", "　", dtQuitWatchFile, dRemainMs * 0.001));
       }
       else { tmQuit_Tick(tmQuit, null); }
     }
