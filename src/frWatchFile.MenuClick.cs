@@ -726,12 +726,12 @@ namespace WatchFile
           // The exit handler is detached first so it does not also remove the process while this
           // loop changes the list; it is attached again for processes that stay listed.
           oRun.Exited -= oRun_Exited;
-          bool b1 = false, b2 = false;
+          bool bRefused = false, bKillFailed = false;
           if (!oRun.CloseMainWindow())
           {
             // Without force, a process that did not accept the close request stays listed and is
             // counted but not killed.
-            if (!bForce) { b1 = true; nTerminate++; }
+            if (!bForce) { bRefused = true; nTerminate++; }
             else try
               {
                 oRun.Kill(); nKilled++;
@@ -739,10 +739,10 @@ namespace WatchFile
               catch (Exception e)
               {
                 loSb.Add("外部コマンド\u3000強制終了失敗 " + sInfo + " " + e.Message.Replace("\r\n", " "));
-                b2 = true; nTryed++;
+                bKillFailed = true; nTryed++;
               }
           }
-          if (b1 | b2) { oRun.Exited += oRun_Exited; }
+          if (bRefused | bKillFailed) { oRun.Exited += oRun_Exited; }
           else { loCommand.Remove(oRun); oRun.Dispose(); }
         }
       }
