@@ -713,12 +713,12 @@ namespace WatchFile
     #region ﹟フォームのタイトル表示
     private ToolStripMenuItem AddMenuTitle(ToolStripMenuItem oMi, string sMenu, string sSc, ETitle eTitle)
     {
-      // The low byte of eTitleText holds one exclusive choice (values below cnHistoryMax); bits
+      // The low byte of eTitleText holds one exclusive choice (values below 100); bits
       // above it are independent flags. An empty low byte means no exclusive choice is set.
       bool bEmptyTitle = (eTitleText & (ETitle)0xFF) == 0;
       // Exclusive values are checked when the low byte equals them; value 0 is checked only when
       // the low byte is empty; a flag is checked when all of its bits are set.
-      bool bChecked = (int)eTitle < cnHistoryMax ?
+      bool bChecked = (int)eTitle < 100 ?
           (eTitleText & (ETitle)0xFF) == eTitle : eTitle == 0 ? bEmptyTitle : (eTitleText & eTitle) == eTitle;
       bool bEnabled = true;
       if (eTitle == ETitle.Bracket)
@@ -726,7 +726,7 @@ namespace WatchFile
         // Brackets only apply when a path, name or comment is shown, so the item stays disabled
         // otherwise.
         bEnabled = (eTitleText & (ETitle.Path | ETitle.Name | ETitle.Comment)) != 0;
-      } else if ((int)eTitle >= cnHistoryMax) { bEnabled = !bEmptyTitle; }
+      } else if ((int)eTitle >= 100) { bEnabled = !bEmptyTitle; }
       ToolStripMenuItem oMiCom = AddMenuItem(oMi, sMenu, sSc, bChecked, false, bEnabled);
       oMiCom.Tag = eTitle;
       if (bTipMenuInfo & bEnabled)
@@ -746,7 +746,7 @@ namespace WatchFile
     {
       // Exclusive values replace the low byte and keep the flags; Reset returns to Id, Bracket and
       // Watching; any other flag is toggled with XOR, so a second click undoes the first.
-      return (int)eTitle < cnHistoryMax ? eTitle | (eTitleText & ~(ETitle)0xFF)
+      return (int)eTitle < 100 ? eTitle | (eTitleText & ~(ETitle)0xFF)
           : eTitle == ETitle.Reset ? ETitle.Id | ETitle.Bracket | ETitle.Watching
           : eTitleText ^ eTitle;
     }
