@@ -291,29 +291,29 @@ namespace WatchFile
       {
         // A numeric tag holds the new history limit. Items from that index onward are removed
         // after confirmation.
-        int nb = (int)(Double)oTag;// 数値側の項目
-        int nmx = cmPath.Items.Count;
-        int nDel = nmx - nb;
+        int nNewMax = (int)(Double)oTag;// 数値側の項目
+        int nCount = cmPath.Items.Count;
+        int nDel = nCount - nNewMax;
         if (0 < nDel)
         {
           ((ContextMenuStrip)((ToolStripMenuItem)sender).Tag).Close(); // 最初に Close
-          // The item at index nb is the newest one that will be removed; its date is shown as the
+          // The item at index nNewMax is the newest one that will be removed; its date is shown as the
           // cutoff.
-          DateTime d = ((clHistory)cmPath.Items[nb]).dtDate;
-          bool bSameYear = d.Year == DateTime.Now.Year;
+          DateTime dtCutoff = ((clHistory)cmPath.Items[nNewMax]).dtDate;
+          bool bSameYear = dtCutoff.Year == DateTime.Now.Year;
           // The year is omitted when the cutoff falls in the current year.
           if (MsgBoxA.MBox(string.Format("現在 {0:#,0} 件の履歴があります。\r\n{1:" + (bSameYear ? "M" : "yyyy/MM") + "/dd HH:mm} 以前の古い履歴を削除して {2:#,0} 件にします。"
-            , nmx, d, nb), MsgBoxA.MBBtns.OKCancel) != DialogResult.OK) { return; }
+            , nCount, dtCutoff, nNewMax), MsgBoxA.MBBtns.OKCancel) != DialogResult.OK) { return; }
           for (int i = 0; i < nDel; i++)
           {
             // Removing at the same index repeatedly shifts later items down, so nDel calls remove
-            // everything from nb onward.
-            cmPath.Items.RemoveAt(nb);
+            // everything from nNewMax onward.
+            cmPath.Items.RemoveAt(nNewMax);
           }
           nPathIndex = 0; // 履歴のカーソルを先頭にする
         }
         // The limit is stored even when nothing is deleted, for example when raising it.
-        nHistory = nb;
+        nHistory = nNewMax;
         return;
       }
       #region 履歴 UnKnown パス履歴 メニュー
