@@ -364,13 +364,13 @@ namespace WatchFile
 
     private void TooltipMenuItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
-      object t = e.ClickedItem.Tag;
-      if (t is ETipMenu ett)
+      object oTag = e.ClickedItem.Tag;
+      if (oTag is ETipMenu eTip)
       {
-        eTipMenu = ett;
+        eTipMenu = eTip;
       } else
       {
-        cxToolTip.CheckState = (CheckState)t;
+        cxToolTip.CheckState = (CheckState)oTag;
       }
       SetTip();
     }
@@ -644,28 +644,28 @@ namespace WatchFile
     {
       if (e.ClickedItem is ToolStripSeparator) { return; }
       var oMiSc = (ToolStripMenuItem)e.ClickedItem;
-      object a = oMiSc.Tag;
+      object oTag = oMiSc.Tag;
       //UpDown の値を整数で取得して、共通なら ComboBox は最初の項目、各々なら２番目の項目を選択している
-      if (a is EBufferSize ett)
+      if (oTag is EBufferSize eBuffer)
       {
         // Checked is read before anything changes, so a click on the checked item switches away
         // from its mode. Clicking the checked Common item selects per-kind sizes, and clicking an
         // unchecked Common item selects the common size.
         bool bSetCommon = oMiSc.Checked;
-        bool bCommon = ett == EBufferSize.Common;
+        bool bCommon = eBuffer == EBufferSize.Common;
         bool bNotEach = bCommon != bSetCommon;
         cmBufferSize.SelectedIndex = bNotEach ? 0 : 1;
         // Rebuilds the existing items in place, so the checks and labels follow the new combo
         // selection.
         MenuBufferSize(false, (ToolStripMenuItem)sender);
-      } else if (a is Double)
+      } else if (oTag is Double)
       {
-        int sz = (int)(Double)a;
+        int nSize = (int)(Double)oTag;
         // The parent item's tag is the EBufferSize, and its integer value is used directly as the
         // combo index.
-        int sn = (int)(EBufferSize)((ToolStripMenuItem)sender).Tag;
-        cmBufferSize.SelectedIndex = sn;
-        if (sz == 0)
+        int nIndex = (int)(EBufferSize)((ToolStripMenuItem)sender).Tag;
+        cmBufferSize.SelectedIndex = nIndex;
+        if (nSize == 0)
         {
           oSplitContainer.Panel1Collapsed = false;
           ShowFrWatchFile();
@@ -673,7 +673,7 @@ namespace WatchFile
           ndBufferSize.Focus();
         } else
         {
-          ndBufferSize.Value = sz;
+          ndBufferSize.Value = nSize;
         }
       }
     }
@@ -685,15 +685,15 @@ namespace WatchFile
 
     private void ViewAdjustItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
-      object a = e.ClickedItem.Tag;
-      if (a is EViewAdjust eva)
+      object oTag = e.ClickedItem.Tag;
+      if (oTag is EViewAdjust eva)
       {
         eViewAdjust = eva;
         RtbLastLineFirstCol(rtError, false);
         RtbLastLineFirstCol(rtLog, false);
-      } else if (a is Int32)
+      } else if (oTag is Int32)
       {
-        nViewAdjust = (int)a;
+        nViewAdjust = (int)oTag;
         // An interval of 0 is stored but never applied to the timers, because a timer interval
         // must be positive. Running timers are stopped and restarted so the new interval takes
         // effect.
