@@ -337,8 +337,8 @@ namespace WatchFile
     private ToolStripMenuItem AddMenuTooltip(ToolStripMenuItem oMi, Boolean bMenu)
     {
       //-- 隣接する制御の状態によって既定の状態を反映させる
-      CheckState csThisTip = cxToolTip.CheckState;
-      CheckState eCurTip = bMenu ? (bTipMenuGeneral ? CheckState.Checked : bTipMenuInfo ? CheckState.Indeterminate : CheckState.Unchecked) : csThisTip;
+      CheckState ePageTip = cxToolTip.CheckState;
+      CheckState eCurTip = bMenu ? (bTipMenuGeneral ? CheckState.Checked : bTipMenuInfo ? CheckState.Indeterminate : CheckState.Unchecked) : ePageTip;
       ToolStripMenuItem oMiTip = AddMenuItem(null, oMi, bMenu ? "メニューのツールチップ" : "ツールチップ表示", "T",
           eCurTip, false, true);
       oMiTip.DropDownItemClicked += TooltipMenuItemClicked;
@@ -347,8 +347,8 @@ namespace WatchFile
         ToolStripMenuItem oMiFol = this.AddMenuState(null, oMiTip, "設定ページの設定", "F", eTipMenu, ETipMenu.Follow);
         if (bTipMenuInfo)
         {
-          oMiFol.ToolTipText = "現在の設定は「" + (csThisTip == CheckState.Checked ? "説明も表示する"
-           : csThisTip == CheckState.Unchecked ? "表示しない" : "情報だけ表示する") + "」です。";
+          oMiFol.ToolTipText = "現在の設定は「" + (ePageTip == CheckState.Checked ? "説明も表示する"
+           : ePageTip == CheckState.Unchecked ? "表示しない" : "情報だけ表示する") + "」です。";
         }
         this.AddMenuState(null, oMiTip, "表示しない", "N", eTipMenu, ETipMenu.None);
         this.AddMenuState(null, oMiTip, "情報だけ表示する", "I", eTipMenu, ETipMenu.Info);
@@ -398,16 +398,16 @@ namespace WatchFile
     private void OnIdNameInputClosing(FormClosingEventArgs eArgs, DialogResult eRes)
     {
       if (eRes != DialogResult.OK) { return; }
-      string s = oInputString.sFrom.Trim();
-      string msg = "入力がありません。";
-      if (s != "")
+      string sIdName = oInputString.sFrom.Trim();
+      string sMsg = "入力がありません。";
+      if (sIdName != "")
       {
-        msg = "使用できない文字が含まれているか、長過ぎます。ファイル名に使用できる文字以外は使用できません。長さは 63 文字までです。";
-        if (!bInvalidIdName(s)) { msg = null; }
+        sMsg = "使用できない文字が含まれているか、長過ぎます。ファイル名に使用できる文字以外は使用できません。長さは 63 文字までです。";
+        if (!bInvalidIdName(sIdName)) { sMsg = null; }
       }
-      if (msg != null)
+      if (sMsg != null)
       {
-        MsgBoxA.MBox(msg);
+        MsgBoxA.MBox(sMsg);
         // Cancelling the close keeps the input dialog open so the entry can be corrected.
         eArgs.Cancel = true;
         return;
