@@ -658,7 +658,7 @@ namespace WatchFile
     private uint uConfigNormal;
     private uint uWatchConfig;
 
-    private bool MenuKeepOpen;
+    private bool bMenuKeepOpen;
 
     private enum EWatchItem : int     // 個別監視の FileSystemWatcher の順
     {  File

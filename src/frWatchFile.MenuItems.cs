@@ -188,12 +188,12 @@ namespace WatchFile
             }
             oParent.Tag = eMenu;
             oParent.DropDownItemClicked += SoundItemClicked;
-            // SoundItemClicked sets MenuKeepOpen so that trying out sounds does not close the
+            // SoundItemClicked sets bMenuKeepOpen so that trying out sounds does not close the
             // drop-down; the flag is cleared on each closing attempt so the next one goes through.
             oParent.DropDown.Closing += (sndr, ea) =>
             {
-                ea.Cancel = MenuKeepOpen;
-                MenuKeepOpen = false;
+                ea.Cancel = bMenuKeepOpen;
+                bMenuKeepOpen = false;
             };
 
             // The sound list always occupies the last saSound.Length items; SoundItemClicked
@@ -251,7 +251,7 @@ namespace WatchFile
         private void SoundItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripItem oItem = e.ClickedItem;
-            MenuKeepOpen = true;
+            bMenuKeepOpen = true;
             ToolStripMenuItem? obt = oItem as ToolStripMenuItem;
             if (obt == null) return;
             ToolStripItemCollection oItems = ((ToolStripMenuItem)sender).DropDownItems;
