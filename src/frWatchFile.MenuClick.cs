@@ -461,15 +461,15 @@ namespace WatchFile
       DateTime dtNow = DateTime.Now;
       // Interval is the remaining time to the planned quit, clipped to int.MaxValue ms (about 24.8
       // days); for example +3.5h gives 12,600,000 ms.
-      double nwms = (dtQuitWatchFile - dtNow).TotalMilliseconds;
-      int nSetInterval = nwms < int.MaxValue ? (int)nwms : int.MaxValue;
+      double dRemainMs = (dtQuitWatchFile - dtNow).TotalMilliseconds;
+      int nSetInterval = dRemainMs < int.MaxValue ? (int)dRemainMs : int.MaxValue;
       // A time already past, or zero ms away, quits at once through the tick handler instead of
       // starting the timer.
       if (nSetInterval > 0)
       {
         tmQuit.Interval = nSetInterval;
         tmQuit.Start();
-        LogInfo(string.Format("終了予定日時{0}{1:yyyy/MM/dd HH:mm:ss.f}（{2:#,0.0} 秒後）", "　", dtQuitWatchFile, nwms * 0.001));
+        LogInfo(string.Format("終了予定日時{0}{1:yyyy/MM/dd HH:mm:ss.f}（{2:#,0.0} 秒後）", "　", dtQuitWatchFile, dRemainMs * 0.001));
       }
       else { tmQuit_Tick(tmQuit, null); }
     }
@@ -481,7 +481,7 @@ namespace WatchFile
       {
         oFmMailView = oNewFmMail(oFmMailViewSize, oFmMailViewLoc);
         oFmMailView.TooltipActive = bTipInfo;
-        oFmMailView.SetTooltipLaMsg(ttInfo.GetToolTip((Control)cxSendMail));
+        oFmMailView.SetTooltipLaMsg(ttInfo.GetToolTip(cxSendMail));
         oFmMailView.oDlgHelp = delegate { Program.ShowHelp(29); };
       }
       oFmMailView.ReadOnly = true;
@@ -541,7 +541,7 @@ namespace WatchFile
       {
         // The player thread is created lazily on the first queued sound and is a background
         // thread, so it never keeps the process alive at exit.
-        oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER);
+        oPlaySound = new Thread(new ThreadStart(this.PlaySound), 1024);
         oPlaySound.IsBackground = true;
         oPlaySound.Name = "PlaySound";
         oPlaySound.Start();
@@ -553,7 +553,7 @@ namespace WatchFile
         // A stopped thread only reaches here after its loop has broken out.
         case System.Threading.ThreadState.Stopped:
           bPlaySoundReady = false;
-          oPlaySound = new Thread(new ThreadStart(this.PlaySound), WM_USER) { IsBackground = true, Name = "PlaySound" };
+          oPlaySound = new Thread(new ThreadStart(this.PlaySound), 1024) { IsBackground = true, Name = "PlaySound" };
           oPlaySound.Start();
           return;
         // An awake thread that has found the queue empty is about to sleep, so it is woken as a
@@ -625,8 +625,8 @@ namespace WatchFile
     {
       // Zero means no error and gives an empty string rather than a system message.
       if (nError == 0) return "";
-      StringBuilder oMsg = new StringBuilder(WM_USER);
-      // The buffer holds WM_USER characters; a longer system message is not fully written.
+      StringBuilder oMsg = new StringBuilder(1024);
+      // The buffer holds 1024 characters; a longer system message is not fully written.
       FormatMessage(0x1000u /*FORMAT_MESSAGE_FROM_SYSTEM*/, IntPtr.Zero, (uint)nError, 0u, oMsg, oMsg.Capacity, IntPtr.Zero);
       return oMsg.ToString();
     }
@@ -650,7 +650,7 @@ namespace WatchFile
       oFmMail.Icon = Icon;
       // A zero width means no saved size, so a default size is used and the position is left to
       // Windows.
-      oFmMail.Size = oSize.Width > 0 ? oSize : new Size(cnRtbMaxMin, 300);
+      oFmMail.Size = oSize.Width > 0 ? oSize : new Size(500, 300);
       if (oSize.Width > 0)
       {
         oFmMail.StartPosition = FormStartPosition.Manual; oFmMail.Location = oLoc;
@@ -726,12 +726,12 @@ namespace WatchFile
           // The exit handler is detached first so it does not also remove the process while this
           // loop changes the list; it is attached again for processes that stay listed.
           oRun.Exited -= oRun_Exited;
-          bool b1 = false, b2 = false;
+          bool bRefused = false, bKillFailed = false;
           if (!oRun.CloseMainWindow())
           {
             // Without force, a process that did not accept the close request stays listed and is
             // counted but not killed.
-            if (!bForce) { b1 = true; nTerminate++; }
+            if (!bForce) { bRefused = true; nTerminate++; }
             else try
               {
                 oRun.Kill(); nKilled++;
@@ -739,10 +739,10 @@ namespace WatchFile
               catch (Exception e)
               {
                 loSb.Add("外部コマンド\u3000強制終了失敗 " + sInfo + " " + e.Message.Replace("\r\n", " "));
-                b2 = true; nTryed++;
+                bKillFailed = true; nTryed++;
               }
           }
-          if (b1 | b2) { oRun.Exited += oRun_Exited; }
+          if (bRefused | bKillFailed) { oRun.Exited += oRun_Exited; }
           else { loCommand.Remove(oRun); oRun.Dispose(); }
         }
       }

@@ -59,15 +59,15 @@ namespace WatchFile
         }
         private void DebugItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            const string smcm = "Cmd を Debug する";
-            const string smdbug = "Mail を Debug する";
-            const string smhoukoku = "MailCompleted(Success)";
-            const string smhoukoku1 = "MailCompleted(Error)";
-            const string smhoukoku2 = "MailCompleted(Cancel)";
+            const string sMenuDebugCmd = "Cmd を Debug する";
+            const string sMenuDebugMail = "Mail を Debug する";
+            const string sMenuMailSuccess = "MailCompleted(Success)";
+            const string sMenuMailError = "MailCompleted(Error)";
+            const string sMenuMailCancel = "MailCompleted(Cancel)";
 
             // Menu から呼んだ時の動作
             string sMenu = sMenuClicked(e);
-            if (sMenu == smcm || sMenu == smdbug)
+            if (sMenu == sMenuDebugCmd || sMenu == sMenuDebugMail)
             {
                 // Only the mail entry starts with 'M', which tells the two toggle entries apart.
                 if (sMenu[0] == 'M')
@@ -79,12 +79,12 @@ namespace WatchFile
                     SetTabTextOnAll();
                 SetBtFileAndFolder();
             }
-            else if (sMenu == smhoukoku || sMenu == smhoukoku1 || sMenu == smhoukoku2)
+            else if (sMenu == sMenuMailSuccess || sMenu == sMenuMailError || sMenu == sMenuMailCancel)
             {
                 // Feeds MailCompleted a synthetic result so the success, error and cancel paths
                 // can be exercised without sending.
-                System.Exception? ex = sMenu == smhoukoku1 ? new System.Exception("DebugItemClicked(): Error") : null;
-                var eMail = new AsyncCompletedEventArgs(ex, sMenu == smhoukoku2, null);
+                System.Exception? ex = sMenu == sMenuMailError ? new System.Exception("DebugItemClicked(): Error") : null;
+                var eMail = new AsyncCompletedEventArgs(ex, sMenu == sMenuMailCancel, null);
                 MailCompleted(oSmtpClient, eMail);
             }
         }
@@ -131,16 +131,16 @@ namespace WatchFile
             bool bEnable = (oCt != null ? oCt.Items.Count : oMi.DropDownItems.Count) != 0;
             ToolStripMenuItem obt = AddMenuItem(oCt, oMi, "[ファイル][フォルダ]切替", "X", false, bEnable);
             obt.CheckState = eCmdMailBt; obt.DropDownItemClicked += CmdMailBtItemClicked;
-            ToolStripMenuItem menu =
+            ToolStripMenuItem oMiItem =
             AddMenuItem(obt, "切り替えない", "N", eCmdMailBt == CheckState.Unchecked, false, true);
-            menu.Tag = CheckState.Unchecked;
-            menu =
+            oMiItem.Tag = CheckState.Unchecked;
+            oMiItem =
             AddMenuItem(obt, "監視時切り替える", "W", eCmdMailBt == CheckState.Indeterminate, false, true);
-            menu.Tag = CheckState.Indeterminate;
-            menu =
+            oMiItem.Tag = CheckState.Indeterminate;
+            oMiItem =
             AddMenuItem(obt, "切り替える", "S", eCmdMailBt == CheckState.Checked, false, true);
-            menu.Tag = CheckState.Checked;
-            if (bTipMenuGeneral) menu.ToolTipText = "ボタンを[コマンド][メール]に切り替えます。";
+            oMiItem.Tag = CheckState.Checked;
+            if (bTipMenuGeneral) oMiItem.ToolTipText = "ボタンを[コマンド][メール]に切り替えます。";
         }
         /// <summary>
         /// Builds a sound sub-menu for the given context and returns its parent item, or null for
@@ -152,8 +152,8 @@ namespace WatchFile
             ContextMenuStrip? oCMenu = oMenu as ContextMenuStrip;
             ToolStripMenuItem? oTMenu = oMenu as ToolStripMenuItem;
             ToolStripMenuItem oParent;
-            bool bTrue = bSoundRequired(sCurrent);
-            string sGetSound = bTrue ? sCurrent : sCurrent == "" ? "" : sCurrent.Substring(1);
+            bool bSoundOn = bSoundRequired(sCurrent);
+            string sGetSound = bSoundOn ? sCurrent : sCurrent == "" ? "" : sCurrent.Substring(1);
             switch (eMenu)
             {
                 case ESoundMenu.Detect:
@@ -179,21 +179,21 @@ namespace WatchFile
                     AddMenuItem(oParent, "情報も通知する", "$", eErrorSound == CheckState.Checked, false, bEnable).Tag = sErrorSound;
                     break;
                 case ESoundMenu.ViewCmd: case ESoundMenu.ViewMail:
-                    oParent = AddMenuItem(oTMenu, "確認時に音で通知", "B", bTrue, false, bEnable);
+                    oParent = AddMenuItem(oTMenu, "確認時に音で通知", "B", bSoundOn, false, bEnable);
                     // Toggling this item swaps between the plain name and the '!'-marked name, so
                     // the tag holds the opposite of the current state.
-                    AddMenuItem(oParent, "通知する", "!", bTrue, false, bEnable).Tag = bTrue ? "!" + sCurrent : sGetSound;
+                    AddMenuItem(oParent, "通知する", "!", bSoundOn, false, bEnable).Tag = bSoundOn ? "!" + sCurrent : sGetSound;
                     break;
                 default: return null;
             }
             oParent.Tag = eMenu;
             oParent.DropDownItemClicked += SoundItemClicked;
-            // SoundItemClicked sets MenuKeepOpen so that trying out sounds does not close the
+            // SoundItemClicked sets bMenuKeepOpen so that trying out sounds does not close the
             // drop-down; the flag is cleared on each closing attempt so the next one goes through.
             oParent.DropDown.Closing += (sndr, ea) =>
             {
-                ea.Cancel = MenuKeepOpen;
-                MenuKeepOpen = false;
+                ea.Cancel = bMenuKeepOpen;
+                bMenuKeepOpen = false;
             };
 
             // The sound list always occupies the last saSound.Length items; SoundItemClicked
@@ -205,7 +205,7 @@ namespace WatchFile
                 ToolStripMenuItem obt = AddMenuItem(oParent, sSound, sSck(j), false, false, bEnable);
                 // The matching sound shows Checked when enabled and Indeterminate when stored with
                 // the '!' mark.
-                obt.CheckState = sSound != sGetSound ? CheckState.Unchecked : bTrue ? CheckState.Checked : CheckState.Indeterminate;
+                obt.CheckState = sSound != sGetSound ? CheckState.Unchecked : bSoundOn ? CheckState.Checked : CheckState.Indeterminate;
                 // For detection sounds the tag carries the '!' mark whenever cxPlaySound is
                 // unchecked, so choosing a sound keeps the switch state.
                 obt.Tag = eMenu == ESoundMenu.Detect ? cxPlaySound.Checked ? sSound : "!" + sSound : sSound;
@@ -251,7 +251,7 @@ namespace WatchFile
         private void SoundItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripItem oItem = e.ClickedItem;
-            MenuKeepOpen = true;
+            bMenuKeepOpen = true;
             ToolStripMenuItem? obt = oItem as ToolStripMenuItem;
             if (obt == null) return;
             ToolStripItemCollection oItems = ((ToolStripMenuItem)sender).DropDownItems;
@@ -352,18 +352,18 @@ namespace WatchFile
         /// Adds one item per value in daMenu, checked where its formatted text equals the current
         /// value's. If the current value matches no entry, an extra checked "C" item carrying
         /// dCurrent is inserted before the first larger value, or appended at the end. Returns the
-        /// checked item, or null when daMenu is empty and… never, since the trailing add always
-        /// sets it.
+        /// checked item, which always exists, since the current value is added when no entry
+        /// matches it.
         /// </summary>
         private ToolStripMenuItem? AddMenuNumbers(ToolStripMenuItem oSub, double[] daMenu, double dCurrent, string sUnit, 
             string sFormat = "#,0", bool[]? baEnable = null)
         {
             ToolStripMenuItem? oCMenu = null; // Selected 返値
             // A format of "Lucid,border,mode" switches to sLucidSize; the second and third fields
-            // are parsed as ints and missing ones keep WM_USER and 1. A non-numeric field makes
+            // are parsed as ints and missing ones keep 1024 and 1. A non-numeric field makes
             // int.Parse throw.
             bool bLucid = sFormat.StartsWith("Lucid");
-            int nTBorder = WM_USER; int nUMode = 1;
+            int nTBorder = 1024; int nUMode = 1;
             if (bLucid)
             {
                 string[] sSplit = sFormat.Split(',');
@@ -596,8 +596,8 @@ namespace WatchFile
             // non-null oCt wins, otherwise oMi must be non-null. The optional separator is added
             // first so it sits directly above the new item.
             ToolStripMenuItem obt = new();
-            bool bNull = oCt != null;
-            if (bSep) (bNull ? oCt!.Items : oMi!.DropDownItems).Add(new ToolStripSeparator());
+            bool bContext = oCt != null;
+            if (bSep) (bContext ? oCt!.Items : oMi!.DropDownItems).Add(new ToolStripSeparator());
             string sSub = sMenu;
             // A trailing "..." is taken off, the access key appended, and "..." put back, so
             // "Save..." with key "S" becomes "Save(&S)..." rather than "Save...(&S)".
@@ -610,7 +610,7 @@ namespace WatchFile
             obt.Text = sSub;
             obt.CheckState = eState;
             obt.Enabled = bEnable;
-            (bNull ? oCt!.Items : oMi!.DropDownItems).Add(obt);
+            (bContext ? oCt!.Items : oMi!.DropDownItems).Add(obt);
             return obt;
         }
     }

@@ -291,29 +291,29 @@ namespace WatchFile
       {
         // A numeric tag holds the new history limit. Items from that index onward are removed
         // after confirmation.
-        int nb = (int)(Double)oTag;// 数値側の項目
-        int nmx = cmPath.Items.Count;
-        int nDel = nmx - nb;
+        int nNewMax = (int)(Double)oTag;// 数値側の項目
+        int nCount = cmPath.Items.Count;
+        int nDel = nCount - nNewMax;
         if (0 < nDel)
         {
           ((ContextMenuStrip)((ToolStripMenuItem)sender).Tag).Close(); // 最初に Close
-          // The item at index nb is the newest one that will be removed; its date is shown as the
+          // The item at index nNewMax is the newest one that will be removed; its date is shown as the
           // cutoff.
-          DateTime d = ((clHistory)cmPath.Items[nb]).dtDate;
-          bool bSameYear = d.Year == DateTime.Now.Year;
+          DateTime dtCutoff = ((clHistory)cmPath.Items[nNewMax]).dtDate;
+          bool bSameYear = dtCutoff.Year == DateTime.Now.Year;
           // The year is omitted when the cutoff falls in the current year.
           if (MsgBoxA.MBox(string.Format("現在 {0:#,0} 件の履歴があります。\r\n{1:" + (bSameYear ? "M" : "yyyy/MM") + "/dd HH:mm} 以前の古い履歴を削除して {2:#,0} 件にします。"
-            , nmx, d, nb), MsgBoxA.MBBtns.OKCancel) != DialogResult.OK) { return; }
+            , nCount, dtCutoff, nNewMax), MsgBoxA.MBBtns.OKCancel) != DialogResult.OK) { return; }
           for (int i = 0; i < nDel; i++)
           {
             // Removing at the same index repeatedly shifts later items down, so nDel calls remove
-            // everything from nb onward.
-            cmPath.Items.RemoveAt(nb);
+            // everything from nNewMax onward.
+            cmPath.Items.RemoveAt(nNewMax);
           }
           nPathIndex = 0; // 履歴のカーソルを先頭にする
         }
         // The limit is stored even when nothing is deleted, for example when raising it.
-        nHistory = nb;
+        nHistory = nNewMax;
         return;
       }
       #region 履歴 UnKnown パス履歴 メニュー
@@ -337,8 +337,8 @@ namespace WatchFile
     private ToolStripMenuItem AddMenuTooltip(ToolStripMenuItem oMi, Boolean bMenu)
     {
       //-- 隣接する制御の状態によって既定の状態を反映させる
-      CheckState csThisTip = cxToolTip.CheckState;
-      CheckState eCurTip = bMenu ? (bTipMenuGeneral ? CheckState.Checked : bTipMenuInfo ? CheckState.Indeterminate : CheckState.Unchecked) : csThisTip;
+      CheckState ePageTip = cxToolTip.CheckState;
+      CheckState eCurTip = bMenu ? (bTipMenuGeneral ? CheckState.Checked : bTipMenuInfo ? CheckState.Indeterminate : CheckState.Unchecked) : ePageTip;
       ToolStripMenuItem oMiTip = AddMenuItem(null, oMi, bMenu ? "メニューのツールチップ" : "ツールチップ表示", "T",
           eCurTip, false, true);
       oMiTip.DropDownItemClicked += TooltipMenuItemClicked;
@@ -347,8 +347,8 @@ namespace WatchFile
         ToolStripMenuItem oMiFol = this.AddMenuState(null, oMiTip, "設定ページの設定", "F", eTipMenu, ETipMenu.Follow);
         if (bTipMenuInfo)
         {
-          oMiFol.ToolTipText = "現在の設定は「" + (csThisTip == CheckState.Checked ? "説明も表示する"
-           : csThisTip == CheckState.Unchecked ? "表示しない" : "情報だけ表示する") + "」です。";
+          oMiFol.ToolTipText = "現在の設定は「" + (ePageTip == CheckState.Checked ? "説明も表示する"
+           : ePageTip == CheckState.Unchecked ? "表示しない" : "情報だけ表示する") + "」です。";
         }
         this.AddMenuState(null, oMiTip, "表示しない", "N", eTipMenu, ETipMenu.None);
         this.AddMenuState(null, oMiTip, "情報だけ表示する", "I", eTipMenu, ETipMenu.Info);
@@ -364,13 +364,13 @@ namespace WatchFile
 
     private void TooltipMenuItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
-      object t = e.ClickedItem.Tag;
-      if (t is ETipMenu ett)
+      object oTag = e.ClickedItem.Tag;
+      if (oTag is ETipMenu eTip)
       {
-        eTipMenu = ett;
+        eTipMenu = eTip;
       } else
       {
-        cxToolTip.CheckState = (CheckState)t;
+        cxToolTip.CheckState = (CheckState)oTag;
       }
       SetTip();
     }
@@ -398,16 +398,16 @@ namespace WatchFile
     private void OnIdNameInputClosing(FormClosingEventArgs eArgs, DialogResult eRes)
     {
       if (eRes != DialogResult.OK) { return; }
-      string s = oInputString.sFrom.Trim();
-      string msg = "入力がありません。";
-      if (s != "")
+      string sIdName = oInputString.sFrom.Trim();
+      string sMsg = "入力がありません。";
+      if (sIdName != "")
       {
-        msg = "使用できない文字が含まれているか、長過ぎます。ファイル名に使用できる文字以外は使用できません。長さは 63 文字までです。";
-        if (!bInvalidIdName(s)) { msg = null; }
+        sMsg = "使用できない文字が含まれているか、長過ぎます。ファイル名に使用できる文字以外は使用できません。長さは 63 文字までです。";
+        if (!bInvalidIdName(sIdName)) { sMsg = null; }
       }
-      if (msg != null)
+      if (sMsg != null)
       {
-        MsgBoxA.MBox(msg);
+        MsgBoxA.MBox(sMsg);
         // Cancelling the close keeps the input dialog open so the entry can be corrected.
         eArgs.Cancel = true;
         return;
@@ -644,28 +644,28 @@ namespace WatchFile
     {
       if (e.ClickedItem is ToolStripSeparator) { return; }
       var oMiSc = (ToolStripMenuItem)e.ClickedItem;
-      object a = oMiSc.Tag;
+      object oTag = oMiSc.Tag;
       //UpDown の値を整数で取得して、共通なら ComboBox は最初の項目、各々なら２番目の項目を選択している
-      if (a is EBufferSize ett)
+      if (oTag is EBufferSize eBuffer)
       {
         // Checked is read before anything changes, so a click on the checked item switches away
         // from its mode. Clicking the checked Common item selects per-kind sizes, and clicking an
         // unchecked Common item selects the common size.
         bool bSetCommon = oMiSc.Checked;
-        bool bCommon = ett == EBufferSize.Common;
+        bool bCommon = eBuffer == EBufferSize.Common;
         bool bNotEach = bCommon != bSetCommon;
         cmBufferSize.SelectedIndex = bNotEach ? 0 : 1;
         // Rebuilds the existing items in place, so the checks and labels follow the new combo
         // selection.
         MenuBufferSize(false, (ToolStripMenuItem)sender);
-      } else if (a is Double)
+      } else if (oTag is Double)
       {
-        int sz = (int)(Double)a;
+        int nSize = (int)(Double)oTag;
         // The parent item's tag is the EBufferSize, and its integer value is used directly as the
         // combo index.
-        int sn = (int)(EBufferSize)((ToolStripMenuItem)sender).Tag;
-        cmBufferSize.SelectedIndex = sn;
-        if (sz == 0)
+        int nIndex = (int)(EBufferSize)((ToolStripMenuItem)sender).Tag;
+        cmBufferSize.SelectedIndex = nIndex;
+        if (nSize == 0)
         {
           oSplitContainer.Panel1Collapsed = false;
           ShowFrWatchFile();
@@ -673,7 +673,7 @@ namespace WatchFile
           ndBufferSize.Focus();
         } else
         {
-          ndBufferSize.Value = sz;
+          ndBufferSize.Value = nSize;
         }
       }
     }
@@ -685,15 +685,15 @@ namespace WatchFile
 
     private void ViewAdjustItemClicked(object sender, ToolStripItemClickedEventArgs e)
     {
-      object a = e.ClickedItem.Tag;
-      if (a is EViewAdjust eva)
+      object oTag = e.ClickedItem.Tag;
+      if (oTag is EViewAdjust eva)
       {
         eViewAdjust = eva;
         RtbLastLineFirstCol(rtError, false);
         RtbLastLineFirstCol(rtLog, false);
-      } else if (a is Int32)
+      } else if (oTag is Int32)
       {
-        nViewAdjust = (int)a;
+        nViewAdjust = (int)oTag;
         // An interval of 0 is stored but never applied to the timers, because a timer interval
         // must be positive. Running timers are stopped and restarted so the new interval takes
         // effect.
@@ -713,12 +713,12 @@ namespace WatchFile
     #region ﹟フォームのタイトル表示
     private ToolStripMenuItem AddMenuTitle(ToolStripMenuItem oMi, string sMenu, string sSc, ETitle eTitle)
     {
-      // The low byte of eTitleText holds one exclusive choice (values below cnHistoryMax); bits
+      // The low byte of eTitleText holds one exclusive choice (values below 100); bits
       // above it are independent flags. An empty low byte means no exclusive choice is set.
       bool bEmptyTitle = (eTitleText & (ETitle)0xFF) == 0;
       // Exclusive values are checked when the low byte equals them; value 0 is checked only when
       // the low byte is empty; a flag is checked when all of its bits are set.
-      bool bChecked = (int)eTitle < cnHistoryMax ?
+      bool bChecked = (int)eTitle < 100 ?
           (eTitleText & (ETitle)0xFF) == eTitle : eTitle == 0 ? bEmptyTitle : (eTitleText & eTitle) == eTitle;
       bool bEnabled = true;
       if (eTitle == ETitle.Bracket)
@@ -726,7 +726,7 @@ namespace WatchFile
         // Brackets only apply when a path, name or comment is shown, so the item stays disabled
         // otherwise.
         bEnabled = (eTitleText & (ETitle.Path | ETitle.Name | ETitle.Comment)) != 0;
-      } else if ((int)eTitle >= cnHistoryMax) { bEnabled = !bEmptyTitle; }
+      } else if ((int)eTitle >= 100) { bEnabled = !bEmptyTitle; }
       ToolStripMenuItem oMiCom = AddMenuItem(oMi, sMenu, sSc, bChecked, false, bEnabled);
       oMiCom.Tag = eTitle;
       if (bTipMenuInfo & bEnabled)
@@ -746,7 +746,7 @@ namespace WatchFile
     {
       // Exclusive values replace the low byte and keep the flags; Reset returns to Id, Bracket and
       // Watching; any other flag is toggled with XOR, so a second click undoes the first.
-      return (int)eTitle < cnHistoryMax ? eTitle | (eTitleText & ~(ETitle)0xFF)
+      return (int)eTitle < 100 ? eTitle | (eTitleText & ~(ETitle)0xFF)
           : eTitle == ETitle.Reset ? ETitle.Id | ETitle.Bracket | ETitle.Watching
           : eTitleText ^ eTitle;
     }
