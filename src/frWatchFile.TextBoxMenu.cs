@@ -37,7 +37,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 	bool bEnabled = oControl.Enabled;
 	ToolStripMenuItem oMi;
 
-	if( (Control)oControl == cmPath ) {
+	if( oControl == cmPath ) {
 		if( bCmdMailBt() )  AddMenuItem(oMenu, "フォルダを選択する", "F", false, false, bEnabled);
 
 		AddMenuItem(oMenu, "監視設定も呼び出す", "W", bRestoreConfig, false, bEnabled);
@@ -60,7 +60,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		}
 		AddMenuItem(oMenu, "監視履歴を全て消去する", "S", false, false, bEnabled && cmPath.Items.Count > 0);
 	}
-	if( (Control)oControl == tbName ) {
+	if( oControl == tbName ) {
 		if( bCmdMailBt() )  AddMenuItem(oMenu, "ファイルを選択する", "F", false, false, bEnabled && !bWatching);
 
 		// The regex mode can only be switched while nothing is being watched.
@@ -137,12 +137,12 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 			}
 		}
 	}
-	else if( (Control)oControl == rtLog || (Control)oControl == rtError ) {
+	else if( oControl == rtLog || oControl == rtError ) {
 
 		if( ePathMenu != EPathMenu.None )
 			AddMenuDetectedPath(oMenu, (RichTextBox)oControl);
 
-		if( (Control)oControl == rtLog ) {
+		if( oControl == rtLog ) {
 			AddMenuLogSeparate(oMenu, null, "B");
 		}
 
@@ -191,7 +191,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		AddMenuClearIconError(null, oMiErrorIcon, "エラーを解除する", "C");
 		AddMenuErrorIconClearTime(oMiErrorIcon, "時間経過で解除", "T");
 
-		if( (Control)oControl == rtLog ) {
+		if( oControl == rtLog ) {
 			if( bLogStopUse )  AddMenuLogStop(oMenu, null, false);
 		}
 
@@ -200,7 +200,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 				!rtLog.ReadOnly, false, true).ToolTipText = "bDevEnv専用Menu";
 		}
 	}
-	if( (Control)oControl == tbLogFile ) {
+	if( oControl == tbLogFile ) {
 		AddMenuLogFile(oMenu, null, false, true, false);
 
 		ToolStripMenuItem oMiHeader = AddMenuItem(oMenu, "日付などの変数記入", "W", false, true, bEnabled);
@@ -236,7 +236,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 	bool bPaste = sClipboard != "" && bEditable;
 	bool bLogFile = oControl == tbRunCmd || oControl == tbRunArg;
 	if( bLogFile || oFmMail != null && (oControl == oFmMail.tbFrom || oControl == oFmMail.tbReplyTo
-																	|| oControl == oFmMail.tbTo || oControl == oFmMail.tbSubject || (Control)oControl == oFmMail.rtBody) ) {
+																	|| oControl == oFmMail.tbTo || oControl == oFmMail.tbSubject || oControl == oFmMail.rtBody) ) {
 		TextBoxBase oTextBox = (TextBoxBase)oControl;
 
 		bDeselect = bEnabled && !oTextBox.ReadOnly
@@ -279,7 +279,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		oMiHeader.Tag = false;  // to distinguish from 記入変数.
 		int nCount = 0;
 		foreach( KeyValuePair<string,string> cEnv in SortedEnv() ) {
-			oMi = AddMenuItem(oMiHeader, cEnv.Key.ToString(), sSck(nCount++), false, false, bDeselect);
+			oMi = AddMenuItem(oMiHeader, cEnv.Key, sSck(nCount++), false, false, bDeselect);
 			oMi.Tag = oControl;
 			if( bTipMenuInfo ) {
 				string sValue = cEnv.Value;
