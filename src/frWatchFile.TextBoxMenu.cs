@@ -148,10 +148,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 
 		CheckState cs = eRtError == ERtError.Hide ? CheckState.Unchecked :
 			eRtError == ERtError.Auto ? CheckState.Indeterminate : CheckState.Checked;
-		AddMenuItem(oMenu, null, "エラー表示", "V", cs, false, true);
-		// The overload with a CheckState does not return the item it adds, so the item is taken as
-		// the last one in the menu.
-		ToolStripMenuItem oMiHeader = (ToolStripMenuItem)oMenu.Items[oMenu.Items.Count-1];
+		ToolStripMenuItem oMiHeader = AddMenuItem(oMenu, null, "エラー表示", "V", cs, false, true);
 		oMiHeader.DropDownItemClicked += RtErrorItemClicked;
 		// When the height is -999 or -1000, the display and height choices are disabled.
 		bool bSection = nRtErrorHeight > -999;
