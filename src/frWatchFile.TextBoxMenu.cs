@@ -15,9 +15,9 @@ public partial class frWatchFile : Form
 
 private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Control oControl) {
 	bool bDeselect, bCopy, bCopyAll, bEditable;
-	string sPasteString, sSelectedText;
+	string sAllText, sSelectedText;
 	if( !bGetControlSelection(oControl, out bCopy, out bCopyAll, out sSelectedText, false,
-		out sPasteString, out bEditable) )
+		out sAllText, out bEditable) )
 	{
 		// If no selection state can be read from the control, the menu is not shown.
 		e.Cancel = true;
@@ -64,9 +64,9 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		if( bCmdMailBt() )  AddMenuItem(oMenu, "ファイルを選択する", "F", false, false, bEnabled && !bWatching);
 
 		// The regex mode can only be switched while nothing is being watched.
-		bool bReadOnly = !bWatching;
-		oMi = AddMenuItem(oMenu, "正規表現で対象を指定する", "G", bRegex, false, bReadOnly);
-		if( bTipMenuGeneral & bReadOnly && !bRegex ) {
+		bool bSwitchable = !bWatching;
+		oMi = AddMenuItem(oMenu, "正規表現で対象を指定する", "G", bRegex, false, bSwitchable);
+		if( bTipMenuGeneral & bSwitchable && !bRegex ) {
 			oMi.ToolTipText = "有効にするとメニュー項目も増えます。";
 		}
 		if( bRegex ) {
@@ -80,30 +80,30 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 			}
 		}
 		bDeselect = bEnabled && bAllowSet && bWatching;  // 以下 bDeselect
-		string sWatchTag = null;
+		string sApplyTip = null;
 		if( bDeselect ) {
-			string sNewName = null, sNewPattern, sFolderPath, sFilePath;
-			bDeselect = bReadNameInput(bRegex, ref sNewName, out sNewPattern, out sFolderPath,
-				out sFilePath, out sWatchTag);
+			string sNewName = null, sNewPattern, sNewDeselect, sNewComment;
+			bDeselect = bReadNameInput(bRegex, ref sNewName, out sNewPattern, out sNewDeselect,
+				out sNewComment, out sApplyTip);
 			if( bDeselect ) {
 				// Applying a name identical to the one being watched would change nothing, so that
 				// item is disabled and the tip says why.
 				if( sNewName == sWatchName ) {
-					sWatchTag = "既に設定済み" + (bRegex ? csRegexMark : csNotRegexMark) + "と同じです。";
+					sApplyTip = "既に設定済み" + (bRegex ? csRegexMark : csNotRegexMark) + "と同じです。";
 					bDeselect = false;
 				}
 				else if( !bRegex && sNewPattern != sPattern ) {
-					sWatchTag = "「" + laName.Text + "」の場合、監視中に変更できるのはコメントだけです。";
+					sApplyTip = "「" + laName.Text + "」の場合、監視中に変更できるのはコメントだけです。";
 					bDeselect = false;
 				}
-				else  sWatchTag = "[Enter] 入力でも適用します。"
+				else  sApplyTip = "[Enter] 入力でも適用します。"
 					+ "\r\n([Escape] で元に戻し、[↓][↑] では履歴を呼び出します。)"
 					+ "\r\n(注意) サマリの値はリセットしません。";
 			}
 		}
 		if( bWatching && bAllowSet ) {
 			oMi = AddMenuItem(oMenu, (bRegex ? csRegexMark : "名前のコメント") + "変更を適用する", "L", false, false, bDeselect);
-			if( bTipMenuGeneral )  oMi.ToolTipText = sWatchTag;
+			if( bTipMenuGeneral )  oMi.ToolTipText = sApplyTip;
 		}
 
 		if( bRegex ) {
@@ -231,13 +231,13 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		}
 	}
 	bool bPaste = sClipboard != "" && bEditable;
-	bool bLogFile = oControl == tbRunCmd || oControl == tbRunArg;
-	if( bLogFile || oFmMail != null && (oControl == oFmMail.tbFrom || oControl == oFmMail.tbReplyTo
+	bool bCmdBox = oControl == tbRunCmd || oControl == tbRunArg;
+	if( bCmdBox || oFmMail != null && (oControl == oFmMail.tbFrom || oControl == oFmMail.tbReplyTo
 																	|| oControl == oFmMail.tbTo || oControl == oFmMail.tbSubject || oControl == oFmMail.rtBody) ) {
 		TextBoxBase oTextBox = (TextBoxBase)oControl;
 
 		bDeselect = bEnabled && !oTextBox.ReadOnly
-			&& ( bLogFile || oFmMail != null && oTextBox == oFmMail.tbSubject || oFmMail != null && oTextBox == oFmMail.rtBody );
+			&& ( bCmdBox || oFmMail != null && oTextBox == oFmMail.tbSubject || oFmMail != null && oTextBox == oFmMail.rtBody );
 
 		ToolStripMenuItem oMiHeader;
 		oMiHeader = AddMenuItem(oMenu, "WatchFile 変数記入", "W", false, false, bDeselect);
@@ -247,7 +247,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		// A subject line or command field only accepts the variables whose indices are in
 		// naDeselectList. Those indices must be in ascending order, because nCheckList only moves
 		// forward when an index matches.
-		int[] nDeselectList = !bLogFile && (oFmMail == null || oTextBox != oFmMail.tbSubject)
+		int[] nDeselectList = !bCmdBox && (oFmMail == null || oTextBox != oFmMail.tbSubject)
 			? null : naDeselectList;
 		for( int cnt = 0; cnt < saKey.Length; ++cnt ) {
 			bool bEachEnabled = bDeselect;
@@ -562,8 +562,8 @@ private void AddMenuLogFile(ContextMenuStrip oMenu, ToolStripMenuItem oMi, bool 
 		string sMi = sOpenLog == null ? "記録ファイルはメモ帳で開く" : "記録ファイルは指定アプリで開く";
 		oMiAdd = AddMenuItem(cNull, oMi, sMi, "M", bUseNotepad, true, true);
 		if( bTip && sOpenLog != null ) {
-			string sFullPath = Path.GetFileName(sOpenLog);
-			oMiAdd.ToolTipText = bTipMenuGeneral ? sFullPath + "\r\n解除すると関連付けられたアプリで開きます。" : sFullPath;
+			string sOpenLogName = Path.GetFileName(sOpenLog);
+			oMiAdd.ToolTipText = bTipMenuGeneral ? sOpenLogName + "\r\n解除すると関連付けられたアプリで開きます。" : sOpenLogName;
 		}
 
 		sMi = sOpenLog == null ? "開くアプリを指定する" : "開くアプリを変更する";
