@@ -75,8 +75,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 			bDeselect = bEnabled && bRegex;
 			oMi = AddMenuItem(oMenu, "正規表現メモを表示する", "S", bTipRecall, false, bDeselect);
 			if( bTipMenuGeneral && !bTipRecall ) {
-				oMi.ToolTipText = "[Tab] 入力などフォーカスが外れるまで\r\n最長 "
-					+ 10.ToString("#,0") + " 分間表示します。";
+				oMi.ToolTipText = "[Tab] 入力などフォーカスが外れるまで\r\n最長 10 分間表示します。";
 			}
 		}
 		bDeselect = bEnabled && bAllowSet && bWatching;  // 以下 bDeselect
