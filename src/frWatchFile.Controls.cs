@@ -1254,9 +1254,9 @@ namespace WatchFile
 
 				// Rounding can place the target more than one step ahead (for example 26 s elapsed
 				// rounds to 3, plus 1 gives 40 s), so the interval is clamped to one full step.
-				if( nInterval > (dDeltaSeconds*1000) )
+				if( nInterval > (dDeltaSeconds*cnLogOneLine) )
 				{
-					nInterval = (int)(dDeltaSeconds*1000);
+					nInterval = (int)(dDeltaSeconds*cnLogOneLine);
 				}
 
 				tmDelta.Interval = nInterval;
