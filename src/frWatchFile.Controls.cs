@@ -1275,7 +1275,7 @@ namespace WatchFile
 
 				// Only the first 16 counters are summed into the total held in slot 16, so naDelta
 				// needs at least 17 entries.
-				if( nIndex < 16 )
+				if( nIndex < (int)EType.Total )
 				{
 					nTotal += naDelta[nIndex];
 				}
@@ -1285,7 +1285,7 @@ namespace WatchFile
 				naPrev[nIndex] = naDetect[nIndex];
 			}
 
-			naDelta[16] = nTotal;
+			naDelta[(int)EType.Total] = nTotal;
 
 			bDelta = true;
 
@@ -1304,7 +1304,7 @@ namespace WatchFile
 
 					for( int nIndex=0 ; nIndex<nLength ; nIndex++ )
 					{
-						if( nIndex != 16 )
+						if( nIndex != (int)EType.Total )
 						{
 							oS.Append( "\t"+saType[nIndex] );
 						}
@@ -1318,7 +1318,7 @@ namespace WatchFile
 
 				for( int nIndex=0 ; nIndex<nLength ; nIndex++ )
 				{
-					if( nIndex != 16 )
+					if( nIndex != (int)EType.Total )
 					{
 						oS.Append( "\t"+naDelta[nIndex].ToString() );
 					}
