@@ -1415,7 +1415,7 @@ namespace WatchFile
 			bool		bFolder = (cmPath.Text.Trim() != "");
 			// The low 12 bits of the watch configuration select what is watched; with none set and
 			// not watching, starting is disabled.
-			bool		bConfig = ((bWatching?uWatchConfig:uConfig) & 0x0FFFu) != 0;
+			bool		bConfig = ((bWatching?uWatchConfig:uConfig) & (uint)EConfig.AllItem) != 0;
 			bool		bEnabled = (bWatching || (bFolder && bConfig));
 			var			oMenu = AddMenuItem( oMi==null ? oCt : null, oMi, sMenu, "W", false, false, bEnabled );
 			oMenu.Tag = oCt;
