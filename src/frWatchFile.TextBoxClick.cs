@@ -42,7 +42,7 @@ namespace WatchFile
                 // the selection cannot be read, the click is ignored.
                 if (!bGetControlSelection(oControl, out bool bSelected, out bool bAll,
                                               out sSelect, sClicked == csMenuCopyAll,
-                                              out sAll, out bool bURL))
+                                              out sAll, out bool bEditable))
                     return;
             }
 
