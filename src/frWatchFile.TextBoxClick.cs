@@ -787,12 +787,12 @@ namespace WatchFile
                     // The remaining inhibit time is the setting minus the time since the last run.
                     // For example, 30 s with 12.5 s elapsed gives 17500 ms. If 10 ms or less
                     // remains, the timer is not restarted.
-                    double nMSec = oCmdStgs.nCmdInhibit * 1000d - (DateTime.Now - dtInhRunCmd).TotalMilliseconds;
-                    if (nMSec > 10)
+                    double dMSec = oCmdStgs.nCmdInhibit * 1000d - (DateTime.Now - dtInhRunCmd).TotalMilliseconds;
+                    if (dMSec > 10)
                     {
                         // The cast to int is safe only while the inhibit setting stays below about
                         // 24 days.
-                        tmCmdInhibit.Interval = (int)nMSec;
+                        tmCmdInhibit.Interval = (int)dMSec;
                         tmCmdInhibit.Start();
                     }
                 }
@@ -984,10 +984,10 @@ namespace WatchFile
                 {
                     // Same remaining-time calculation as for the command inhibit timer, based on
                     // the time of the last mail.
-                    double nMSec = oMailStgs.nMailInhibit * 1000d - (DateTime.Now - dtInhMail).TotalMilliseconds;
-                    if (nMSec > 10)
+                    double dMSec = oMailStgs.nMailInhibit * 1000d - (DateTime.Now - dtInhMail).TotalMilliseconds;
+                    if (dMSec > 10)
                     {
-                        tmMailInhibit.Interval = (int)nMSec;
+                        tmMailInhibit.Interval = (int)dMSec;
                         tmMailInhibit.Start();
                     }
                 }

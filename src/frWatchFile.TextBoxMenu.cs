@@ -347,12 +347,12 @@ private void ErrorIconTimeItemClicked(object sender, ToolStripItemClickedEventAr
 
 	// The time left is measured from when the error icon was set. If the new duration has already
 	// passed, the saved icon is restored at once instead of starting the timer.
-	double dwLeftMsec = (dtErrorIcon.AddMilliseconds(nErrorIcon) - DateTime.Now).TotalMilliseconds;
-	if( dwLeftMsec <= 0 ) {
+	double dLeftMsec = (dtErrorIcon.AddMilliseconds(nErrorIcon) - DateTime.Now).TotalMilliseconds;
+	if( dLeftMsec <= 0 ) {
 		SetIcon(eStateSave, true);
 		return;
 	}
-	tmError.Interval = (int)dwLeftMsec;
+	tmError.Interval = (int)dLeftMsec;
 	tmError.Start();
 }
 
