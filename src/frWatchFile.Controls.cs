@@ -526,8 +526,7 @@ namespace WatchFile
 			}
 			else if( e.Data.GetDataPresent(DataFormats.StringFormat) )
 			{
-				string	sPath = (string)e.Data.GetData(DataFormats.StringFormat);
-				cmPath.Text = sPath;
+				cmPath.Text = (string)e.Data.GetData(DataFormats.StringFormat);
 			}
 
 			btWatch.Focus();
@@ -590,8 +589,7 @@ namespace WatchFile
 				}
 				else if( e.Data.GetDataPresent(DataFormats.StringFormat) )
 				{
-					string	sText = (string)e.Data.GetData(DataFormats.StringFormat);
-					tbName.Text = sText;
+					tbName.Text = (string)e.Data.GetData(DataFormats.StringFormat);
 				}
 
 				cmPath.BackColor = oColorNormal;
