@@ -526,8 +526,7 @@ namespace WatchFile
 			}
 			else if( e.Data.GetDataPresent(DataFormats.StringFormat) )
 			{
-				string	sPath = (string)e.Data.GetData(DataFormats.StringFormat);
-				cmPath.Text = sPath;
+				cmPath.Text = (string)e.Data.GetData(DataFormats.StringFormat);
 			}
 
 			btWatch.Focus();
@@ -590,8 +589,7 @@ namespace WatchFile
 				}
 				else if( e.Data.GetDataPresent(DataFormats.StringFormat) )
 				{
-					string	sText = (string)e.Data.GetData(DataFormats.StringFormat);
-					tbName.Text = sText;
+					tbName.Text = (string)e.Data.GetData(DataFormats.StringFormat);
 				}
 
 				cmPath.BackColor = oColorNormal;
@@ -1254,9 +1252,9 @@ namespace WatchFile
 
 				// Rounding can place the target more than one step ahead (for example 26 s elapsed
 				// rounds to 3, plus 1 gives 40 s), so the interval is clamped to one full step.
-				if( nInterval > (dDeltaSeconds*1000) )
+				if( nInterval > (dDeltaSeconds*cnLogOneLine) )
 				{
-					nInterval = (int)(dDeltaSeconds*1000);
+					nInterval = (int)(dDeltaSeconds*cnLogOneLine);
 				}
 
 				tmDelta.Interval = nInterval;
@@ -1275,7 +1273,7 @@ namespace WatchFile
 
 				// Only the first 16 counters are summed into the total held in slot 16, so naDelta
 				// needs at least 17 entries.
-				if( nIndex < 16 )
+				if( nIndex < (int)EType.Total )
 				{
 					nTotal += naDelta[nIndex];
 				}
@@ -1285,7 +1283,7 @@ namespace WatchFile
 				naPrev[nIndex] = naDetect[nIndex];
 			}
 
-			naDelta[16] = nTotal;
+			naDelta[(int)EType.Total] = nTotal;
 
 			bDelta = true;
 
@@ -1304,7 +1302,7 @@ namespace WatchFile
 
 					for( int nIndex=0 ; nIndex<nLength ; nIndex++ )
 					{
-						if( nIndex != 16 )
+						if( nIndex != (int)EType.Total )
 						{
 							oS.Append( "\t"+saType[nIndex] );
 						}
@@ -1318,7 +1316,7 @@ namespace WatchFile
 
 				for( int nIndex=0 ; nIndex<nLength ; nIndex++ )
 				{
-					if( nIndex != 16 )
+					if( nIndex != (int)EType.Total )
 					{
 						oS.Append( "\t"+naDelta[nIndex].ToString() );
 					}
@@ -1415,7 +1413,7 @@ namespace WatchFile
 			bool		bFolder = (cmPath.Text.Trim() != "");
 			// The low 12 bits of the watch configuration select what is watched; with none set and
 			// not watching, starting is disabled.
-			bool		bConfig = ((bWatching?uWatchConfig:uConfig) & 0x0FFFu) != 0;
+			bool		bConfig = ((bWatching?uWatchConfig:uConfig) & (uint)EConfig.AllItem) != 0;
 			bool		bEnabled = (bWatching || (bFolder && bConfig));
 			var			oMenu = AddMenuItem( oMi==null ? oCt : null, oMi, sMenu, "W", false, false, bEnabled );
 			oMenu.Tag = oCt;

@@ -15,9 +15,9 @@ public partial class frWatchFile : Form
 
 private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Control oControl) {
 	bool bDeselect, bCopy, bCopyAll, bEditable;
-	string sPasteString, sSelectedText;
+	string sAllText, sSelectedText;
 	if( !bGetControlSelection(oControl, out bCopy, out bCopyAll, out sSelectedText, false,
-		out sPasteString, out bEditable) )
+		out sAllText, out bEditable) )
 	{
 		// If no selection state can be read from the control, the menu is not shown.
 		e.Cancel = true;
@@ -37,7 +37,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 	bool bEnabled = oControl.Enabled;
 	ToolStripMenuItem oMi;
 
-	if( (Control)oControl == cmPath ) {
+	if( oControl == cmPath ) {
 		if( bCmdMailBt() )  AddMenuItem(oMenu, "フォルダを選択する", "F", false, false, bEnabled);
 
 		AddMenuItem(oMenu, "監視設定も呼び出す", "W", bRestoreConfig, false, bEnabled);
@@ -60,13 +60,13 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		}
 		AddMenuItem(oMenu, "監視履歴を全て消去する", "S", false, false, bEnabled && cmPath.Items.Count > 0);
 	}
-	if( (Control)oControl == tbName ) {
+	if( oControl == tbName ) {
 		if( bCmdMailBt() )  AddMenuItem(oMenu, "ファイルを選択する", "F", false, false, bEnabled && !bWatching);
 
 		// The regex mode can only be switched while nothing is being watched.
-		bool bReadOnly = !bWatching;
-		oMi = AddMenuItem(oMenu, "正規表現で対象を指定する", "G", bRegex, false, bReadOnly);
-		if( bTipMenuGeneral & bReadOnly && !bRegex ) {
+		bool bSwitchable = !bWatching;
+		oMi = AddMenuItem(oMenu, "正規表現で対象を指定する", "G", bRegex, false, bSwitchable);
+		if( bTipMenuGeneral & bSwitchable && !bRegex ) {
 			oMi.ToolTipText = "有効にするとメニュー項目も増えます。";
 		}
 		if( bRegex ) {
@@ -75,35 +75,34 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 			bDeselect = bEnabled && bRegex;
 			oMi = AddMenuItem(oMenu, "正規表現メモを表示する", "S", bTipRecall, false, bDeselect);
 			if( bTipMenuGeneral && !bTipRecall ) {
-				oMi.ToolTipText = "[Tab] 入力などフォーカスが外れるまで\r\n最長 "
-					+ 10.ToString("#,0") + " 分間表示します。";
+				oMi.ToolTipText = "[Tab] 入力などフォーカスが外れるまで\r\n最長 10 分間表示します。";
 			}
 		}
 		bDeselect = bEnabled && bAllowSet && bWatching;  // 以下 bDeselect
-		string sWatchTag = null;
+		string sApplyTip = null;
 		if( bDeselect ) {
-			string sNewName = null, sNewPattern, sFolderPath, sFilePath;
-			bDeselect = bReadNameInput(bRegex, ref sNewName, out sNewPattern, out sFolderPath,
-				out sFilePath, out sWatchTag);
+			string sNewName = null, sNewPattern, sNewDeselect, sNewComment;
+			bDeselect = bReadNameInput(bRegex, ref sNewName, out sNewPattern, out sNewDeselect,
+				out sNewComment, out sApplyTip);
 			if( bDeselect ) {
 				// Applying a name identical to the one being watched would change nothing, so that
 				// item is disabled and the tip says why.
 				if( sNewName == sWatchName ) {
-					sWatchTag = "既に設定済み" + (bRegex ? csRegexMark : csNotRegexMark) + "と同じです。";
+					sApplyTip = "既に設定済み" + (bRegex ? csRegexMark : csNotRegexMark) + "と同じです。";
 					bDeselect = false;
 				}
 				else if( !bRegex && sNewPattern != sPattern ) {
-					sWatchTag = "「" + laName.Text + "」の場合、監視中に変更できるのはコメントだけです。";
+					sApplyTip = "「" + laName.Text + "」の場合、監視中に変更できるのはコメントだけです。";
 					bDeselect = false;
 				}
-				else  sWatchTag = "[Enter] 入力でも適用します。"
+				else  sApplyTip = "[Enter] 入力でも適用します。"
 					+ "\r\n([Escape] で元に戻し、[↓][↑] では履歴を呼び出します。)"
 					+ "\r\n(注意) サマリの値はリセットしません。";
 			}
 		}
 		if( bWatching && bAllowSet ) {
 			oMi = AddMenuItem(oMenu, (bRegex ? csRegexMark : "名前のコメント") + "変更を適用する", "L", false, false, bDeselect);
-			if( bTipMenuGeneral )  oMi.ToolTipText = sWatchTag;
+			if( bTipMenuGeneral )  oMi.ToolTipText = sApplyTip;
 		}
 
 		if( bRegex ) {
@@ -137,21 +136,18 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 			}
 		}
 	}
-	else if( (Control)oControl == rtLog || (Control)oControl == rtError ) {
+	else if( oControl == rtLog || oControl == rtError ) {
 
 		if( ePathMenu != EPathMenu.None )
 			AddMenuDetectedPath(oMenu, (RichTextBox)oControl);
 
-		if( (Control)oControl == rtLog ) {
+		if( oControl == rtLog ) {
 			AddMenuLogSeparate(oMenu, null, "B");
 		}
 
 		CheckState cs = eRtError == ERtError.Hide ? CheckState.Unchecked :
 			eRtError == ERtError.Auto ? CheckState.Indeterminate : CheckState.Checked;
-		AddMenuItem(oMenu, null, "エラー表示", "V", cs, false, true);
-		// The overload with a CheckState does not return the item it adds, so the item is taken as
-		// the last one in the menu.
-		ToolStripMenuItem oMiHeader = (ToolStripMenuItem)oMenu.Items[oMenu.Items.Count-1];
+		ToolStripMenuItem oMiHeader = AddMenuItem(oMenu, null, "エラー表示", "V", cs, false, true);
 		oMiHeader.DropDownItemClicked += RtErrorItemClicked;
 		// When the height is -999 or -1000, the display and height choices are disabled.
 		bool bSection = nRtErrorHeight > -999;
@@ -191,7 +187,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		AddMenuClearIconError(null, oMiErrorIcon, "エラーを解除する", "C");
 		AddMenuErrorIconClearTime(oMiErrorIcon, "時間経過で解除", "T");
 
-		if( (Control)oControl == rtLog ) {
+		if( oControl == rtLog ) {
 			if( bLogStopUse )  AddMenuLogStop(oMenu, null, false);
 		}
 
@@ -200,7 +196,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 				!rtLog.ReadOnly, false, true).ToolTipText = "bDevEnv専用Menu";
 		}
 	}
-	if( (Control)oControl == tbLogFile ) {
+	if( oControl == tbLogFile ) {
 		AddMenuLogFile(oMenu, null, false, true, false);
 
 		ToolStripMenuItem oMiHeader = AddMenuItem(oMenu, "日付などの変数記入", "W", false, true, bEnabled);
@@ -234,13 +230,13 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		}
 	}
 	bool bPaste = sClipboard != "" && bEditable;
-	bool bLogFile = oControl == tbRunCmd || oControl == tbRunArg;
-	if( bLogFile || oFmMail != null && (oControl == oFmMail.tbFrom || oControl == oFmMail.tbReplyTo
-																	|| oControl == oFmMail.tbTo || oControl == oFmMail.tbSubject || (Control)oControl == oFmMail.rtBody) ) {
+	bool bCmdBox = oControl == tbRunCmd || oControl == tbRunArg;
+	if( bCmdBox || oFmMail != null && (oControl == oFmMail.tbFrom || oControl == oFmMail.tbReplyTo
+																	|| oControl == oFmMail.tbTo || oControl == oFmMail.tbSubject || oControl == oFmMail.rtBody) ) {
 		TextBoxBase oTextBox = (TextBoxBase)oControl;
 
 		bDeselect = bEnabled && !oTextBox.ReadOnly
-			&& ( bLogFile || oFmMail != null && oTextBox == oFmMail.tbSubject || oFmMail != null && oTextBox == oFmMail.rtBody );
+			&& ( bCmdBox || oFmMail != null && oTextBox == oFmMail.tbSubject || oFmMail != null && oTextBox == oFmMail.rtBody );
 
 		ToolStripMenuItem oMiHeader;
 		oMiHeader = AddMenuItem(oMenu, "WatchFile 変数記入", "W", false, false, bDeselect);
@@ -250,7 +246,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		// A subject line or command field only accepts the variables whose indices are in
 		// naDeselectList. Those indices must be in ascending order, because nCheckList only moves
 		// forward when an index matches.
-		int[] nDeselectList = !bLogFile && (oFmMail == null || oTextBox != oFmMail.tbSubject)
+		int[] nDeselectList = !bCmdBox && (oFmMail == null || oTextBox != oFmMail.tbSubject)
 			? null : naDeselectList;
 		for( int cnt = 0; cnt < saKey.Length; ++cnt ) {
 			bool bEachEnabled = bDeselect;
@@ -279,7 +275,7 @@ private void TextBoxMenuOpening(ContextMenuStrip oMenu, CancelEventArgs e, Contr
 		oMiHeader.Tag = false;  // to distinguish from 記入変数.
 		int nCount = 0;
 		foreach( KeyValuePair<string,string> cEnv in SortedEnv() ) {
-			oMi = AddMenuItem(oMiHeader, cEnv.Key.ToString(), sSck(nCount++), false, false, bDeselect);
+			oMi = AddMenuItem(oMiHeader, cEnv.Key, sSck(nCount++), false, false, bDeselect);
 			oMi.Tag = oControl;
 			if( bTipMenuInfo ) {
 				string sValue = cEnv.Value;
@@ -344,19 +340,19 @@ private void ErrorIconTimeItemClicked(object sender, ToolStripItemClickedEventAr
 		bErrorIconAuto = !bErrorIconAuto;
 	} else {
 		// The item Tag holds a duration in seconds as a double. For example, 1.5 becomes 1500 ms.
-		nErrorIcon = (int)((double)oTag * 1000);
+		nErrorIcon = (int)((double)oTag * cnLogOneLine);
 	}
 	// The timer is only rescheduled when auto-clear is on and the error icon is showing now.
 	if( !bErrorIconAuto || eStateCurrent != EIcon.Error )  return;
 
 	// The time left is measured from when the error icon was set. If the new duration has already
 	// passed, the saved icon is restored at once instead of starting the timer.
-	double dwLeftMsec = (dtErrorIcon.AddMilliseconds(nErrorIcon) - DateTime.Now).TotalMilliseconds;
-	if( dwLeftMsec <= 0 ) {
+	double dLeftMsec = (dtErrorIcon.AddMilliseconds(nErrorIcon) - DateTime.Now).TotalMilliseconds;
+	if( dLeftMsec <= 0 ) {
 		SetIcon(eStateSave, true);
 		return;
 	}
-	tmError.Interval = (int)dwLeftMsec;
+	tmError.Interval = (int)dLeftMsec;
 	tmError.Start();
 }
 
@@ -565,8 +561,8 @@ private void AddMenuLogFile(ContextMenuStrip oMenu, ToolStripMenuItem oMi, bool 
 		string sMi = sOpenLog == null ? "記録ファイルはメモ帳で開く" : "記録ファイルは指定アプリで開く";
 		oMiAdd = AddMenuItem(cNull, oMi, sMi, "M", bUseNotepad, true, true);
 		if( bTip && sOpenLog != null ) {
-			string sFullPath = Path.GetFileName(sOpenLog);
-			oMiAdd.ToolTipText = bTipMenuGeneral ? sFullPath + "\r\n解除すると関連付けられたアプリで開きます。" : sFullPath;
+			string sOpenLogName = Path.GetFileName(sOpenLog);
+			oMiAdd.ToolTipText = bTipMenuGeneral ? sOpenLogName + "\r\n解除すると関連付けられたアプリで開きます。" : sOpenLogName;
 		}
 
 		sMi = sOpenLog == null ? "開くアプリを指定する" : "開くアプリを変更する";
