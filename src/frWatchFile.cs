@@ -200,8 +200,8 @@ namespace WatchFile
 			rtError.BackColor		= oRtErrorBgColor;
 			tbError.BackColor		= rtError.BackColor;
 
-			rtError.Tag				= (int)0;
-			rtLog.Tag				= (int)0;
+			rtError.Tag				= 0;
+			rtLog.Tag				= 0;
 
 
 			//--------  RichTextBox  --------
@@ -236,8 +236,8 @@ namespace WatchFile
 				foreach( TabPage oPage in oCtrl.TabPages )
 					oPage.Tag	= Program.naHelpPage[ i++ ];
 
-			tmViewAdjLog.Tag			= (bool)false;
-			tmViewAdjError.Tag			= (bool)false;
+			tmViewAdjLog.Tag			= false;
+			tmViewAdjError.Tag			= false;
 			oTabItemSize				= taWatchFile.ItemSize;
 
 			// Notepad is looked for first in the Windows folder, and then in the system directory.
