@@ -307,7 +307,7 @@ namespace WatchFile
 
 			// Each Tag keeps the control's starting value, so later code can tell whether the user
 			// has changed it.
-			ndUpdate.Tag		= ndUpdate.Value		= ndUpdate.Value;
+			ndUpdate.Tag		= ndUpdate.Value;
 			ndAverage.Tag		= ndAverage.Value;
 			cmTimeUnit.Tag		= cmTimeUnit.SelectedIndex;
 			ndDigit.Tag			= ndDigit.Value;
