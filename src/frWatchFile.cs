@@ -20,7 +20,7 @@ namespace WatchFile
 		internal
 		frWatchFile(					bool				bInitialize)
 		{
-			int						iP = 0;
+			int						nResult = 0;
 
 			rAverageSpan		= 60;
 			saSound			= new string[]{ "Default", "CriticalBatteryAlarm", "DeviceConnect", "DeviceDisconnect", "DeviceFail", "LowBatteryAlarm", "MailBeep", "SystemAsterisk", "SystemExclamation","SystemExit", "SystemHand", "SystemNotification", "SystemQuestion",	"WindowsLogoff", "WindowsLogon", "WindowsUnlock", "Alarm", "Alarm2", "Alarm3", "Alarm4", "Alarm5", "Alarm6", "Alarm7", "Alarm8", "Alarm9", "Alarm10", "Call", "Call2", "Call3", "Call4", "Call5", "Call6", "Call7", "Call8", "Call9", "Call10" };
@@ -376,11 +376,11 @@ namespace WatchFile
 
 
 			//--------  起動オプション  --------
-			bool		bOption1	= false;
-			string		sOption		= null;
-			bool		bOption2	= false;
+			bool		bInit		= false;
+			string		sIdName		= null;
+			bool		bHelp		= false;
 			string		sErrArg;
-			GetArgument( this, ref bOption1, ref sOption, ref bOption2, out sErrArg );
+			GetArgument( this, ref bInit, ref sIdName, ref bHelp, out sErrArg );
 			// An invalid command-line argument also aborts construction through bInitializeError,
 			// after the message has been shown.
 			bInitializeError = sErrArg != null;
@@ -467,7 +467,7 @@ namespace WatchFile
 			//--------  その他  --------
 			rtHelp.MouseMiddle				= bMouseMiddle ? new ReadOnlyRichTextBox.DlgMouseMiddle( rtHelpMouseMiddle ) : null;
 			oSmtpClient.SendCompleted		+= new SendCompletedEventHandler( MailCompleted );
-			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out iP );
+			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out nResult );
 			SummaryInit();
 
 			// The most recent history entry, item 0, is restored as the current watch target only
@@ -596,30 +596,30 @@ namespace WatchFile
 			// for the duration so that selection-change handlers ignore these programmatic edits.
 			bool		bCreate		= !( cmBufferSize.Items.Count == naBufferSize.Length );
 
-			bool		bD			= bDisable;
+			bool		bOldDisable	= bDisable;
 			bDisable				= true;
 
 			if( bCreate )
 				cmBufferSize.Items.Clear();
 			for( int i = 0; i < naBufferSize.Length; i++ )
 			{
-				string	item;
+				string	sItem;
 				// Index 1 and the currently selected entry show only their label, without the byte
 				// count; every other entry appends its size formatted with thousands separators.
 				if( i != 1 && i != nCmIndex )
-					item	= saBufferSize[ i ] + " " + naBufferSize[ i ].ToString( "#,0" );
+					sItem	= saBufferSize[ i ] + " " + naBufferSize[ i ].ToString( "#,0" );
 				else
-					item	= saBufferSize[ i ];
+					sItem	= saBufferSize[ i ];
 
 				if( bCreate )
-					cmBufferSize.Items.Add( item );
+					cmBufferSize.Items.Add( sItem );
 				else
-					cmBufferSize.Items[ i ]	= item;
+					cmBufferSize.Items[ i ]	= sItem;
 			}
 			if( bCreate )
 				cmBufferSize.SelectedIndex	= nCmIndex;
 
-			bDisable				= bD;
+			bDisable				= bOldDisable;
 		}
 
 		private void
