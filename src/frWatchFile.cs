@@ -510,8 +510,7 @@ namespace WatchFile
 			Color		crCreate	= Color.FromArgb( 11659702 );
 			foreach( EType eType in new EType[]{ EType.Create, EType.FileCreate, EType.FolderCreate, EType.DateCreate } )
 			{
-				int		n	= (int)eType;
-				oaColor[ n ]	= crCreate;
+				oaColor[ (int)eType ]	= crCreate;
 			}
 
 			Color		crDel		= Color.FromArgb( 13158600 );
@@ -520,8 +519,7 @@ namespace WatchFile
 				EType.Delete, EType.FileDelete, EType.FolderDelete
 			} )
 			{
-				int		n				= (int)eType;
-				oaColor[ n ]	= crDel;
+				oaColor[ (int)eType ]	= crDel;
 			}
 
 			Color		crRenam		= Color.FromArgb( 15723700 );
@@ -530,8 +528,7 @@ namespace WatchFile
 				EType.Rename, EType.FileRename, EType.FolderRename
 			} )
 			{
-				int		n				= (int)eType;
-				oaColor[ n ]	= crRenam;
+				oaColor[ (int)eType ]	= crRenam;
 			}
 
 			oaColor[ (int)EType.Attribute ]	= crBack;
