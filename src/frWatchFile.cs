@@ -564,7 +564,7 @@ namespace WatchFile
 				+ "\r\n" + "\r\n" + "・ 監視時を除きこのラベルのダブル・クリックで「正規表現で対象を指定する」が切り替わります。"
 				+ "\r\n" + "・ テキスト・ボックスの右クリック・メニューから表示させると長時間表示できます。" : "ラベルのダブル・クリックで「正規\r\n表現で対象を指定する」が切り\r\n替わります。(監視時を除く)" );
 			laName.Text			= ( bRegex ? csRegexMark : csNotRegexMark );
-			laName.BorderStyle	= (BorderStyle)( bRegex ? 2 : 0 );
+			laName.BorderStyle	= ( bRegex ? BorderStyle.Fixed3D : BorderStyle.None );
 			ttGeneral.SetToolTip( laName, sTt );
 			ttGeneral.SetToolTip( tbName, bRegex ? csTipTbNameRegex : csTipTbName );
 
