@@ -1593,7 +1593,7 @@ namespace WatchFile
     private static bool bReadBufferSize (string sString)
     {
       // The return value is true when the setting is valid; bResult holds the opposite. A single
-      // value is a common size from 16 up to WM_USER. Twelve values are a bool followed by 11
+      // value is a common size from 16 up to 1024. Twelve values are a bool followed by 11
       // sizes that fill naBufferSize, except slot 1.
       string[] saSize = sString.Split (new [] {','});
       bool bResult = true;
@@ -1604,7 +1604,7 @@ namespace WatchFile
           int nSize;
           if (int.TryParse (sString, out nSize))
           {
-            if (nSize >= 16 && nSize <= WM_USER)
+            if (nSize >= 16 && nSize <= 1024)
             {
               naBufferSize[0] = nSize;
               bResult = false;
@@ -1630,7 +1630,7 @@ namespace WatchFile
               }
               if (!int.TryParse (saSize[nI + 1], out nSize) ||
                   nSize < 4 ||
-                  nSize > WM_USER)
+                  nSize > 1024)
               {
                 break;
               }

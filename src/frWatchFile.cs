@@ -458,7 +458,7 @@ namespace WatchFile
 
 
 			//--------  スレッド開始  --------
-			oLogDequeue						= new Thread( new ThreadStart( DequeueLog ), WM_USER );
+			oLogDequeue						= new Thread( new ThreadStart( DequeueLog ), 1024 );
 			oLogDequeue.IsBackground		= true;
 			oLogDequeue.Name				= "DequeueLog";
 			oLogDequeue.Start();
