@@ -32,9 +32,9 @@ namespace WatchFile
 			bMailConfig			= true;
 			oSmtpClient			= new SmtpClient();
 			dLogDelRate			= 0.1;
-			// The major and minor OS version numbers are packed into one int, using cnLogOneLine
+			// The major and minor OS version numbers are packed into one int, using 1000
 			// as the multiplier, so that versions can be compared as plain integers.
-			iOsVersion			= ( Environment.OSVersion.Version.Major * cnLogOneLine + Environment.OSVersion.Version.Minor );
+			iOsVersion			= ( Environment.OSVersion.Version.Major * 1000 + Environment.OSVersion.Version.Minor );
 			nMailCharMax		= cnRtbMaxMin;
 			nMailDelay			= 3000;	// 3秒。
 			nMailInhibit		= 3600;	// 1時間。
