@@ -164,8 +164,8 @@ public partial class frWatchFile : System.Windows.Forms.Form {
           if ( ( this.uWatchConfig & ( 0x8000u >> j ) ) == 0 ) { continue; }
         } else if ( j == (int)frWatchFile.EType.ErrorFileName ) {
           if ( bErrEach ) { continue; }
-        } else if ( j >= (int)frWatchFile.EType.ErrorFileName + 1 && j <= frWatchFile.cnPortNoTls
-        && ( this.uWatchConfig & ( 1u << frWatchFile.cnPortNoTls - j ) ) == 0 ) { continue;
+        } else if ( j >= (int)frWatchFile.EType.ErrorFileName + 1 && j <= (int)frWatchFile.EType.ErrorSecurity
+        && ( this.uWatchConfig & ( 1u << (int)frWatchFile.EType.ErrorSecurity - j ) ) == 0 ) { continue;
         }
       } else {
         switch ( (EType)j ) {
@@ -179,7 +179,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
           break;
         // Per-action rows are skipped as a block in summary mode; the ++ moves past Security.
         case EType.FileCreate: j = (int)frWatchFile.EType.Security; continue;
-        case EType.ErrorFileName: j = frWatchFile.cnPortNoTls; continue;
+        case EType.ErrorFileName: j = (int)frWatchFile.EType.ErrorSecurity; continue;
         }
       }
 
