@@ -1032,7 +1032,7 @@ namespace WatchFile
               for (int nJ = 0; nJ < lnWork.Count; nJ ++)
               {
                 oThis.oaColor[nIdx + nJ] =
-                  Color.FromArgb ((Int32)lnWork[nJ] | unchecked ((Int32)0xFF00_0000));
+                  Color.FromArgb (lnWork[nJ] | unchecked ((Int32)0xFF00_0000));
               }
             }
             continue;

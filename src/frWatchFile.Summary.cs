@@ -203,7 +203,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         string sSum = nEachCount.ToString("#,0");
         // sAverage and sDelta carry over between rows, so they only stay "- " while bAllZero or
         // !bDelta hold.
-        if ( !bAllZero ) { sAverage = ((double)( nEachCount / rMinutes )).ToString(this.sAverageFormat); }
+        if ( !bAllZero ) { sAverage = ( nEachCount / rMinutes ).ToString(this.sAverageFormat); }
         if ( this.bDelta ) { sDelta = nTypeDelta.ToString("#,0"); }
         this.UpdateItem(nPos, nItems, sItem, sDelta, sAverage, sSum);
         if ( bColor ) { this.lvSummary.Items[nPos].BackColor = this.oaColor[nTypePos]; }
