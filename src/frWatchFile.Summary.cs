@@ -343,13 +343,12 @@ partial class frWatchFile {
   private bool bRegexCase {
     // True means case-sensitive, which is when IgnoreCase (bit 1) is clear.
     get { return ( this.eRegexOpt & RegexOptions.IgnoreCase ) == 0; }
-    set { this.eRegexOpt = (RegexOptions)(value ? (int)this.eRegexOpt & ~1 : (int)this.eRegexOpt | 1); }
+    set { this.eRegexOpt = value ? this.eRegexOpt & ~RegexOptions.IgnoreCase : this.eRegexOpt | RegexOptions.IgnoreCase; }
   }
 
   private bool bRegexCompile {
     get { return ( this.eRegexOpt & RegexOptions.Compiled ) != 0; }
-    // Bit 8 is RegexOptions.Compiled.
-    set { this.eRegexOpt = (RegexOptions)(value ? (int)this.eRegexOpt | 0x8 : (int)this.eRegexOpt & ~0x8); }
+    set { this.eRegexOpt = value ? this.eRegexOpt | RegexOptions.Compiled : this.eRegexOpt & ~RegexOptions.Compiled; }
   }
 
   /// <summary>Gets or sets view adjust mode of Column and Line.</summary>
