@@ -20,26 +20,26 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     ndDelta_ValueChanged(null, null);
     this.tmUpdate.Interval = (int)(this.ndUpdate.Value * cnLogOneLine);
     this.tmDelta.Interval = (int)(this.ndDelta.Value * cnLogOneLine);
-    bool b1 = this.cxMain.Checked;
-    bool b2 = this.cxSummary.Checked;
-    if ( !b1 ) { this.oSplitContainer.Panel1Collapsed = true; }
-    if ( !b2 ) { this.oSplitContainer.Panel2Collapsed = true; }
-    if ( b1 && b2 ) { this.RepSplitterDistance(); }
+    bool bMain = this.cxMain.Checked;
+    bool bSummary = this.cxSummary.Checked;
+    if ( !bMain ) { this.oSplitContainer.Panel1Collapsed = true; }
+    if ( !bSummary ) { this.oSplitContainer.Panel2Collapsed = true; }
+    if ( bMain && bSummary ) { this.RepSplitterDistance(); }
     // A pane's checkbox is locked while it is the only visible pane, so both panes can never be
     // hidden.
-    this.cxMain.Enabled = !b1 || b2;
-    this.cxSummary.Enabled = !b2 || b1;
+    this.cxMain.Enabled = !bMain || bSummary;
+    this.cxSummary.Enabled = !bSummary || bMain;
     // Vertical layout only applies when both panes are shown.
-    this.cxVertical.Enabled = b1 && b2;
+    this.cxVertical.Enabled = bMain && bSummary;
     this.SetFormPaneMinSize();
   } // SummaryInit()
 
   private void StartUpdate() {
-    int n2 = this.naDetect.Length;
+    int nLength = this.naDetect.Length;
     // naPrev and naDelta are cleared using naDetect's length, so all three must be at least that
     // long.
     foreach( int[] na in new int[][] { this.naDetect, this.naPrev, this.naDelta } ) {
-      for ( int i = 0 ; i < n2 ; i += 1 ) { na[i] = 0; }
+      for ( int i = 0 ; i < nLength ; i += 1 ) { na[i] = 0; }
     }
     this.ResetRegexCount();
     this.bSuspended = false;
@@ -88,14 +88,14 @@ public partial class frWatchFile : System.Windows.Forms.Form {
   private void UpdateSummary(bool bClear, bool bNoAdjust) {
     // No work is done while hidden or before a watch has ever started (zero ticks).
     if ( !this.Visible ) { return; }
-    System.DateTime dt3 = this.dtWatchStart;
-    if ( dt3.Ticks == 0 ) { return; }
+    System.DateTime dtStart = this.dtWatchStart;
+    if ( dtStart.Ticks == 0 ) { return; }
     // Lock order is mtLvSummary, then mtDelta. The release at the end is in reverse order, and
     // other users must keep the same order.
     this.mtLvSummary.WaitOne();
     this.lvSummary.BeginUpdate();
     if ( bClear ) { this.lvSummary.Items.Clear(); }
-    bool b2 = this.cxDisplayZero.Checked, bAllZero
+    bool bDisplayZero = this.cxDisplayZero.Checked, bAllZero
     , bErrEach = this.cxErrorEach.Checked;
     double rMinutes = 0;
     string sAverage = "- ", sDelta = "- ";
@@ -107,16 +107,16 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       // Snapping is skipped for the final update (bNoAdjust), when the option is off, and for a
       // 0.1 s interval.
       if ( !bNoAdjust && this.bAdjustIntervalUpdate && nd != 0.1M ) {
-        double r1 = (double)nd;
+        double rInterval = (double)nd;
         // Snap the stop time to the nearest whole multiple of the update interval counted from
         // dUpdateBase, so the elapsed time moves in even steps. With a 2 s interval and 7.3 s
         // elapsed, 7.3/2 rounds to 4, giving base+8 s.
-        dtStop = this.dUpdateBase.AddSeconds(Math.Round((dtStop - this.dUpdateBase).TotalSeconds / r1, 0) * r1);
-        if ( r1 > 1 ) {
+        dtStop = this.dUpdateBase.AddSeconds(Math.Round((dtStop - this.dUpdateBase).TotalSeconds / rInterval, 0) * rInterval);
+        if ( rInterval > 1 ) {
           // Re-arm the timer for the next snapped tick and cap it at one interval. With the snap
           // at base+8 s and now at base+7.3 s, this gives 2.7 s, which is capped to 2000 ms.
-          int n = (int)(dtStop.AddSeconds(r1) - dtNow).TotalMilliseconds;
-          if ( n > r1 * 1000 ) { n = (int)(r1 * 1000); }
+          int n = (int)(dtStop.AddSeconds(rInterval) - dtNow).TotalMilliseconds;
+          if ( n > rInterval * 1000 ) { n = (int)(rInterval * 1000); }
           this.tmUpdate.Interval = n;
         }
       }
@@ -125,7 +125,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     }
     // Show milliseconds only when the update interval is below one second.
     int nMsZero = this.ndUpdate.Value < 1 ? 1 : 0;
-    TimeSpan tsAll = dtStop - dt3;
+    TimeSpan tsAll = dtStop - dtStart;
     // Suspended time is removed from the denominator. The tooltip below shows the full wall-clock
     // elapsed time.
     TimeSpan tsActual = tsAll - this.tsSuspend;
@@ -147,7 +147,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       // The total row's sum only covers rows emitted before it, because nTotalType is accumulated
       // as the loop passes them.
       if ( j == (int)frWatchFile.EType.Total ) { // 合計総数表示　Display total sum of each count
-        if ( b2 || nTotalType != 0 ) {
+        if ( bDisplayZero || nTotalType != 0 ) {
           if ( !bAllZero ) { sAverage = ((double)nTotalType / rMinutes).ToString(this.sAverageFormat); }
           if ( this.bDelta ) { sDelta = this.naDelta[(int)frWatchFile.EType.Total].ToString("#,0"); }
           this.UpdateItem(nPos, nItems, sItem, sDelta, sAverage, nTotalType.ToString("#,0"));
@@ -199,7 +199,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
         nEachCount = this.naDetect[j];
         nTypeDelta = this.naDelta[j];
       }
-      if ( nEachCount != 0 || b2 ) {
+      if ( nEachCount != 0 || bDisplayZero ) {
         string sSum = nEachCount.ToString("#,0");
         // sAverage and sDelta carry over between rows, so they only stay "- " while bAllZero or
         // !bDelta hold.
@@ -239,10 +239,10 @@ public partial class frWatchFile : System.Windows.Forms.Form {
   } // UpdateSubItem()
 
   private void SetUpdateTimer() {
-    bool b1 = this.tmUpdate.Enabled;
-    if ( b1 ) { this.tmUpdate.Stop(); }
+    bool bEnabled = this.tmUpdate.Enabled;
+    if ( bEnabled ) { this.tmUpdate.Stop(); }
     this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * 1000.0);
-    if ( b1 ) { this.tmUpdate.Start(); }
+    if ( bEnabled ) { this.tmUpdate.Start(); }
     // Resetting the base makes later snapping count from the moment the interval changed.
     this.dUpdateBase = System.DateTime.Now;
   } // SetUpdateTimer()
@@ -252,10 +252,10 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     // Seconds per unit in the order of cmTimeUnit's entries. For example, 5 with index 1 gives 300
     // s.
     double[] raUnit = { 1, 60, 3600, 24*3600.0 };
-    int n1 = this.cmTimeUnit.SelectedIndex;
+    int nUnit = this.cmTimeUnit.SelectedIndex;
     // With no selection the first unit is used, and it is also selected in the combo.
-    if ( n1 < 0 ) { n1 = 0; this.cmTimeUnit.SelectedIndex = n1; }
-    this.rAverageSpan = (double)this.ndAverage.Value * raUnit[n1];
+    if ( nUnit < 0 ) { nUnit = 0; this.cmTimeUnit.SelectedIndex = nUnit; }
+    this.rAverageSpan = (double)this.ndAverage.Value * raUnit[nUnit];
   } // SetAverageSpan()
 
   /// <summary>データー転送用にモニター部の内容を一括し Clipboard に複写する.</summary>
