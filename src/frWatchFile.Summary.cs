@@ -281,8 +281,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       for ( int nCol = 0 ; nCol < cnCol ; nCol++ ) {
         if ( nCol != 0 ) { osbSummary.Append('\t'); }
         // Headers are written in on-screen column order; DisplayIndex is used to pick the column.
-        int n1 = naCol[nCol];
-        osbSummary.Append(this.lvSummary.Columns[n1].Text);
+        osbSummary.Append(this.lvSummary.Columns[naCol[nCol]].Text);
       }
       osbSummary.Append("\r\n");
       for ( int i1 = 0 ; i1 < cnItem ; i1++ ) {
