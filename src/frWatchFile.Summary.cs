@@ -116,7 +116,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
           // Re-arm the timer for the next snapped tick and cap it at one interval. With the snap
           // at base+8 s and now at base+7.3 s, this gives 2.7 s, which is capped to 2000 ms.
           int n = (int)(dtStop.AddSeconds(rInterval) - dtNow).TotalMilliseconds;
-          if ( n > rInterval * 1000 ) { n = (int)(rInterval * 1000); }
+          if ( n > rInterval * cnLogOneLine ) { n = (int)(rInterval * cnLogOneLine); }
           this.tmUpdate.Interval = n;
         }
       }
@@ -241,7 +241,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
   private void SetUpdateTimer() {
     bool bEnabled = this.tmUpdate.Enabled;
     if ( bEnabled ) { this.tmUpdate.Stop(); }
-    this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * 1000.0);
+    this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * cnLogOneLine);
     if ( bEnabled ) { this.tmUpdate.Start(); }
     // Resetting the base makes later snapping count from the moment the interval changed.
     this.dUpdateBase = System.DateTime.Now;
