@@ -207,8 +207,8 @@ namespace WatchFile
   private void SetIcon(EIcon eState, bool bForce, CLogItem oLogItem = null)
   {
    bool bSet;
-   // Operator precedence makes this (changed && current is not Error) | bForce, so once the Error
-   // icon is showing, only a forced call can replace it.
+   // Operator precedence makes this changed && (current is not Error | bForce), so once the Error
+   // icon is showing, only a forced call can replace it, and no call sets the state already shown.
    if (bSet = eState != eStateCurrent && eStateCurrent != EIcon.Error | bForce)
    {
     Icon oIcon;
