@@ -64,22 +64,20 @@ namespace WatchFile
 
   private void MakeCtMenuNi()
   {
-   ContextMenuStrip oCtMenu;
-   oCtMenu = oCtMenuNi;
-   DisposeMenuItemsIf(oCtMenu);
-   AddMenuWatch(oCtMenu, null);
+   DisposeMenuItemsIf(oCtMenuNi);
+   AddMenuWatch(oCtMenuNi, null);
    bool bRestore;
    bRestore = WindowState == FormWindowState.Normal;
-   AddMenuItem(oCtMenu, bRestore ? "最小化する" : "元のサイズに戻す", bRestore ? "M" : "R", false, false, true);
+   AddMenuItem(oCtMenuNi, bRestore ? "最小化する" : "元のサイズに戻す", bRestore ? "M" : "R", false, false, true);
    bool bTopMost;
    if (WindowState != FormWindowState.Minimized && bOverlappedWin(this, out bTopMost) && !bTopMost)
    {
-    AddMenuItem(oCtMenu, "最前面にする", "T", false, false, true);
+    AddMenuItem(oCtMenuNi, "最前面にする", "T", false, false, true);
    }
-   AddMenuSysTrayIcon(oCtMenu);
-   oCtMenu.Items.Add(new ToolStripSeparator());
-   AddMenuLogFile(oCtMenu, null, true, true, false);
-   AddMenuHelpAndExit(oCtMenu);
+   AddMenuSysTrayIcon(oCtMenuNi);
+   oCtMenuNi.Items.Add(new ToolStripSeparator());
+   AddMenuLogFile(oCtMenuNi, null, true, true, false);
+   AddMenuHelpAndExit(oCtMenuNi);
   }
 
   private void ShowFrWatchFile()
