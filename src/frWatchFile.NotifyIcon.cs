@@ -281,7 +281,7 @@ namespace WatchFile
    tbPassword.Enabled = bEnableUserPass;           
   }
 
-  private static string sInterpret(string sText, string[] sKey, string[] sValue, char cChar = '%', int nNest = 3)
+  private static string sInterpret(string sText, string[] saKey, string[] saValue, char cChar = '%', int nNest = 3)
   {
    string sRet;
    sRet = sText;
@@ -290,11 +290,11 @@ namespace WatchFile
     // Stops early once no marker character remains. Up to nNest passes let values that hold other
     // keys expand too.
     if (sRet.IndexOf(cChar) < 0) break;
-    for (int iKey = 0; iKey < sKey.Length; iKey++)
+    for (int iKey = 0; iKey < saKey.Length; iKey++)
     {
      string sKeyX;
-     sKeyX = cChar + sKey[iKey] + cChar;
-     sRet = sRet.Replace(sKeyX, sValue[iKey]);
+     sKeyX = cChar + saKey[iKey] + cChar;
+     sRet = sRet.Replace(sKeyX, saValue[iKey]);
     }
    }
    return sRet;
