@@ -189,8 +189,7 @@ namespace WatchFile
             if (oThis != null)
             {
               oThis.cxRunCmd.Checked = true;
-              sWrite = saArg[nI];
-              oThis.tbRunCmd.Text = sWrite;
+              oThis.tbRunCmd.Text = saArg[nI];
             }
             continue;
 
@@ -209,8 +208,7 @@ namespace WatchFile
             }
             if (oThis != null)
             {
-              sWrite = saArg[nI];
-              oThis.tbRunArg.Text = sWrite;
+              oThis.tbRunArg.Text = saArg[nI];
             }
             continue;
 
