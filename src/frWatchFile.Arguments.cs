@@ -1590,11 +1590,11 @@ namespace WatchFile
     #region バッファーサイズ指定
     private static bool bReadBufferSize (string sString)
     {
-      // The return value is true when the setting is valid; bResult holds the opposite. A single
+      // The return value is true when the setting is valid; bError holds the opposite. A single
       // value is a common size from 16 up to 1024. Twelve values are a bool followed by 11
       // sizes that fill naBufferSize, except slot 1.
       string[] saSize = sString.Split (new [] {','});
-      bool bResult = true;
+      bool bError = true;
       switch (saSize.Length)
       {
         case 1: // 共通
@@ -1605,7 +1605,7 @@ namespace WatchFile
             if (nSize >= 16 && nSize <= 1024)
             {
               naBufferSize[0] = nSize;
-              bResult = false;
+              bError = false;
             }
           }
           break;
@@ -1638,12 +1638,12 @@ namespace WatchFile
               naBufferSize[nI] = nSize;
             }
             // Success requires that the loop ran to the end without a break.
-            bResult = nI != naBufferSize.Length;
+            bError = nI != naBufferSize.Length;
           }
           break;
         }
       }
-      return !bResult;
+      return !bError;
     }
     #endregion バッファーサイズ指定
 
