@@ -189,8 +189,7 @@ namespace WatchFile
             if (oThis != null)
             {
               oThis.cxRunCmd.Checked = true;
-              sWrite = saArg[nI];
-              oThis.tbRunCmd.Text = sWrite;
+              oThis.tbRunCmd.Text = saArg[nI];
             }
             continue;
 
@@ -209,8 +208,7 @@ namespace WatchFile
             }
             if (oThis != null)
             {
-              sWrite = saArg[nI];
-              oThis.tbRunArg.Text = sWrite;
+              oThis.tbRunArg.Text = saArg[nI];
             }
             continue;
 
@@ -1032,7 +1030,7 @@ namespace WatchFile
               for (int nJ = 0; nJ < lnWork.Count; nJ ++)
               {
                 oThis.oaColor[nIdx + nJ] =
-                  Color.FromArgb ((Int32)lnWork[nJ] | unchecked ((Int32)0xFF00_0000));
+                  Color.FromArgb (lnWork[nJ] | unchecked ((Int32)0xFF00_0000));
               }
             }
             continue;
@@ -1592,11 +1590,11 @@ namespace WatchFile
     #region バッファーサイズ指定
     private static bool bReadBufferSize (string sString)
     {
-      // The return value is true when the setting is valid; bResult holds the opposite. A single
-      // value is a common size from 16 up to WM_USER. Twelve values are a bool followed by 11
+      // The return value is true when the setting is valid; bError holds the opposite. A single
+      // value is a common size from 16 up to 1024. Twelve values are a bool followed by 11
       // sizes that fill naBufferSize, except slot 1.
       string[] saSize = sString.Split (new [] {','});
-      bool bResult = true;
+      bool bError = true;
       switch (saSize.Length)
       {
         case 1: // 共通
@@ -1604,10 +1602,10 @@ namespace WatchFile
           int nSize;
           if (int.TryParse (sString, out nSize))
           {
-            if (nSize >= 16 && nSize <= WM_USER)
+            if (nSize >= 16 && nSize <= 1024)
             {
               naBufferSize[0] = nSize;
-              bResult = false;
+              bError = false;
             }
           }
           break;
@@ -1630,7 +1628,7 @@ namespace WatchFile
               }
               if (!int.TryParse (saSize[nI + 1], out nSize) ||
                   nSize < 4 ||
-                  nSize > WM_USER)
+                  nSize > 1024)
               {
                 break;
               }
@@ -1640,12 +1638,12 @@ namespace WatchFile
               naBufferSize[nI] = nSize;
             }
             // Success requires that the loop ran to the end without a break.
-            bResult = nI != naBufferSize.Length;
+            bError = nI != naBufferSize.Length;
           }
           break;
         }
       }
-      return !bResult;
+      return !bError;
     }
     #endregion バッファーサイズ指定
 

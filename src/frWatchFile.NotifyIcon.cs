@@ -64,22 +64,20 @@ namespace WatchFile
 
   private void MakeCtMenuNi()
   {
-   ContextMenuStrip oCtMenu;
-   oCtMenu = oCtMenuNi;
-   DisposeMenuItemsIf(oCtMenu);
-   AddMenuWatch(oCtMenu, null);
+   DisposeMenuItemsIf(oCtMenuNi);
+   AddMenuWatch(oCtMenuNi, null);
    bool bRestore;
    bRestore = WindowState == FormWindowState.Normal;
-   AddMenuItem(oCtMenu, bRestore ? "最小化する" : "元のサイズに戻す", bRestore ? "M" : "R", false, false, true);
+   AddMenuItem(oCtMenuNi, bRestore ? "最小化する" : "元のサイズに戻す", bRestore ? "M" : "R", false, false, true);
    bool bTopMost;
    if (WindowState != FormWindowState.Minimized && bOverlappedWin(this, out bTopMost) && !bTopMost)
    {
-    AddMenuItem(oCtMenu, "最前面にする", "T", false, false, true);
+    AddMenuItem(oCtMenuNi, "最前面にする", "T", false, false, true);
    }
-   AddMenuSysTrayIcon(oCtMenu);
-   oCtMenu.Items.Add(new ToolStripSeparator());
-   AddMenuLogFile(oCtMenu, null, true, true, false);
-   AddMenuHelpAndExit(oCtMenu);
+   AddMenuSysTrayIcon(oCtMenuNi);
+   oCtMenuNi.Items.Add(new ToolStripSeparator());
+   AddMenuLogFile(oCtMenuNi, null, true, true, false);
+   AddMenuHelpAndExit(oCtMenuNi);
   }
 
   private void ShowFrWatchFile()
@@ -207,8 +205,8 @@ namespace WatchFile
   private void SetIcon(EIcon eState, bool bForce, CLogItem oLogItem = null)
   {
    bool bSet;
-   // Operator precedence makes this (changed && current is not Error) | bForce, so once the Error
-   // icon is showing, only a forced call can replace it.
+   // Operator precedence makes this changed && (current is not Error | bForce), so once the Error
+   // icon is showing, only a forced call can replace it, and no call sets the state already shown.
    if (bSet = eState != eStateCurrent && eStateCurrent != EIcon.Error | bForce)
    {
     Icon oIcon;
@@ -283,7 +281,7 @@ namespace WatchFile
    tbPassword.Enabled = bEnableUserPass;           
   }
 
-  private static string sInterpret(string sText, string[] sKey, string[] sValue, char cChar = '%', int nNest = 3)
+  private static string sInterpret(string sText, string[] saKey, string[] saValue, char cChar = '%', int nNest = 3)
   {
    string sRet;
    sRet = sText;
@@ -292,11 +290,11 @@ namespace WatchFile
     // Stops early once no marker character remains. Up to nNest passes let values that hold other
     // keys expand too.
     if (sRet.IndexOf(cChar) < 0) break;
-    for (int iKey = 0; iKey < sKey.Length; iKey++)
+    for (int iKey = 0; iKey < saKey.Length; iKey++)
     {
      string sKeyX;
-     sKeyX = cChar + sKey[iKey] + cChar;
-     sRet = sRet.Replace(sKeyX, sValue[iKey]);
+     sKeyX = cChar + saKey[iKey] + cChar;
+     sRet = sRet.Replace(sKeyX, saValue[iKey]);
     }
    }
    return sRet;

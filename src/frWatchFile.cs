@@ -20,7 +20,7 @@ namespace WatchFile
 		internal
 		frWatchFile(					bool				bInitialize)
 		{
-			int						iP = 0;
+			int						nResult = 0;
 
 			rAverageSpan		= 60;
 			saSound			= new string[]{ "Default", "CriticalBatteryAlarm", "DeviceConnect", "DeviceDisconnect", "DeviceFail", "LowBatteryAlarm", "MailBeep", "SystemAsterisk", "SystemExclamation","SystemExit", "SystemHand", "SystemNotification", "SystemQuestion",	"WindowsLogoff", "WindowsLogon", "WindowsUnlock", "Alarm", "Alarm2", "Alarm3", "Alarm4", "Alarm5", "Alarm6", "Alarm7", "Alarm8", "Alarm9", "Alarm10", "Call", "Call2", "Call3", "Call4", "Call5", "Call6", "Call7", "Call8", "Call9", "Call10" };
@@ -32,9 +32,9 @@ namespace WatchFile
 			bMailConfig			= true;
 			oSmtpClient			= new SmtpClient();
 			dLogDelRate			= 0.1;
-			// The major and minor OS version numbers are packed into one int, using cnLogOneLine
+			// The major and minor OS version numbers are packed into one int, using 1000
 			// as the multiplier, so that versions can be compared as plain integers.
-			iOsVersion			= ( Environment.OSVersion.Version.Major * cnLogOneLine + Environment.OSVersion.Version.Minor );
+			iOsVersion			= ( Environment.OSVersion.Version.Major * 1000 + Environment.OSVersion.Version.Minor );
 			nMailCharMax		= cnRtbMaxMin;
 			nMailDelay			= 3000;	// 3秒。
 			nMailInhibit		= 3600;	// 1時間。
@@ -200,8 +200,8 @@ namespace WatchFile
 			rtError.BackColor		= oRtErrorBgColor;
 			tbError.BackColor		= rtError.BackColor;
 
-			rtError.Tag				= (int)0;
-			rtLog.Tag				= (int)0;
+			rtError.Tag				= 0;
+			rtLog.Tag				= 0;
 
 
 			//--------  RichTextBox  --------
@@ -236,8 +236,8 @@ namespace WatchFile
 				foreach( TabPage oPage in oCtrl.TabPages )
 					oPage.Tag	= Program.naHelpPage[ i++ ];
 
-			tmViewAdjLog.Tag			= (bool)false;
-			tmViewAdjError.Tag			= (bool)false;
+			tmViewAdjLog.Tag			= false;
+			tmViewAdjError.Tag			= false;
 			oTabItemSize				= taWatchFile.ItemSize;
 
 			// Notepad is looked for first in the Windows folder, and then in the system directory.
@@ -307,7 +307,7 @@ namespace WatchFile
 
 			// Each Tag keeps the control's starting value, so later code can tell whether the user
 			// has changed it.
-			ndUpdate.Tag		= ndUpdate.Value		= ndUpdate.Value;
+			ndUpdate.Tag		= ndUpdate.Value;
 			ndAverage.Tag		= ndAverage.Value;
 			cmTimeUnit.Tag		= cmTimeUnit.SelectedIndex;
 			ndDigit.Tag			= ndDigit.Value;
@@ -376,11 +376,11 @@ namespace WatchFile
 
 
 			//--------  起動オプション  --------
-			bool		bOption1	= false;
-			string		sOption		= null;
-			bool		bOption2	= false;
+			bool		bInit		= false;
+			string		sIdName		= null;
+			bool		bHelp		= false;
 			string		sErrArg;
-			GetArgument( this, ref bOption1, ref sOption, ref bOption2, out sErrArg );
+			GetArgument( this, ref bInit, ref sIdName, ref bHelp, out sErrArg );
 			// An invalid command-line argument also aborts construction through bInitializeError,
 			// after the message has been shown.
 			bInitializeError = sErrArg != null;
@@ -458,7 +458,7 @@ namespace WatchFile
 
 
 			//--------  スレッド開始  --------
-			oLogDequeue						= new Thread( new ThreadStart( DequeueLog ), WM_USER );
+			oLogDequeue						= new Thread( new ThreadStart( DequeueLog ), 1024 );
 			oLogDequeue.IsBackground		= true;
 			oLogDequeue.Name				= "DequeueLog";
 			oLogDequeue.Start();
@@ -467,7 +467,7 @@ namespace WatchFile
 			//--------  その他  --------
 			rtHelp.MouseMiddle				= bMouseMiddle ? new ReadOnlyRichTextBox.DlgMouseMiddle( rtHelpMouseMiddle ) : null;
 			oSmtpClient.SendCompleted		+= new SendCompletedEventHandler( MailCompleted );
-			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out iP );
+			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out nResult );
 			SummaryInit();
 
 			// The most recent history entry, item 0, is restored as the current watch target only
@@ -510,8 +510,7 @@ namespace WatchFile
 			Color		crCreate	= Color.FromArgb( 11659702 );
 			foreach( EType eType in new EType[]{ EType.Create, EType.FileCreate, EType.FolderCreate, EType.DateCreate } )
 			{
-				int		n	= (int)eType;
-				oaColor[ n ]	= crCreate;
+				oaColor[ (int)eType ]	= crCreate;
 			}
 
 			Color		crDel		= Color.FromArgb( 13158600 );
@@ -520,8 +519,7 @@ namespace WatchFile
 				EType.Delete, EType.FileDelete, EType.FolderDelete
 			} )
 			{
-				int		n				= (int)eType;
-				oaColor[ n ]	= crDel;
+				oaColor[ (int)eType ]	= crDel;
 			}
 
 			Color		crRenam		= Color.FromArgb( 15723700 );
@@ -530,8 +528,7 @@ namespace WatchFile
 				EType.Rename, EType.FileRename, EType.FolderRename
 			} )
 			{
-				int		n				= (int)eType;
-				oaColor[ n ]	= crRenam;
+				oaColor[ (int)eType ]	= crRenam;
 			}
 
 			oaColor[ (int)EType.Attribute ]	= crBack;
@@ -567,7 +564,7 @@ namespace WatchFile
 				+ "\r\n" + "\r\n" + "・ 監視時を除きこのラベルのダブル・クリックで「正規表現で対象を指定する」が切り替わります。"
 				+ "\r\n" + "・ テキスト・ボックスの右クリック・メニューから表示させると長時間表示できます。" : "ラベルのダブル・クリックで「正規\r\n表現で対象を指定する」が切り\r\n替わります。(監視時を除く)" );
 			laName.Text			= ( bRegex ? csRegexMark : csNotRegexMark );
-			laName.BorderStyle	= (BorderStyle)( bRegex ? 2 : 0 );
+			laName.BorderStyle	= ( bRegex ? BorderStyle.Fixed3D : BorderStyle.None );
 			ttGeneral.SetToolTip( laName, sTt );
 			ttGeneral.SetToolTip( tbName, bRegex ? csTipTbNameRegex : csTipTbName );
 
@@ -596,30 +593,30 @@ namespace WatchFile
 			// for the duration so that selection-change handlers ignore these programmatic edits.
 			bool		bCreate		= !( cmBufferSize.Items.Count == naBufferSize.Length );
 
-			bool		bD			= bDisable;
+			bool		bOldDisable	= bDisable;
 			bDisable				= true;
 
 			if( bCreate )
 				cmBufferSize.Items.Clear();
 			for( int i = 0; i < naBufferSize.Length; i++ )
 			{
-				string	item;
+				string	sItem;
 				// Index 1 and the currently selected entry show only their label, without the byte
 				// count; every other entry appends its size formatted with thousands separators.
 				if( i != 1 && i != nCmIndex )
-					item	= saBufferSize[ i ] + " " + naBufferSize[ i ].ToString( "#,0" );
+					sItem	= saBufferSize[ i ] + " " + naBufferSize[ i ].ToString( "#,0" );
 				else
-					item	= saBufferSize[ i ];
+					sItem	= saBufferSize[ i ];
 
 				if( bCreate )
-					cmBufferSize.Items.Add( item );
+					cmBufferSize.Items.Add( sItem );
 				else
-					cmBufferSize.Items[ i ]	= item;
+					cmBufferSize.Items[ i ]	= sItem;
 			}
 			if( bCreate )
 				cmBufferSize.SelectedIndex	= nCmIndex;
 
-			bDisable				= bD;
+			bDisable				= bOldDisable;
 		}
 
 		private void
