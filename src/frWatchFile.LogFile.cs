@@ -412,20 +412,20 @@ namespace WatchFile
 		{
 			// Smallest value that still has iDigitMin digits left of the point; with iDigitMin 2
 			// it is 10, so a scaled value must round to 10 or more.
-			double dMinNum = Math.Pow(10, (double)(iDigitMin - 1));
+			double dMinNum = Math.Pow(10, iDigitMin - 1);
 			int n = "KMGTPEZY".Length;
 			// Tries the largest prefix first and steps down, so the first prefix that still shows
 			// enough digits wins. Example with base 1024 and 2 digits: 5,000,000 bytes gives about
 			// 4.77 at M, below 10, then 4,883 at K, so the result is "4,883 KB".
 			for (; n > 0; n--)
 			{
-				if (Math.Round(dSize / Math.Pow(dKilo, (double)n)) >= dMinNum) break;
+				if (Math.Round(dSize / Math.Pow(dKilo, n)) >= dMinNum) break;
 			}
 			// No prefix reached the minimum digit count, so the value is shown unscaled, with the
 			// unit only when one was given.
 			if (n <= 0) return dSize.ToString(sFormat) + ((sUnit != null) ? " " + sUnit : null);
 			char ch = "KMGTPEZY"[n - 1];
-			return (dSize / Math.Pow(dKilo, (double)n)).ToString(sFormat) + " " + ch + sUnit;
+			return (dSize / Math.Pow(dKilo, n)).ToString(sFormat) + " " + ch + sUnit;
 		}
 
 
