@@ -885,7 +885,7 @@ namespace WatchFile
 		{
 			// Timer.Interval is an int of milliseconds, so a wait that does not fit stays on the
 			// current interval and is checked again at the next tick.
-			const double dInt32Max = 2.147483647E+09;
+			const double dInt32Max = int.MaxValue;
 			DateTime dtNow = DateTime.Now;
 
 			//--- 時刻を再確認して、終了するか、再起動する。
