@@ -96,7 +96,7 @@ namespace WatchFile
 				if (uWatchConfig != 0)
 					sTextPar = uWatchConfig.ToString("X4");
 				else if (cmPath.Items.Count > 0)
-					sTextPar = sTextPar	= ((clHistory)cmPath.Items[0]).sConfig;
+					sTextPar = ((clHistory)cmPath.Items[0]).sConfig;
 
 				if (sTextPar != null) {
 					if (bItemName)
