@@ -254,7 +254,7 @@ namespace WatchFile
 			// Values below 3 are location choices in the low two bits, which are replaced. Higher
 			// values are independent flags, which are toggled.
 			if ((int)eSep < 3) {
-				eVal		= eSep | (eLogSeparate & (ESeparate)~3);
+				eVal		= eSep | (eLogSeparate & ~ESeparate.LocMask);
 				bChecked	= (eLogSeparate & ESeparate.LocMask) == eSep;
 			} else {
 				eVal		= eLogSeparate ^ eSep;
