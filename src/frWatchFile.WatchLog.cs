@@ -439,9 +439,9 @@ namespace WatchFile {
 				dtDate = DateTime.Now,
 			});
 		private void WriteLog(CLogItem oLogItem) {
-			// Events whose type index is at or below cnPortNoTls are dropped while not watching;
-			// only types above it are still logged after a stop.
-			if(!bWatching && (int)oLogItem.eType <= cnPortNoTls)
+			// Events whose type index is at or below EType.ErrorSecurity are dropped while not
+			// watching; only types above it are still logged after a stop.
+			if(!bWatching && (int)oLogItem.eType <= (int)EType.ErrorSecurity)
 				return;
 			
 			//-----記録するログを管理
@@ -670,7 +670,7 @@ namespace WatchFile {
 			//-----再監視
 			if(cxReWatch.Checked && !bReWatching
 				&& (int)oLogItem.eType >= (int)EType.Error
-				&& (int)oLogItem.eType <= cnPortNoTls)
+				&& (int)oLogItem.eType <= (int)EType.ErrorSecurity)
 			{
 				ReWatch();
 			}
