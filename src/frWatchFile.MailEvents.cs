@@ -316,22 +316,22 @@ namespace WatchFile
 
 		void SetValueTrigger(CLogItem oLogItem, string[] saValue)
 		{
-			saValue[8] = oLogItem.oStr.sDate;
-			saValue[9] = saType[(int)(oLogItem.eType)];
-			saValue[10] = ((int)oLogItem.eType).ToString();
-			saValue[11] = oLogItem.oStr.sInfoA;
-			saValue[12] = oLogItem.oStr.sInfoB;
+			saValue[(int)EValue.Detect] = oLogItem.oStr.sDate;
+			saValue[(int)EValue.Type] = saType[(int)(oLogItem.eType)];
+			saValue[(int)EValue.TypeN] = ((int)oLogItem.eType).ToString();
+			saValue[(int)EValue.InfoA] = oLogItem.oStr.sInfoA;
+			saValue[(int)EValue.InfoB] = oLogItem.oStr.sInfoB;
 			if(oLogItem.bError == false)
 			{
-				saValue[13] = oLogItem.oStr.sAbs;
-				saValue[14] = oLogItem.oStr.sRel;
-				saValue[15] = Path.GetDirectoryName(oLogItem.oStr.sInfoA);
+				saValue[(int)EValue.Abs] = oLogItem.oStr.sAbs;
+				saValue[(int)EValue.Rel] = oLogItem.oStr.sRel;
+				saValue[(int)EValue.Dir] = Path.GetDirectoryName(oLogItem.oStr.sInfoA);
 				string sFileName = Path.GetFileName(oLogItem.oStr.sRel);
-				saValue[16] = sFileName;
-				saValue[17] = Path.GetFileNameWithoutExtension(sFileName);
-				saValue[18] = Path.GetExtension(sFileName);
+				saValue[(int)EValue.File] = sFileName;
+				saValue[(int)EValue.Base] = Path.GetFileNameWithoutExtension(sFileName);
+				saValue[(int)EValue.Ext] = Path.GetExtension(sFileName);
 			}
-			saValue[24] = this.Handle.ToString();
+			saValue[(int)EValue.HWnd] = this.Handle.ToString();
 		}
 
 		void SetValueFileInfo(string[] saValue, bool bMail) // メール用
@@ -339,7 +339,7 @@ namespace WatchFile
 			string sFileSize = "不明", lFileSize = "不明", sDateWrite = "不明", sDateCreate = "不明";
 			try
 			{
-				FileInfo oFileInfo = new FileInfo(saValue[13]);
+				FileInfo oFileInfo = new FileInfo(saValue[(int)EValue.Abs]);
 				bool bExists = oFileInfo.Exists;
 				sFileSize = bExists ? sLucidSize(oFileInfo.Length, 1024, 2, "B", "#,0") : "";
 				lFileSize = bExists ? oFileInfo.Length.ToString() : "";
@@ -349,11 +349,11 @@ namespace WatchFile
 			catch
 			{
 			}
-			saValue[19] = sFileSize;
-			saValue[20] = lFileSize;
-			saValue[22] = sDateWrite;
-			saValue[21] = sDateCreate;
-			saValue[23] = bMail ? string.Join("\r\n", lsMailAttach.ToArray()) : "";
+			saValue[(int)EValue.Size] = sFileSize;
+			saValue[(int)EValue.SizeN] = lFileSize;
+			saValue[(int)EValue.Write] = sDateWrite;
+			saValue[(int)EValue.Create] = sDateCreate;
+			saValue[(int)EValue.List] = bMail ? string.Join("\r\n", lsMailAttach.ToArray()) : "";
 		}
 
 		int nMailAttachFile(MailMessage oMail, StringBuilder sbBody)
@@ -363,7 +363,7 @@ namespace WatchFile
 			bool bViewMail = eMailView != CheckState.Unchecked;
 			foreach(string sRel in lsMailAttach)
 			{
-				string sAbs = Path.Combine(saValMail[0], sRel);
+				string sAbs = Path.Combine(saValMail[(int)EValue.Path], sRel);
 				FileInfo oFileInfo = new FileInfo(sAbs);
 				if(oFileInfo.Exists == false)
 				{

@@ -345,14 +345,14 @@ namespace WatchFile {
 				// Both arrays get the same first eight values, in this fixed slot order, for later
 				// use by the command and the mail.
 				foreach(string[] saValCmdMail in new string[][] { saValCmd, saValMail }) {
-					saValCmdMail[0] = sWatchPath;
-					saValCmdMail[1] = sWatchName;
-					saValCmdMail[2] = bRegex ? csRegexMark : csNotRegexMark;
-					saValCmdMail[3] = sWatchDuration;
-					saValCmdMail[4] = sWatchHex;
-					saValCmdMail[5] = sWatchText;
-					saValCmdMail[6] = sWatchTextFull;
-					saValCmdMail[7] = sWatchStart;
+					saValCmdMail[(int)EValue.Path] = sWatchPath;
+					saValCmdMail[(int)EValue.Name] = sWatchName;
+					saValCmdMail[(int)EValue.NameType] = bRegex ? csRegexMark : csNotRegexMark;
+					saValCmdMail[(int)EValue.Watch] = sWatchDuration;
+					saValCmdMail[(int)EValue.WatchHex] = sWatchHex;
+					saValCmdMail[(int)EValue.WatchText] = sWatchText;
+					saValCmdMail[(int)EValue.WatchTextFull] = sWatchTextFull;
+					saValCmdMail[(int)EValue.Start] = sWatchStart;
 				}
 
 				//-----sWatchPath 相対置換用を更新。
