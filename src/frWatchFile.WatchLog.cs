@@ -98,8 +98,7 @@ namespace WatchFile {
 		internal string sElapsedTime(DateTime dStart, int nDigit) => sElapsedTime(DateTime.Now - dStart, nDigit);
 		internal string sElapsedTime(DateTime dStart, DateTime dEnd) => sElapsedTime(dStart, dEnd, 0);
 		internal string sElapsedTime(DateTime dStart, DateTime dEnd, int nDigit) {
-			TimeSpan oSpan = dEnd - dStart;
-			return sElapsedTime(oSpan, nDigit);
+			return sElapsedTime(dEnd - dStart, nDigit);
 		}
 		internal string sElapsedTime(TimeSpan oSpan) => sElapsedTime(oSpan, 0);
 		internal string sElapsedTime(TimeSpan oSpan, int nDigit, bool bForceSec = false) {
