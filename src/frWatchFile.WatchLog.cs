@@ -75,15 +75,15 @@ namespace WatchFile {
 			string sSelect = oFolderDialog.SelectedPath;
 			if(sSelect.Length == 0)
 				return;
-			string sPath2 = sSelect;
+			string sDir = sSelect;
 			string sName = "";
 			// A drive root has no parent or name part, so it stays whole in the path box and the
 			// name box is left empty.
 			if(sSelect != Path.GetPathRoot(sSelect)) {
-				sPath2 = Path.GetDirectoryName(sSelect);
+				sDir = Path.GetDirectoryName(sSelect);
 				sName = Path.GetFileName(sSelect);
 			}
-			cmPath.Text = sPath2;
+			cmPath.Text = sDir;
 			btWatch.Focus();
 			tbName.Text = sName;
 		}
@@ -339,7 +339,7 @@ namespace WatchFile {
 				ResetLogQueueState();
 
 				//-----コマンド・メール用に監視開始時の値を文字列で記録。
-				string sWatchDuration = uWatchConfig.ToString();
+				string sWatchConfig = uWatchConfig.ToString();
 				string sWatchStart = dtWatchStart.ToString("MM/dd HH:mm:ss.fff");
 				// Both arrays get the same first eight values, in this fixed slot order, for later
 				// use by the command and the mail.
@@ -347,7 +347,7 @@ namespace WatchFile {
 					saValCmdMail[(int)EValue.Path] = sWatchPath;
 					saValCmdMail[(int)EValue.Name] = sWatchName;
 					saValCmdMail[(int)EValue.NameType] = bRegex ? csRegexMark : csNotRegexMark;
-					saValCmdMail[(int)EValue.Watch] = sWatchDuration;
+					saValCmdMail[(int)EValue.Watch] = sWatchConfig;
 					saValCmdMail[(int)EValue.WatchHex] = sWatchHex;
 					saValCmdMail[(int)EValue.WatchText] = sWatchText;
 					saValCmdMail[(int)EValue.WatchTextFull] = sWatchTextFull;
@@ -531,7 +531,7 @@ namespace WatchFile {
 			string sLogView; //-----ログ表示に用いる文字列
 			string sLog = sLogString(oLogItem, out sLogView);
 
-			ERunCmd oRunCmd = oCmdStgs.eCmdRun;
+			ERunCmd eRunCmd = oCmdStgs.eCmdRun;
 
 			if(cxWriteDetect.Checked || nType >= (int)EType.Error) {
 				//-----連の条件
@@ -657,9 +657,9 @@ namespace WatchFile {
 			if(bWatching && cxRunCmd.Checked) {
 				//-----実行契機と一致すれば実行
 				if((oLogItem.bCaught
-					&& (oRunCmd == ERunCmd.Caught || oRunCmd == ERunCmd.Both))
+					&& (eRunCmd == ERunCmd.Caught || eRunCmd == ERunCmd.Both))
 					|| (oLogItem.bError
-					&& (oRunCmd == ERunCmd.Error || oRunCmd == ERunCmd.Both)))
+					&& (eRunCmd == ERunCmd.Error || eRunCmd == ERunCmd.Both)))
 				{
 					//-----コマンド実行
 					RunCommandProc(oLogItem);
