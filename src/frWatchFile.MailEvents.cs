@@ -336,13 +336,13 @@ namespace WatchFile
 
 		void SetValueFileInfo(string[] saValue, bool bMail) // メール用
 		{
-			string sFileSize = "不明", lFileSize = "不明", sDateWrite = "不明", sDateCreate = "不明";
+			string sFileSize = "不明", sFileSizeN = "不明", sDateWrite = "不明", sDateCreate = "不明";
 			try
 			{
 				FileInfo oFileInfo = new FileInfo(saValue[(int)EValue.Abs]);
 				bool bExists = oFileInfo.Exists;
 				sFileSize = bExists ? sLucidSize(oFileInfo.Length, 1024, 2, "B", "#,0") : "";
-				lFileSize = bExists ? oFileInfo.Length.ToString() : "";
+				sFileSizeN = bExists ? oFileInfo.Length.ToString() : "";
 				sDateWrite = bExists ? oFileInfo.LastWriteTime.ToString("yyyy/MM/dd HH:mm:ss") : "";
 				sDateCreate = bExists ? oFileInfo.CreationTime.ToString("yyyy/MM/dd HH:mm:ss") : "";
 			}
@@ -350,7 +350,7 @@ namespace WatchFile
 			{
 			}
 			saValue[(int)EValue.Size] = sFileSize;
-			saValue[(int)EValue.SizeN] = lFileSize;
+			saValue[(int)EValue.SizeN] = sFileSizeN;
 			saValue[(int)EValue.Write] = sDateWrite;
 			saValue[(int)EValue.Create] = sDateCreate;
 			saValue[(int)EValue.List] = bMail ? string.Join("\r\n", lsMailAttach.ToArray()) : "";
