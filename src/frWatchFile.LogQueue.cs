@@ -46,9 +46,9 @@ namespace WatchFile
 				string	sTextPar	= sWatchName;
 				bool	bRegexPar	= bWatchRegex;
 				if (sTextPar == null && cmPath.Items.Count > 0) {
-					clHistory	iHist	= (clHistory)cmPath.Items[0];
-					sTextPar	= iHist.sName;
-					bRegexPar	= iHist.bRegex;
+					clHistory	oHist	= (clHistory)cmPath.Items[0];
+					sTextPar	= oHist.sName;
+					bRegexPar	= oHist.bRegex;
 				}
 
 				if (sTextPar != null) {
@@ -63,9 +63,9 @@ namespace WatchFile
 				string	sTextPar	= sWatchName;
 				bool	bRegexPar	= bWatchRegex;
 				if (sTextPar == null && cmPath.Items.Count > 0) {
-					clHistory	iHist	= (clHistory)cmPath.Items[0];
-					sTextPar	= iHist.sName;
-					bRegexPar	= iHist.bRegex;
+					clHistory	oHist	= (clHistory)cmPath.Items[0];
+					sTextPar	= oHist.sName;
+					bRegexPar	= oHist.bRegex;
 				}
 
 				if (sTextPar != null) {
@@ -113,9 +113,9 @@ namespace WatchFile
 		}
 
         internal static bool bOverlappedWin(Control oControl) {
-			bool	bMatch;
+			bool	bTopMost;
 			IntPtr	hWnd;
-			return bOverlappedWin(oControl, out bMatch, out hWnd);
+			return bOverlappedWin(oControl, out bTopMost, out hWnd);
 		}
 		internal static bool bOverlappedWin(Control oControl, out bool bTopMost) {
 			IntPtr	hWnd;
