@@ -216,9 +216,9 @@ namespace WatchFile
 			}
 
 			//--- 記録ファイル名を生成する。
-			string sLog;
+			string sLogSummary;
 			string sPara = "「" + btLogFile.Text + "」の指定に誤りがあります。";
-			if (bParseLogFilePath(tbLogFile.Text, out sLogFile, out sLog))
+			if (bParseLogFilePath(tbLogFile.Text, out sLogFile, out sLogSummary))
 			{
 				//--- オープンする。
 				string sDir = Path.GetDirectoryName(sLogFile);
@@ -281,13 +281,13 @@ namespace WatchFile
 			{
 				//--- 再オープン時に追加記録を尋ねる。
 				bool bFoundLog = File.Exists(sLogFile);
-				bool bFoundSum = File.Exists(sLog);
+				bool bFoundSum = File.Exists(sLogSummary);
 				string sObjName = null;
 				string sDetail = null;
 				if (bFoundLog && bFoundSum)
 				{
 					sObjName = "記録ファイルとサマリ記録ファイル";
-					sDetail = sFileInfo(sLogFile) + "\r\n" + sFileInfo(sLog);
+					sDetail = sFileInfo(sLogFile) + "\r\n" + sFileInfo(sLogSummary);
 				}
 				else if (bFoundLog)
 				{
@@ -297,7 +297,7 @@ namespace WatchFile
 				else if (bFoundSum)
 				{
 					sObjName = "サマリ記録ファイル";
-					sDetail = sFileInfo(sLog);
+					sDetail = sFileInfo(sLogSummary);
 				}
 				if (sObjName != null)
 				{
@@ -345,7 +345,7 @@ namespace WatchFile
 			}
 			// When the summary file fails, the already opened event log writer is closed so no
 			// file is left half set up.
-			if (!bOpenLogFile(ref oWriterSummary, sLog, bLogAppend, !bLogFileInput, "S"))
+			if (!bOpenLogFile(ref oWriterSummary, sLogSummary, bLogAppend, !bLogFileInput, "S"))
 			{
 				oWriter.Close();
 				bool bDisableBak = bDisable;
@@ -440,7 +440,7 @@ namespace WatchFile
 		// [戻り値]        成功？
 		//
 		//*************************************************************************
-		private bool bOpenLogFile(ref StreamWriter oStreamWriter, string sFile, bool bAppend, bool bDefault, string sS)
+		private bool bOpenLogFile(ref StreamWriter oStreamWriter, string sFile, bool bAppend, bool bDefault, string sSuffix)
 		{
 			try
 			{
@@ -458,7 +458,7 @@ namespace WatchFile
 				}
 				cxLogFile.Checked = false;
 				if (bDisableBak) bDisable = false;
-				MsgBoxA.MBox("記録ファイル" + sS + "を設定できません。" + "\r\n" + e.Message);
+				MsgBoxA.MBox("記録ファイル" + sSuffix + "を設定できません。" + "\r\n" + e.Message);
 				return false;
 			}
 			return true;
@@ -584,19 +584,19 @@ namespace WatchFile
 		private void btLogFile_Click(object sender, EventArgs e)
 		{
 			//--- 指定された場所を初期値にする
-			string sIniFile = sParseLogFilePath(tbLogFile.Text);
-			if (sIniFile == null) sIniFile = sFullDefaultLogFile;
+			string sInitFile = sParseLogFilePath(tbLogFile.Text);
+			if (sInitFile == null) sInitFile = sFullDefaultLogFile;
 			string sInitDir = null;
-			string sIniName = null;
+			string sInitName = null;
 			try
 			{
-				sInitDir = Path.GetDirectoryName(sIniFile);
-				sIniName = Path.GetFileName(sIniFile);
+				sInitDir = Path.GetDirectoryName(sInitFile);
+				sInitName = Path.GetFileName(sInitFile);
 				if (Directory.Exists(sInitDir))
 				{
 					oFileDialog.InitialDirectory = sInitDir;
 				}
-				oFileDialog.FileName = sIniName;
+				oFileDialog.FileName = sInitName;
 			}
 			catch
 			{
@@ -784,9 +784,9 @@ namespace WatchFile
 			//--- 全リストビュー項目を種別の色にしておく
 			if (eColor == CheckState.Indeterminate)
 			{
-				for (int iSubitem = 0; iSubitem < lvSummary.Items.Count; iSubitem++)
+				for (int iItem = 0; iItem < lvSummary.Items.Count; iItem++)
 				{
-					string sColKind = lvSummary.Items[iSubitem].SubItems[0].Text;
+					string sColKind = lvSummary.Items[iItem].SubItems[0].Text;
 					int iColKind = 0;
 					for (; iColKind < saType.Length; iColKind++)
 					{
@@ -794,7 +794,7 @@ namespace WatchFile
 					}
 					if (iColKind < saType.Length)
 					{
-						lvSummary.Items[iSubitem].BackColor = oaColor[iColKind];
+						lvSummary.Items[iItem].BackColor = oaColor[iColKind];
 					}
 				}
 			}
@@ -815,9 +815,9 @@ namespace WatchFile
 			//--- 色状態が「確認」ならば、リストビューをクリアにしておく
 			if (eColor == CheckState.Indeterminate)
 			{
-				foreach (ListViewItem oSubitem in lvSummary.Items)
+				foreach (ListViewItem oLvItem in lvSummary.Items)
 				{
-					oSubitem.BackColor = lvSummary.BackColor;
+					oLvItem.BackColor = lvSummary.BackColor;
 				}
 			}
 
