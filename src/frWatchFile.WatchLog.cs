@@ -725,8 +725,8 @@ namespace WatchFile {
 			bool bFileSystemEvent = true;
 			StringBuilder sb = new StringBuilder();
 			sb.Append(sDate).Append(' ');
-			// Only a plain string or a FileSystemEventArgs-derived item counts as a file event;
-			// anything else is cast to ErrorEventArgs.
+			// Only a FileSystemEventArgs-derived item counts as a file event; a plain string is
+			// written as it is, and anything else is cast to ErrorEventArgs.
 			if(oLog is string) {
 				bFileSystemEvent = false;
 				sb.Append((string)oLog);
