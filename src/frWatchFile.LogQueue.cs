@@ -325,8 +325,7 @@ namespace WatchFile
 			}
 
 			if (eLog != null) {
-				CLogItem	oLogItemPar;
-				oLogItemPar		 = new CLogItem();
+				CLogItem	oLogItemPar	= new CLogItem();
 				oLogItemPar.oLog		 = sMessage;
 				oLogItemPar.bCaught	 = false;
 				oLogItemPar.bError	 = (EType)eLog == EType.Error || (EType)eLog == EType.ErrorOther;
