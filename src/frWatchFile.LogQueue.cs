@@ -46,9 +46,9 @@ namespace WatchFile
 				string	sTextPar	= sWatchName;
 				bool	bRegexPar	= bWatchRegex;
 				if (sTextPar == null && cmPath.Items.Count > 0) {
-					clHistory	iHist	= (clHistory)cmPath.Items[0];
-					sTextPar	= iHist.sName;
-					bRegexPar	= iHist.bRegex;
+					clHistory	oHist	= (clHistory)cmPath.Items[0];
+					sTextPar	= oHist.sName;
+					bRegexPar	= oHist.bRegex;
 				}
 
 				if (sTextPar != null) {
@@ -63,9 +63,9 @@ namespace WatchFile
 				string	sTextPar	= sWatchName;
 				bool	bRegexPar	= bWatchRegex;
 				if (sTextPar == null && cmPath.Items.Count > 0) {
-					clHistory	iHist	= (clHistory)cmPath.Items[0];
-					sTextPar	= iHist.sName;
-					bRegexPar	= iHist.bRegex;
+					clHistory	oHist	= (clHistory)cmPath.Items[0];
+					sTextPar	= oHist.sName;
+					bRegexPar	= oHist.bRegex;
 				}
 
 				if (sTextPar != null) {
@@ -96,7 +96,7 @@ namespace WatchFile
 				if (uWatchConfig != 0)
 					sTextPar = uWatchConfig.ToString("X4");
 				else if (cmPath.Items.Count > 0)
-					sTextPar = sTextPar	= ((clHistory)cmPath.Items[0]).sConfig;
+					sTextPar = ((clHistory)cmPath.Items[0]).sConfig;
 
 				if (sTextPar != null) {
 					if (bItemName)
@@ -113,9 +113,9 @@ namespace WatchFile
 		}
 
         internal static bool bOverlappedWin(Control oControl) {
-			bool	bMatch;
+			bool	bTopMost;
 			IntPtr	hWnd;
-			return bOverlappedWin(oControl, out bMatch, out hWnd);
+			return bOverlappedWin(oControl, out bTopMost, out hWnd);
 		}
 		internal static bool bOverlappedWin(Control oControl, out bool bTopMost) {
 			IntPtr	hWnd;
@@ -215,7 +215,7 @@ namespace WatchFile
 			else if (oTag is double) {
 				double	dbSec	= (double)oTag;
 				// Menu tags are seconds; for example 0.5 becomes an interval of 500 ms.
-				nLogSeparate	= (int)(dbSec * 1000);
+				nLogSeparate	= (int)(dbSec * cnLogOneLine);
 
 				bool	bEnable	= tmLogSep.Enabled;
 				tmLogSep.Stop();
@@ -254,7 +254,7 @@ namespace WatchFile
 			// Values below 3 are location choices in the low two bits, which are replaced. Higher
 			// values are independent flags, which are toggled.
 			if ((int)eSep < 3) {
-				eVal		= eSep | (eLogSeparate & (ESeparate)~3);
+				eVal		= eSep | (eLogSeparate & ~ESeparate.LocMask);
 				bChecked	= (eLogSeparate & ESeparate.LocMask) == eSep;
 			} else {
 				eVal		= eLogSeparate ^ eSep;
@@ -325,8 +325,7 @@ namespace WatchFile
 			}
 
 			if (eLog != null) {
-				CLogItem	oLogItemPar;
-				oLogItemPar		 = new CLogItem();
+				CLogItem	oLogItemPar	= new CLogItem();
 				oLogItemPar.oLog		 = sMessage;
 				oLogItemPar.bCaught	 = false;
 				oLogItemPar.bError	 = (EType)eLog == EType.Error || (EType)eLog == EType.ErrorOther;

@@ -75,15 +75,15 @@ namespace WatchFile {
 			string sSelect = oFolderDialog.SelectedPath;
 			if(sSelect.Length == 0)
 				return;
-			string sPath2 = sSelect;
+			string sDir = sSelect;
 			string sName = "";
 			// A drive root has no parent or name part, so it stays whole in the path box and the
 			// name box is left empty.
 			if(sSelect != Path.GetPathRoot(sSelect)) {
-				sPath2 = Path.GetDirectoryName(sSelect);
+				sDir = Path.GetDirectoryName(sSelect);
 				sName = Path.GetFileName(sSelect);
 			}
-			cmPath.Text = sPath2;
+			cmPath.Text = sDir;
 			btWatch.Focus();
 			tbName.Text = sName;
 		}
@@ -98,8 +98,7 @@ namespace WatchFile {
 		internal string sElapsedTime(DateTime dStart, int nDigit) => sElapsedTime(DateTime.Now - dStart, nDigit);
 		internal string sElapsedTime(DateTime dStart, DateTime dEnd) => sElapsedTime(dStart, dEnd, 0);
 		internal string sElapsedTime(DateTime dStart, DateTime dEnd, int nDigit) {
-			TimeSpan oSpan = dEnd - dStart;
-			return sElapsedTime(oSpan, nDigit);
+			return sElapsedTime(dEnd - dStart, nDigit);
 		}
 		internal string sElapsedTime(TimeSpan oSpan) => sElapsedTime(oSpan, 0);
 		internal string sElapsedTime(TimeSpan oSpan, int nDigit, bool bForceSec = false) {
@@ -340,19 +339,19 @@ namespace WatchFile {
 				ResetLogQueueState();
 
 				//-----コマンド・メール用に監視開始時の値を文字列で記録。
-				string sWatchDuration = uWatchConfig.ToString();
+				string sWatchConfig = uWatchConfig.ToString();
 				string sWatchStart = dtWatchStart.ToString("MM/dd HH:mm:ss.fff");
 				// Both arrays get the same first eight values, in this fixed slot order, for later
 				// use by the command and the mail.
 				foreach(string[] saValCmdMail in new string[][] { saValCmd, saValMail }) {
-					saValCmdMail[0] = sWatchPath;
-					saValCmdMail[1] = sWatchName;
-					saValCmdMail[2] = bRegex ? csRegexMark : csNotRegexMark;
-					saValCmdMail[3] = sWatchDuration;
-					saValCmdMail[4] = sWatchHex;
-					saValCmdMail[5] = sWatchText;
-					saValCmdMail[6] = sWatchTextFull;
-					saValCmdMail[7] = sWatchStart;
+					saValCmdMail[(int)EValue.Path] = sWatchPath;
+					saValCmdMail[(int)EValue.Name] = sWatchName;
+					saValCmdMail[(int)EValue.NameType] = bRegex ? csRegexMark : csNotRegexMark;
+					saValCmdMail[(int)EValue.Watch] = sWatchConfig;
+					saValCmdMail[(int)EValue.WatchHex] = sWatchHex;
+					saValCmdMail[(int)EValue.WatchText] = sWatchText;
+					saValCmdMail[(int)EValue.WatchTextFull] = sWatchTextFull;
+					saValCmdMail[(int)EValue.Start] = sWatchStart;
 				}
 
 				//-----sWatchPath 相対置換用を更新。
@@ -439,9 +438,9 @@ namespace WatchFile {
 				dtDate = DateTime.Now,
 			});
 		private void WriteLog(CLogItem oLogItem) {
-			// Events whose type index is at or below cnPortNoTls are dropped while not watching;
-			// only types above it are still logged after a stop.
-			if(!bWatching && (int)oLogItem.eType <= cnPortNoTls)
+			// Events whose type index is at or below EType.ErrorSecurity are dropped while not
+			// watching; only types above it are still logged after a stop.
+			if(!bWatching && (int)oLogItem.eType <= (int)EType.ErrorSecurity)
 				return;
 			
 			//-----記録するログを管理
@@ -532,7 +531,7 @@ namespace WatchFile {
 			string sLogView; //-----ログ表示に用いる文字列
 			string sLog = sLogString(oLogItem, out sLogView);
 
-			ERunCmd oRunCmd = oCmdStgs.eCmdRun;
+			ERunCmd eRunCmd = oCmdStgs.eCmdRun;
 
 			if(cxWriteDetect.Checked || nType >= (int)EType.Error) {
 				//-----連の条件
@@ -658,9 +657,9 @@ namespace WatchFile {
 			if(bWatching && cxRunCmd.Checked) {
 				//-----実行契機と一致すれば実行
 				if((oLogItem.bCaught
-					&& (oRunCmd == ERunCmd.Caught || oRunCmd == ERunCmd.Both))
+					&& (eRunCmd == ERunCmd.Caught || eRunCmd == ERunCmd.Both))
 					|| (oLogItem.bError
-					&& (oRunCmd == ERunCmd.Error || oRunCmd == ERunCmd.Both)))
+					&& (eRunCmd == ERunCmd.Error || eRunCmd == ERunCmd.Both)))
 				{
 					//-----コマンド実行
 					RunCommandProc(oLogItem);
@@ -670,7 +669,7 @@ namespace WatchFile {
 			//-----再監視
 			if(cxReWatch.Checked && !bReWatching
 				&& (int)oLogItem.eType >= (int)EType.Error
-				&& (int)oLogItem.eType <= cnPortNoTls)
+				&& (int)oLogItem.eType <= (int)EType.ErrorSecurity)
 			{
 				ReWatch();
 			}
@@ -726,8 +725,8 @@ namespace WatchFile {
 			bool bFileSystemEvent = true;
 			StringBuilder sb = new StringBuilder();
 			sb.Append(sDate).Append(' ');
-			// Only a plain string or a FileSystemEventArgs-derived item counts as a file event;
-			// anything else is cast to ErrorEventArgs.
+			// Only a FileSystemEventArgs-derived item counts as a file event; a plain string is
+			// written as it is, and anything else is cast to ErrorEventArgs.
 			if(oLog is string) {
 				bFileSystemEvent = false;
 				sb.Append((string)oLog);
