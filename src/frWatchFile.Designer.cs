@@ -236,7 +236,7 @@ namespace WatchFile
             this.tbName.ContextMenuStrip = this.oCtMenu;
             this.tbName.Location = new System.Drawing.Point(40, 51);
             this.tbName.Margin = new System.Windows.Forms.Padding(0, 2, 0, 0);
-            this.tbName.MaxLength = WM_USER;
+            this.tbName.MaxLength = 1024;
             this.tbName.Name = "tbName";
             this.tbName.Size = new System.Drawing.Size(285, 23);
             this.tbName.TabIndex = 5;
@@ -476,7 +476,7 @@ namespace WatchFile
             this.rtLog.Margin = new System.Windows.Forms.Padding(3, 2, 0, 0);
             this.rtLog.Name = "rtLog";
             this.rtLog.ReadOnly = true;
-            this.rtLog.Size = new System.Drawing.Size(320, WM_COPYDATA);
+            this.rtLog.Size = new System.Drawing.Size(320, 74);
             this.rtLog.TabIndex = 7;
             this.rtLog.Text = "";
             this.rtLog.WordWrap = false;
@@ -634,7 +634,7 @@ namespace WatchFile
             this.cxDirRename.Location = new System.Drawing.Point(119, 84);
             this.cxDirRename.Margin = new System.Windows.Forms.Padding(3, 0, 3, 3);
             this.cxDirRename.Name = "cxDirRename";
-            this.cxDirRename.Size = new System.Drawing.Size(WM_COPYDATA, 19);
+            this.cxDirRename.Size = new System.Drawing.Size(74, 19);
             this.cxDirRename.TabIndex = 7;
             this.cxDirRename.Text = "名前変更";
             this.cxDirRename.UseVisualStyleBackColor = true;
@@ -676,7 +676,7 @@ namespace WatchFile
             this.cxFileRename.Location = new System.Drawing.Point(26, 85);
             this.cxFileRename.Margin = new System.Windows.Forms.Padding(3, 0, 3, 3);
             this.cxFileRename.Name = "cxFileRename";
-            this.cxFileRename.Size = new System.Drawing.Size(WM_COPYDATA, 19);
+            this.cxFileRename.Size = new System.Drawing.Size(74, 19);
             this.cxFileRename.TabIndex = 3;
             this.cxFileRename.Text = "名前変更";
             this.cxFileRename.UseVisualStyleBackColor = true;
@@ -742,7 +742,7 @@ namespace WatchFile
             this.cxCreationTime.Location = new System.Drawing.Point(218, 106);
             this.cxCreationTime.Margin = new System.Windows.Forms.Padding(3, 0, 3, 3);
             this.cxCreationTime.Name = "cxCreationTime";
-            this.cxCreationTime.Size = new System.Drawing.Size(WM_COPYDATA, 19);
+            this.cxCreationTime.Size = new System.Drawing.Size(74, 19);
             this.cxCreationTime.TabIndex = 14;
             this.cxCreationTime.Text = "作成日時";
             this.cxCreationTime.UseVisualStyleBackColor = true;
@@ -812,7 +812,7 @@ namespace WatchFile
             this.cxLastWrite.Location = new System.Drawing.Point(218, 62);
             this.cxLastWrite.Margin = new System.Windows.Forms.Padding(3, 0, 3, 3);
             this.cxLastWrite.Name = "cxLastWrite";
-            this.cxLastWrite.Size = new System.Drawing.Size(WM_COPYDATA, 19);
+            this.cxLastWrite.Size = new System.Drawing.Size(74, 19);
             this.cxLastWrite.TabIndex = 12;
             this.cxLastWrite.Text = "書込日時";
             this.cxLastWrite.UseVisualStyleBackColor = true;
@@ -1366,7 +1366,7 @@ namespace WatchFile
             0});
             this.ndBufferSize.Location = new System.Drawing.Point(231, 172);
             this.ndBufferSize.Maximum = new decimal(new int[] {
-            WM_USER,
+            1024,
             0,
             0,
             0});
@@ -1962,14 +1962,14 @@ namespace WatchFile
             // ttGeneral
             // 
             this.ttGeneral.AutoPopDelay = 10000;
-            this.ttGeneral.InitialDelay = cnRtbMaxMin;
+            this.ttGeneral.InitialDelay = 500;
             this.ttGeneral.ReshowDelay = 100;
             this.ttGeneral.ShowAlways = true;
             // 
             // ttRtLog
             // 
             this.ttRtLog.AutoPopDelay = 10000;
-            this.ttRtLog.InitialDelay = cnRtbMaxMin;
+            this.ttRtLog.InitialDelay = 500;
             this.ttRtLog.ReshowDelay = 100;
             this.ttRtLog.ShowAlways = true;
             // 
@@ -2008,7 +2008,7 @@ namespace WatchFile
             // ttInfo
             // 
             this.ttInfo.AutoPopDelay = 10000;
-            this.ttInfo.InitialDelay = cnRtbMaxMin;
+            this.ttInfo.InitialDelay = 500;
             this.ttInfo.ReshowDelay = 100;
             this.ttInfo.ShowAlways = true;
             // 
