@@ -353,9 +353,9 @@ namespace WatchFile {
 			switch(m.Msg) {
 			// ProcessStartInfo.Arguments による起動など
 			case WM_COPYDATA:
-				// WM_COPYDATA carries no command number, so it is handled as command 17 with the
+				// WM_COPYDATA carries no command number, so it is handled as the Log command with the
 				// data taken from the structure in LParam.
-				lCmd = 17L;
+				lCmd = (long)EWinCmd.Log;
 				oCds = (Program.COPYDATASTRUCT)m.GetLParam (typeof(Program.COPYDATASTRUCT));
 				sWm = null;
 				lOpt = 0L;
