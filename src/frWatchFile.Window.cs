@@ -418,8 +418,7 @@ namespace WatchFile {
 			}
 
 			// A null culture means the current culture's number format is used.
-			bool r = int.TryParse( s, style, null, out res );
-			return r;
+			return int.TryParse( s, style, null, out res );
 		}
 
 		/// <summary>
@@ -744,15 +743,11 @@ namespace WatchFile {
 				}
 
 				// 拡張子を含んでいるなら、PATHEXT の拡張子を付けて探さない
-				string[] a5;
-				{
-					if(hasExt || envPathExt.Length == 0) {
-						return null;
-					}
-					a5 = envPathExt;
+				if(hasExt || envPathExt.Length == 0) {
+					return null;
 				}
 
-				foreach( string ext in a5 ) {
+				foreach( string ext in envPathExt ) {
 					string speSD = spe + ext;
 					if(File.Exists(speSD)) {
 						return speSD;
