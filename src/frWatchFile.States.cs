@@ -62,7 +62,7 @@ namespace WatchFile {
                         var oMiSub1 = AddMenuItem(oCt, oMi, "再開で進める件数", "N",  false, false, bLogResume );
                         // The Tag value is read by LogQueueItemClicked to tell which setting the
                         // clicked number belongs to.
-                        oMiSub1.Tag = (int)3;
+                        oMiSub1.Tag = 3;
                         oMiSub1.DropDownItemClicked += LogQueueItemClicked;
                         double[] da = new double[]{ 1, 2, 3, 5, 7, 10, 20, 30, 50, 70, 100, 200, 500, 1000, 2000, 5000 };
                         oMiSub = AddMenuNumbers(oMiSub1, da, nLogResume, " 件", "#,0", null );
@@ -503,7 +503,7 @@ namespace WatchFile {
                         // Indeterminate means quoting only when the copied path contains a space.
                         // Checked means quoting always. The tip names the Shift-click variant only
                         // in those cases.
-                        if((eCopyPath == CheckState.Indeterminate && (int)sCv.IndexOf(' ') >= 0 ) || eCopyPath ==CheckState.Checked)
+                        if((eCopyPath == CheckState.Indeterminate && sCv.IndexOf(' ') >= 0 ) || eCopyPath ==CheckState.Checked)
 						sTip += "[Shift]+クリックでは \"\" で括りません。";
 
                         oMenuItem.ToolTipText = (sTip == null) ? sRel : sRel + "\r\n" + sTip ;
@@ -765,7 +765,7 @@ namespace WatchFile {
             cxDirectory_CheckedChanged(null, null );
 
         // 対象限定
-            EQualify eQf = (EQualify)(int)((uConf >> 14) & 3u);
+            EQualify eQf = (EQualify)((uConf >> 14) & 3u);
             if( (uConf & 63u) != 0 ){ // 属性等の項目
                 if( eQf != EQualify.None && !bWatchQualify) {
                     bWatchQualify = true;    // これ以上の表示はまだしない
