@@ -766,7 +766,7 @@ namespace WatchFile {
 
         // 対象限定
             EQualify eQf = (EQualify)((uConf >> 14) & 3u);
-            if( (uConf & 63u) != 0 ){ // 属性等の項目
+            if( (uConf & (uint)EConfig.AttrAndMore) != 0 ){ // 属性等の項目
                 if( eQf != EQualify.None && !bWatchQualify) {
                     bWatchQualify = true;    // これ以上の表示はまだしない
                     SetBtSetAllAndQualify();
