@@ -559,8 +559,7 @@ private static class CWatchQualifyMon
                 var oObj = ea.ClickedItem.Tag;
                 if( oObj==null || oObj.GetType( )!=typeof( int ) )  return;
 
-                int	    nLev = (int)oObj;
-                oForm.nReWatchDelay = nLev;
+                oForm.nReWatchDelay = (int)oObj;
 							}
            /// <summary>
            /// The Tag must be a boxed int whose value is a valid EQualify and ComboBox index, or
