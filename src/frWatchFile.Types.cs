@@ -655,7 +655,7 @@ private static class CWatchQualifyMon
              else
              {
                  SWinCmd c;
-                 c.eCmd  = (EWinCmd)(int)cmd;
+                 c.eCmd  = (EWinCmd)cmd;
 
                  int     nMin, nMax;    // オプション判定：範囲外で true を返す
                  if( CWinCmd.OptOutOf( (int)cmd, opt, out nMin, out nMax ) )   // オプション範囲エラー  
