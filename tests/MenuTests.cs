@@ -47,7 +47,7 @@ namespace WatchFile.Tests
     public void TheCloseButtonItemSetsTheCloseButtonAction()
     {
       string sSet = null;
-      Run("T7Close", oForm =>
+      Run("TestClose", oForm =>
       {
         ContextMenuStrip oMenu;
         var oSub = OpenDetailItem(oForm, "閉じるボタンの動作", out oMenu);
@@ -62,7 +62,7 @@ namespace WatchFile.Tests
     public void TheIniParentItemKeepsTheMenuOpen()
     {
       bool bOpen = false;
-      Run("T7Ini", oForm =>
+      Run("TestIniItem", oForm =>
       {
         ContextMenuStrip oMenu;
         var oIni = OpenDetailItem(oForm, "ini(設定)ファイル", out oMenu);
@@ -77,7 +77,7 @@ namespace WatchFile.Tests
     public void TheTrayMenuIsBuiltWhenItOpens()
     {
       string[] saItems = null;
-      Run("T7Tray", oForm =>
+      Run("TestTray", oForm =>
       {
         var oMenu = UiRun.Field<ContextMenuStrip>(oForm, "oCtMenuNi");
         oMenu.Items.Clear();
@@ -93,7 +93,7 @@ namespace WatchFile.Tests
     public void TheHelpTabHasTheNameAndVersion()
     {
       string sHelp = null;
-      Run("T7Help", oForm => sHelp = UiRun.Field<RichTextBox>(oForm, "rtHelp").Text);
+      Run("TestHelp", oForm => sHelp = UiRun.Field<RichTextBox>(oForm, "rtHelp").Text);
       Assert.Contains(CMy.Title + "（" + CMy.Product + " Version " + CMy.Version, sHelp);
       Assert.DoesNotContain("%ABOUT%", sHelp);
       Assert.DoesNotContain("%URIHELP%", sHelp);
@@ -102,7 +102,7 @@ namespace WatchFile.Tests
     [Fact]
     public void ShiftUpWithNoHistoryOfTheSameKindLeavesTheName()
     {
-      string sId = "T11ShiftUp", sDir = Path.Combine(Path.GetTempPath(), sId), sName = null;
+      string sId = "TestShiftUp", sDir = Path.Combine(Path.GetTempPath(), sId), sName = null;
       Directory.CreateDirectory(sDir);
       File.Delete(UiRun.Ini(sId));
       try
@@ -127,7 +127,7 @@ namespace WatchFile.Tests
     [Fact]
     public void LoweringTheHistoryLimitKeepsUpInTheName()
     {
-      string sId = "T11HistLimit", sDir = Path.Combine(Path.GetTempPath(), sId);
+      string sId = "TestHistLimit", sDir = Path.Combine(Path.GetTempPath(), sId);
       File.Delete(UiRun.Ini(sId));
       try
       {

@@ -89,12 +89,12 @@ sys.stdin.read()
     [Fact]
     public void CommandGetsItsArgumentsAsWritten()
     {
-      string sDir = Dir("T5Cmd");
+      string sDir = Dir("TestCmd");
       string sOut = Path.Combine(sDir, "args.txt"), sScript = Path.Combine(sDir, "args.sh");
       File.WriteAllText(sScript, "#!/bin/sh\nfor a in \"$@\"; do echo \"[$a]\"; done >> " + sOut + "\n");
       Process.Start("chmod", "+x " + sScript).WaitForExit();
       string sWatch = Path.Combine(sDir, "w");
-      Assert.Null(Run(new[] { "-id", "T5Cmd", "-p", sWatch, "-ex", sScript, "-ea", "$Rel$ \"x y\" $Abs$ $PID$" }, oForm =>
+      Assert.Null(Run(new[] { "-id", "TestCmd", "-p", sWatch, "-ex", sScript, "-ea", "$Rel$ \"x y\" $Abs$ $PID$" }, oForm =>
       {
         Call(oForm, "btWatch_Click", null, EventArgs.Empty);
         File.WriteAllText(Path.Combine(sWatch, "a.txt"), "a");
@@ -102,7 +102,7 @@ sys.stdin.read()
         Thread.Sleep(500);
         Call(oForm, "btWatch_Click", null, EventArgs.Empty);
       }));
-      File.Delete(UiRun.Ini("T5Cmd"));
+      File.Delete(UiRun.Ini("TestCmd"));
       Assert.Equal("[a.txt]\n[x y]\n[" + Path.Combine(sWatch, "a.txt") + "]\n[" + Process.GetCurrentProcess().Id + "]\n", File.ReadAllText(sOut));
     }
 
@@ -117,10 +117,10 @@ sys.stdin.read()
     [Fact]
     public void TwoChangesWithinTheDelayMakeOneMail()
     {
-      string sWatch = Path.Combine(Dir("T5Mail"), "w");
+      string sWatch = Path.Combine(Dir("TestMail"), "w");
       using (var oSmtp = new Smtp())
       {
-        Assert.Null(Run(new[] { "-id", "T5Mail", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
+        Assert.Null(Run(new[] { "-id", "TestMail", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
           "-ms", "127.0.0.1", "-pt", oSmtp.nPort.ToString(), "+ss", "-an", "-mc", "5000,2" }, oForm =>
         {
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
@@ -131,11 +131,11 @@ sys.stdin.read()
           UiRun.Pump(() => false, 1000);
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
         }));
-        File.Delete(UiRun.Ini("T5Mail"));
+        File.Delete(UiRun.Ini("TestMail"));
         string sMail = oSmtp.Text;
         Assert.Single(sMail.Split(new[] { "END" }, StringSplitOptions.None), s => s.Contains("RCPT"));
         Assert.Contains("RCPT to@example.com\n", sMail);
-        Assert.Contains("SUBJECT T5Mail: 変化を検出しました\n", sMail);
+        Assert.Contains("SUBJECT TestMail: 変化を検出しました\n", sMail);
         Assert.Contains("<one.txt>", sMail);
         Assert.Contains("<two.txt>", sMail);
       }
@@ -144,24 +144,24 @@ sys.stdin.read()
     [Fact]
     public void ErrorMailGoesToTheErrorRecipients()
     {
-      string sWatch = Path.Combine(Dir("T5Err"), "w");
+      string sWatch = Path.Combine(Dir("TestErr"), "w");
       using (var oSmtp = new Smtp())
       {
-        Assert.Null(Run(new[] { "-id", "T5Err", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
+        Assert.Null(Run(new[] { "-id", "TestErr", "-p", sWatch, "-sm", "-mt", "to@example.com", "-mf", "from@example.com",
           "-ms", "127.0.0.1", "-pt", oSmtp.nPort.ToString(), "+ss", "-an" }, oForm =>
         {
           typeof(frWatchFile).GetField("bMailError", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oForm, true);
           var oMailError = UiRun.Field<object>(oForm, "oMailError");
           oMailError.GetType().GetField("sTo", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(oMailError, "err@example.com");
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
-          Call(oForm, "LogError", "T5 error");
+          Call(oForm, "LogError", "Test error");
           UiRun.Pump(() => oSmtp.Text.Contains("END"), 20000);
           UiRun.Pump(() => false, 1000);
           Call(oForm, "btWatch_Click", null, EventArgs.Empty);
         }));
-        File.Delete(UiRun.Ini("T5Err"));
+        File.Delete(UiRun.Ini("TestErr"));
         Assert.Contains("RCPT err@example.com\n", oSmtp.Text);
-        Assert.Contains("SUBJECT T5Err: エラーを検出しました\n", oSmtp.Text);
+        Assert.Contains("SUBJECT TestErr: エラーを検出しました\n", oSmtp.Text);
       }
     }
 
@@ -169,8 +169,8 @@ sys.stdin.read()
     public void ShiftPutsEveryEnvironmentVariableIntoTheMailBody()
     {
       string sBody = null;
-      File.Delete(UiRun.Ini("T8EnvAll"));
-      Run(new[] { "-id", "T8EnvAll" }, oForm =>
+      File.Delete(UiRun.Ini("TestEnvAll"));
+      Run(new[] { "-id", "TestEnvAll" }, oForm =>
       {
         var oFmMail = (Form)Call(oForm, "oNewFmMail", new System.Drawing.Size(0, 0), new System.Drawing.Point(0, 0));
         typeof(frWatchFile).GetField("oFmMail", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oForm, oFmMail);
@@ -187,7 +187,7 @@ sys.stdin.read()
         sBody = rtBody.Text;
         oFmMail.Dispose();
       });
-      File.Delete(UiRun.Ini("T8EnvAll"));
+      File.Delete(UiRun.Ini("TestEnvAll"));
       foreach (string sKey in Environment.GetEnvironmentVariables().Keys)
         Assert.Contains(sKey + ": %" + sKey + "%", sBody);
     }
@@ -198,22 +198,22 @@ sys.stdin.read()
       EventHandler oIdle = null;
       oIdle = (s, e) => { if (!oFm.Visible) return; Application.Idle -= oIdle; act(); if (oFm.Visible) oFm.Close(); };
       Application.Idle += oIdle;
-      oFm.ShowDialog(null, "T8", "T8", oMail);
+      oFm.ShowDialog(null, "Test", "Test", oMail);
     }
 
     [Fact]
     public void OkOnTheCompactHeaderKeepsTheHeader()
     {
       var oMail = new fmMail.CMail { sFrom = "from@example.com", sTo = "to@example.com", sSubject = "s", sBody = "b" };
-      File.Delete(UiRun.Ini("T8Compact"));
-      Run(new[] { "-id", "T8Compact" }, oForm =>
+      File.Delete(UiRun.Ini("TestCompact"));
+      Run(new[] { "-id", "TestCompact" }, oForm =>
       {
         var oFm = (fmMail)Call(oForm, "oNewFmMail", new System.Drawing.Size(0, 0), new System.Drawing.Point(0, 0));
         oFm.ReadOnly = true; oFm.bSimpleHeader = true;
         ShowDialog(oFm, oMail, () => UiRun.Field<Button>(oFm, "btOk").PerformClick());
         oFm.Dispose();
       });
-      File.Delete(UiRun.Ini("T8Compact"));
+      File.Delete(UiRun.Ini("TestCompact"));
       Assert.Equal("from@example.com", oMail.sFrom);
       Assert.Equal("to@example.com", oMail.sTo);
       Assert.Equal("s", oMail.sSubject);
@@ -223,8 +223,8 @@ sys.stdin.read()
     public void TheInputBoxTakesNoRoomForAnEarlierInfo()
     {
       int nGap = -1, nButtonSp = 0;
-      File.Delete(UiRun.Ini("T8Info"));
-      Run(new[] { "-id", "T8Info" }, oForm =>
+      File.Delete(UiRun.Ini("TestInfo"));
+      Run(new[] { "-id", "TestInfo" }, oForm =>
       {
         var oFm = (fmMail)Call(oForm, "oNewInputString");
         ShowDialog(oFm, new fmMail.CMail { sFrom = "a", sInfo = "1\r\n2\r\n3\r\n4" }, () => { });
@@ -235,7 +235,7 @@ sys.stdin.read()
         });
         oFm.Dispose();
       });
-      File.Delete(UiRun.Ini("T8Info"));
+      File.Delete(UiRun.Ini("TestInfo"));
       Assert.Equal(nButtonSp, nGap);
     }
   }

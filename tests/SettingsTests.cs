@@ -22,11 +22,11 @@ namespace WatchFile.Tests
     [Fact]
     public void RecordFileGetsALineForEachChangeAndTheSummaryFileItsStartAndEnd()
     {
-      string sWatch = sNewDir("T4Watch"), sRec = sNewDir("T4Rec");
-      File.Delete(UiRun.Ini("T4Rec"));
+      string sWatch = sNewDir("TestRecWatch"), sRec = sNewDir("TestRec");
+      File.Delete(UiRun.Ini("TestRec"));
       try
       {
-        UiRun.Main(new[] { "-id", "T4Rec", "-p", sWatch, "-go" }, oForm =>
+        UiRun.Main(new[] { "-id", "TestRec", "-p", sWatch, "-go" }, oForm =>
         {
           UiRun.Field<TextBox>(oForm, "tbLogFile").Text = Path.Combine(sRec, "r_$User$.log");
           UiRun.Field<CheckBox>(oForm, "cxLogFile").Checked = true;
@@ -42,39 +42,39 @@ namespace WatchFile.Tests
         Assert.Contains("ファイル記録開始", sSum);
         Assert.Contains("ファイル記録終了", sSum);
       }
-      finally { File.Delete(UiRun.Ini("T4Rec")); }
+      finally { File.Delete(UiRun.Ini("TestRec")); }
     }
 
     [Fact]
     public void SettingsWrittenAtCloseComeBackAtTheNextStartUnlessInit()
     {
-      string sWatch = sNewDir("T4IniWatch");
-      File.Delete(UiRun.Ini("T4Ini"));
+      string sWatch = sNewDir("TestIniWatch");
+      File.Delete(UiRun.Ini("TestIni"));
       try
       {
-        UiRun.Main(new[] { "-id", "T4Ini" }, oForm =>
+        UiRun.Main(new[] { "-id", "TestIni" }, oForm =>
         {
           UiRun.Field<ComboBox>(oForm, "cmPath").Text = sWatch;
           UiRun.Field<TextBox>(oForm, "tbName").Text = "*.txt";
           UiRun.Field<CheckBox>(oForm, "cxVertical").Checked = true;
         });
-        Assert.Contains("File=False,False,True,*.txt", File.ReadAllLines(UiRun.Ini("T4Ini")));
+        Assert.Contains("File=False,False,True,*.txt", File.ReadAllLines(UiRun.Ini("TestIni")));
         string sPath = null, sName = null; bool bVertical = false;
-        UiRun.Main(new[] { "-id", "T4Ini" }, oForm =>
+        UiRun.Main(new[] { "-id", "TestIni" }, oForm =>
         {
           sPath = UiRun.Field<ComboBox>(oForm, "cmPath").Text;
           sName = UiRun.Field<TextBox>(oForm, "tbName").Text;
           bVertical = UiRun.Field<CheckBox>(oForm, "cxVertical").Checked;
         });
         Assert.Equal(new object[] { sWatch, "*.txt", true }, new object[] { sPath, sName, bVertical });
-        UiRun.Main(new[] { "-id", "T4Ini", "-init" }, oForm =>
+        UiRun.Main(new[] { "-id", "TestIni", "-init" }, oForm =>
         {
           sName = UiRun.Field<TextBox>(oForm, "tbName").Text;
           bVertical = UiRun.Field<CheckBox>(oForm, "cxVertical").Checked;
         });
         Assert.Equal(new object[] { "", false }, new object[] { sName, bVertical });
       }
-      finally { File.Delete(UiRun.Ini("T4Ini")); }
+      finally { File.Delete(UiRun.Ini("TestIni")); }
     }
 
     /// <summary>
@@ -116,13 +116,13 @@ namespace WatchFile.Tests
     [Fact]
     public void BadCmdRunAndAdjustIntervalAskToGoOnWithTheDefault()
     {
-      string sFile = UiRun.Ini("T4Bad");
+      string sFile = UiRun.Ini("TestBad");
       Directory.CreateDirectory(Path.GetDirectoryName(sFile));
       File.WriteAllLines(sFile, new[] { "[AppName]", "CmdRun=Bogus", "[Summary]", "AdjustInterval=True" });
       try
       {
         bool bShown;
-        var lsAsked = MainAnswering(new[] { "-id", "T4Bad" }, DialogResult.Yes, out bShown);
+        var lsAsked = MainAnswering(new[] { "-id", "TestBad" }, DialogResult.Yes, out bShown);
         Assert.Equal(2, lsAsked.Count);
         Assert.Contains("[AppName] CmdRun の記述は不正です", lsAsked[0]);
         Assert.Contains("[Summary] AdjustInterval の記述は不正です", lsAsked[1]);
@@ -135,14 +135,14 @@ namespace WatchFile.Tests
     [Fact]
     public void AFullHistoryIsReadWithoutAsking()
     {
-      string sFile = UiRun.Ini("T9Hist");
+      string sFile = UiRun.Ini("TestHist");
       Directory.CreateDirectory(Path.GetDirectoryName(sFile));
       File.WriteAllLines(sFile, new[] { "[AppName]", "History=100,False,Checked,Name" }
-        .Concat(Enumerable.Range(0, 100).Select(i => "Hist" + i.ToString("000") + "=0|3FFF|/tmp/T9Hist" + i + "|False|")));
+        .Concat(Enumerable.Range(0, 100).Select(i => "Hist" + i.ToString("000") + "=0|3FFF|/tmp/TestHist" + i + "|False|")));
       try
       {
         bool bShown;
-        Assert.Empty(MainAnswering(new[] { "-id", "T9Hist" }, DialogResult.No, out bShown));
+        Assert.Empty(MainAnswering(new[] { "-id", "TestHist" }, DialogResult.No, out bShown));
         Assert.True(bShown);
       }
       finally { File.Delete(sFile); }
@@ -151,15 +151,15 @@ namespace WatchFile.Tests
     [Fact]
     public void ANameWithACommaComesBackAtTheNextStart()
     {
-      File.Delete(UiRun.Ini("T9Comma"));
+      File.Delete(UiRun.Ini("TestComma"));
       try
       {
-        UiRun.Main(new[] { "-id", "T9Comma", "-n", "a,b.txt" }, oForm => { });
+        UiRun.Main(new[] { "-id", "TestComma", "-n", "a,b.txt" }, oForm => { });
         bool bShown;
-        Assert.Empty(MainAnswering(new[] { "-id", "T9Comma" }, DialogResult.No, out bShown));
-        Assert.Contains("File=False,False,True,a,b.txt", File.ReadAllLines(UiRun.Ini("T9Comma")));
+        Assert.Empty(MainAnswering(new[] { "-id", "TestComma" }, DialogResult.No, out bShown));
+        Assert.Contains("File=False,False,True,a,b.txt", File.ReadAllLines(UiRun.Ini("TestComma")));
       }
-      finally { File.Delete(UiRun.Ini("T9Comma")); }
+      finally { File.Delete(UiRun.Ini("TestComma")); }
     }
   }
 }

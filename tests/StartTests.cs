@@ -11,11 +11,11 @@ namespace WatchFile.Tests
     {
       string sLog = null;
       int nSummaryWidth = -1;
-      string sIni = UiRun.Ini("T2Start");
+      string sIni = UiRun.Ini("TestStart");
       File.Delete(sIni);
       try
       {
-        UiRun.Main(new[] { "-id", "T2Start" }, oForm =>
+        UiRun.Main(new[] { "-id", "TestStart" }, oForm =>
         {
           var rtLog = UiRun.Field<RichTextBox>(oForm, "rtLog");
           UiRun.Pump(() => rtLog.Text.Contains("起動"));

@@ -58,7 +58,7 @@ namespace WatchFile.Tests
     [Fact]
     public void AWatchListsTheChangesInTheFolder()
     {
-      Watch("T3Watch", new string[0], (oForm, sDir) =>
+      Watch("TestWatch", new string[0], (oForm, sDir) =>
       {
         File.WriteAllText(Path.Combine(sDir, "c.txt"), "new");
         Assert.True(UiRun.Pump(() => Log(oForm).Text.Contains("<c.txt>")), Log(oForm).Text);
@@ -77,7 +77,7 @@ namespace WatchFile.Tests
     {
       // 個別 with every item and each error on its own row: no row of summary mode (作成, 削除,
       // 名前変更, 変更) and no merged error row. With the summary mode test, every row is seen coloured.
-      Watch("T3Each", new[] { "-e", "-s" }, (oForm, sDir) =>
+      Watch("TestEach", new[] { "-e", "-s" }, (oForm, sDir) =>
       {
         UiRun.Field<CheckBox>(oForm, "cxErrorEach").Checked = true;
         var saType = UiRun.Field<string[]>(oForm, "saType");
@@ -92,7 +92,7 @@ namespace WatchFile.Tests
     public void SummaryModeShowsTheRowsOfTheWatchedItems()
     {
       // Summary mode with file create, delete, rename and security watched.
-      Watch("T3Sum", new[] { "+e", "-i", "BA90" }, (oForm, sDir) =>
+      Watch("TestSum", new[] { "+e", "-i", "BA90" }, (oForm, sDir) =>
       {
         Assert.Equal(new[] { "作成", "削除", "名前変更", "変更", "- 合計 -" }, SummaryRows(oForm).Take(5));
       });
@@ -102,7 +102,7 @@ namespace WatchFile.Tests
     public void ARegexKeepsOnlyTheMatchingNames()
     {
       // 対象|除外: names ending in .txt, less those starting with x.
-      Watch("T3Regex", new[] { "-r", @"\.txt$|^x" }, (oForm, sDir) =>
+      Watch("TestRegex", new[] { "-r", @"\.txt$|^x" }, (oForm, sDir) =>
       {
         File.WriteAllText(Path.Combine(sDir, "b.log"), "b");
         File.WriteAllText(Path.Combine(sDir, "x.txt"), "x");
@@ -134,10 +134,10 @@ namespace WatchFile.Tests
     [Fact]
     public void JustifyOffAfterJustifyEverywhereRecordsThePlainLine()
     {
-      string sRec = Path.Combine(Path.GetTempPath(), "T3Justify-" + Guid.NewGuid().ToString("N") + ".log");
+      string sRec = Path.Combine(Path.GetTempPath(), "TestJustify-" + Guid.NewGuid().ToString("N") + ".log");
       try
       {
-        Watch("T3Justify", new[] { "-lf", sRec, "-af" }, (oForm, sDir) =>
+        Watch("TestJustify", new[] { "-lf", sRec, "-af" }, (oForm, sDir) =>
         {
           ClickJustify(oForm, "記録表示以外でも揃える");
           ClickJustify(oForm, "揃えない");
@@ -154,7 +154,7 @@ namespace WatchFile.Tests
     {
       // A log buffer of one item, paused: a second item from another thread, as from a watcher,
       // overflows it and shows the limit message, while the window can still log.
-      Watch("T12Overflow", new string[0], (oForm, sDir) =>
+      Watch("TestOverflow", new string[0], (oForm, sDir) =>
       {
         typeof(frWatchFile).GetField("nLogQueueSize", cbAny).SetValue(oForm, 1);
         typeof(frWatchFile).GetField("bLogPause", cbAny).SetValue(oForm, true);

@@ -32,7 +32,7 @@ namespace WatchFile.Tests
     [Fact]
     public void WmAppWatchStartsWatching()
     {
-      Run("T6WmApp", new string[0], (oForm, sDir) =>
+      Run("TestWmApp", new string[0], (oForm, sDir) =>
       {
         Assert.False(bWatching(oForm));
         // as Program.sSendWinCmd sends "-sw Watch,1"
@@ -47,9 +47,9 @@ namespace WatchFile.Tests
     [Fact]
     public void WmCopyDataWritesTheLineToTheLog()
     {
-      Run("T6CopyData", new string[0], (oForm, sDir) =>
+      Run("TestCopyData", new string[0], (oForm, sDir) =>
       {
-        var oCds = new Program.COPYDATASTRUCT { dwData = IntPtr.Zero, cbData = 22, lpData = "T6 log line" };
+        var oCds = new Program.COPYDATASTRUCT { dwData = IntPtr.Zero, cbData = 22, lpData = "Copied line" };
         IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(oCds));
         try
         {
@@ -59,14 +59,14 @@ namespace WatchFile.Tests
         }
         finally { Marshal.DestroyStructure(p, typeof(Program.COPYDATASTRUCT)); Marshal.FreeHGlobal(p); }
         var rtLog = UiRun.Field<RichTextBox>(oForm, "rtLog");
-        Assert.True(UiRun.Pump(() => rtLog.Text.Contains("T6 log line")), rtLog.Text);
+        Assert.True(UiRun.Pump(() => rtLog.Text.Contains("Copied line")), rtLog.Text);
       });
     }
 
     [Fact]
     public void GoWithPathWatchesAtOnce()
     {
-      Run("T6Go", new[] { "-go" }, (oForm, sDir) =>
+      Run("TestGo", new[] { "-go" }, (oForm, sDir) =>
       {
         Assert.True(UiRun.Pump(() => bWatching(oForm)));
         Assert.Equal(sDir, UiRun.Field<ComboBox>(oForm, "cmPath").Text);
@@ -78,7 +78,7 @@ namespace WatchFile.Tests
     [Fact]
     public void QuitTimeFromTheMenuStartsTheTimer()
     {
-      Run("T6QuitMenu", new string[0], (oForm, sDir) =>
+      Run("TestQuitMenu", new string[0], (oForm, sDir) =>
       {
         // a second thread types into the menu's input dialog and presses OK, then closes any box left open
         bool bDone = false;
