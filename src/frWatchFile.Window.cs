@@ -615,10 +615,10 @@ namespace WatchFile {
 				int nDpiRawBefore = Program.DpiRaw;	// 変更前
 				Program.DpiRaw = nRaw;				// 変更後
 
-				float slu = Program.DpiScale * 100;	// 実際の尺度
+				float fActualScale = Program.DpiScale * 100;	// 実際の尺度
 				// The shown scale is the start scale adjusted by the ratio of start and current
 				// raw DPI, e.g. 150 % at 96 dpi start and 144 dpi now gives 100 %.
-				string sScale = string.Format("{0} %", (int)Math.Round(slu * Program.DpiRawStart/nRaw));
+				string sScale = string.Format("{0} %", (int)Math.Round(fActualScale * Program.DpiRawStart/nRaw));
 
 				string line = string.Format("ディスプレイ解像度変更 {0} dpi から {1} dpi、スケール {2}",
 						nDpiRawBefore, nRaw, sScale);
@@ -630,7 +630,7 @@ namespace WatchFile {
 							"Shift を押しながらでは、今後、このメッセージを省略します。\r\n\r\n" +
 							( sErr ?? "（参考）\r\n"
 						 	+ string.Format("起動時(EFFECTIVE) {0} dpi、RAW {1} dpi、", Program.DpiEffective, Program.DpiRawStart)
-							+ string.Format("スケール {0} %\r\n", (int)Math.Round(slu) )
+							+ string.Format("スケール {0} %\r\n", (int)Math.Round(fActualScale) )
 							+ string.Format("変更前 RAW {0} dpi、現在 RAW {1} dpi、スケール {2}",
 									nDpiRawBefore, nRaw, sScale)
 						);
