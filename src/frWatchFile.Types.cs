@@ -559,8 +559,7 @@ private static class CWatchQualifyMon
                 var oObj = ea.ClickedItem.Tag;
                 if( oObj==null || oObj.GetType( )!=typeof( int ) )  return;
 
-                int	    nLev = (int)oObj;
-                oForm.nReWatchDelay = nLev;
+                oForm.nReWatchDelay = (int)oObj;
 							}
            /// <summary>
            /// The Tag must be a boxed int whose value is a valid EQualify and ComboBox index, or
@@ -656,7 +655,7 @@ private static class CWatchQualifyMon
              else
              {
                  SWinCmd c;
-                 c.eCmd  = (EWinCmd)(int)cmd;
+                 c.eCmd  = (EWinCmd)cmd;
 
                  int     nMin, nMax;    // オプション判定：範囲外で true を返す
                  if( CWinCmd.OptOutOf( (int)cmd, opt, out nMin, out nMax ) )   // オプション範囲エラー  
