@@ -861,7 +861,7 @@ namespace WatchFile
 			switch (oLogDequeue.ThreadState) {
 				case ThreadState.Stopped:
 					bLogDequeueReady	= false;
-					oLogDequeue	= new Thread(new ThreadStart(DequeueLog), WM_USER) { IsBackground = true, Name = "DequeueLog" };
+					oLogDequeue	= new Thread(new ThreadStart(DequeueLog), 1024) { IsBackground = true, Name = "DequeueLog" };
 					oLogDequeue.Start();
 					break;
 				case ThreadState.WaitSleepJoin | ThreadState.Background:
