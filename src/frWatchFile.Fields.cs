@@ -192,7 +192,6 @@ namespace WatchFile
     private const int SHOP_FILEPATH = 2;
     private const int WM_APP = 0x8000;
     private const int WM_COPYDATA = 0x4A;
-    private const int WM_USER = 0x400;
     private const int WM_VSCROLL = 0x115;
     private bool bAdjustIntervalDeltat;
     private bool bAdjustIntervalUpdate;
