@@ -19,18 +19,18 @@ namespace WatchFile
 
     private void oCtMenu_Opening (object sender, System.ComponentModel.CancelEventArgs e)
     {
-      CMenuHandler  cw = new CMenuHandler { oForm = this };
+      CMenuHandler  oHandler = new CMenuHandler { oForm = this };
       e.Cancel = false;
       // bMenuMiddle applies to one opening only. It is cleared here so the next right-click
       // behaves normally.
       bool bRevShiftMenu = bMenuMiddle;
       bMenuMiddle = false;
-      cw.oMenu = (ContextMenuStrip)sender;
+      oHandler.oMenu = (ContextMenuStrip)sender;
       // With a reversed opening the source control is null. That skips every control-specific
       // branch below and falls through to the shift or general menu.
       Control oSourceControl =
         bRevShiftMenu ? null
-        : cw.oMenu.SourceControl;
+        : oHandler.oMenu.SourceControl;
       TabPage oTab = taWatchFile.SelectedTab;
 
       // Because == binds tighter than ^, this is (ModifierKeys == Keys.Shift) ^ bRevShiftMenu.
@@ -38,7 +38,7 @@ namespace WatchFile
       // result, so Shift then gives the normal menu.
       bool bShowShiftMenu = ModifierKeys == Keys.Shift ^ bRevShiftMenu;
 
-      cw.oMenu.ShowCheckMargin = true;   // デフォルトはオフではあるが、条件にて、オン
+      oHandler.oMenu.ShowCheckMargin = true;   // デフォルトはオフではあるが、条件にて、オン
 
       //-------------------------------------
       // マウス位置から、操作中のコントロールを特定する。
@@ -55,27 +55,27 @@ namespace WatchFile
       || (oSourceControl is RichTextBox  &&  oSourceControl != rtHelp)
       || oSourceControl == cmPath)
       {
-        TextBoxMenuOpening (cw.oMenu, e, oSourceControl);
+        TextBoxMenuOpening (oHandler.oMenu, e, oSourceControl);
         return;
       }
 
       // Items from the previous opening are disposed first; every branch below rebuilds from an
       // empty menu.
-      DisposeMenuItemsIf (cw.oMenu);         // Menu の作り変え、そのままには生かせないので、dispose して、作り直す。
+      DisposeMenuItemsIf (oHandler.oMenu);         // Menu の作り変え、そのままには生かせないので、dispose して、作り直す。
       // Tag must be null unless a branch sets it; the cxLogFile branch sets it after building.
-      cw.oMenu.Tag = null;           // reset AddMenuWatchConfigGeneral の Cancel 用
+      oHandler.oMenu.Tag = null;           // reset AddMenuWatchConfigGeneral の Cancel 用
 
       //-------------------------------------
       if (oSourceControl == cxSubFolder  ||  oSourceControl == laWatchItem  ||  oSourceControl == btNormalSettings)
       {
         if (oSourceControl == btNormalSettings)
         {
-          AddMenuSetNormal (cw.oMenu, null);
+          AddMenuSetNormal (oHandler.oMenu, null);
         }
 
         // Items.Count is non-zero here only when the btNormalSettings item was added above.
-        ToolStripMenuItem oMi = AddMenuItem (cw.oMenu, "値の内容を表示する", "D"
-          , bConfigDesc, cw.oMenu.Items.Count != 0, true);
+        ToolStripMenuItem oMi = AddMenuItem (oHandler.oMenu, "値の内容を表示する", "D"
+          , bConfigDesc, oHandler.oMenu.Items.Count != 0, true);
         oMi.ToolTipText = bTipMenuGeneral ? "ツールチップで表示する値に説明を加えます。" : null;
         if (bTipMenuInfo  &&  cxToolTip.CheckState == CheckState.Unchecked)
         {
@@ -83,7 +83,7 @@ namespace WatchFile
         }
         // bConfigDesc sits where AddMenuSS passes the check box's Enabled state. Abbreviating
         // therefore follows the description setting.
-        oMi = AddMenuItem (cw.oMenu, "短縮して表示する", "A"
+        oMi = AddMenuItem (oHandler.oMenu, "短縮して表示する", "A"
           , bConfigAbbr, false, bConfigDesc);
         if (bTipMenuGeneral)  oMi.ToolTipText = "値の説明をできるだけ短くします。";
         return;
@@ -92,19 +92,19 @@ namespace WatchFile
       //-------------------------------------
       if (oSourceControl == btClearLog)
       {
-        cw.oMenu.ShowCheckMargin = false;
-        AddMenuClear (cw.oMenu, null);
+        oHandler.oMenu.ShowCheckMargin = false;
+        AddMenuClear (oHandler.oMenu, null);
         return;
       }
 
       if (oSourceControl == btLogStop  &&  btLogStop.Visible  &&  bLogStopAutoUse)   // 表示しているなら、自由でいいはず
       {
-        AddMenuLogStop (cw.oMenu, null, true);
+        AddMenuLogStop (oHandler.oMenu, null, true);
         return;
       }
       if (oSourceControl == btLogPause  &&  btLogPause.Visible)
       {
-        AddMenuLogPause (cw.oMenu, null, true);
+        AddMenuLogPause (oHandler.oMenu, null, true);
         return;
       }
 
@@ -115,7 +115,7 @@ namespace WatchFile
         // btFolder the mail branch, so this check must stay before those two.
         if (oSourceControl.Tag == null)
         {
-          AddMenuCmdMailBt (cw.oMenu, null);
+          AddMenuCmdMailBt (oHandler.oMenu, null);
           return;
         }
       }
@@ -140,16 +140,16 @@ namespace WatchFile
         oSourceControl == cmQualify  ||
         oSourceControl == btSetAll)
       {
-        cw.oMenu.ShowCheckMargin = false;
-        AddMenuWatchConfigGeneral (cw.oMenu, null);
+        oHandler.oMenu.ShowCheckMargin = false;
+        AddMenuWatchConfigGeneral (oHandler.oMenu, null);
         return;
       }
 
       //-------------------------------------
       if (oSourceControl == cxIcon)
       {
-        AddMenuClearIconDetect (cw.oMenu, null, "検出済みを解除する", "C");
-        AddMenuClearIconDetectTime (cw.oMenu, null, "時間経過で解除", "T");
+        AddMenuClearIconDetect (oHandler.oMenu, null, "検出済みを解除する", "C");
+        AddMenuClearIconDetectTime (oHandler.oMenu, null, "時間経過で解除", "T");
         return;
       }
 
@@ -157,11 +157,11 @@ namespace WatchFile
       if (oSourceControl == cxReWatch)
       {
         CDelayMenu  oDelay = new CDelayMenu ();
-        oDelay.oHandler = cw;
+        oDelay.oHandler = oHandler;
 
         bool bSub = true;
-        cw.oSub = AddMenuItem (cw.oMenu, "再開始までの時間", "T", false, false, bSub);
-        cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.ReWatchDelay_ItemClicked);
+        oHandler.oSub = AddMenuItem (oHandler.oMenu, "再開始までの時間", "T", false, false, bSub);
+        oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oHandler.ReWatchDelay_ItemClicked);
 
         // The list must stay ascending. The loop below inserts nReWatchDelay at its sorted place.
         int [] naDelaySec = new int []{  0,  1,  2,   5,  10,  30,  60,  120,  300,  600,  1800,  3600 };
@@ -191,10 +191,10 @@ namespace WatchFile
      oDelay.tstb = new ToolStripTextBox 
        {ToolTipText = "上記以外の場合、ここに値を入力して\r\n[Enter] を押します。単位は秒、または、\r\n末尾に M/H(分/時間) 1 文字で指定。"};
      oDelay.tstb.KeyPress += new KeyPressEventHandler (oDelay.tstb_KeyPress);
-     cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-     cw.oSub.DropDownItems.Add (oDelay.tstb);
+     oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+     oHandler.oSub.DropDownItems.Add (oDelay.tstb);
 
-     // oDelay.oHandler.oMenu is cw.oMenu, so these two items go on the top-level menu, not on the delay
+     // oDelay.oHandler.oMenu is oHandler.oMenu, so these two items go on the top-level menu, not on the delay
      // submenu.
      AddMenuItem (oDelay.oHandler.oMenu, "WatchFile を再起動する", "R",  bReWatchReStart  , false, bSub);
      ToolStripMenuItem oMi = AddMenuItem (oDelay.oHandler.oMenu, "直ぐに監視を停止する", "S",  bReWatchStopImed  , false, bSub);
@@ -206,7 +206,7 @@ namespace WatchFile
       //-------------------------------------
     if (oSourceControl == cxPlaySound)
     {
-      AddMenuSound (cw.oMenu, ESoundMenu.Detect, sPlaySound, true);
+      AddMenuSound (oHandler.oMenu, ESoundMenu.Detect, sPlaySound, true);
       return;
     }
 
@@ -215,7 +215,7 @@ namespace WatchFile
       (oSourceControl == btFile  &&  btFile.Tag != null)  ||
       (oFmCmdView != null  &&  oSourceControl == oFmCmdView.laMsg))
     {
-      AddMenuCmdDetail (cw.oMenu, null, oSourceControl);
+      AddMenuCmdDetail (oHandler.oMenu, null, oSourceControl);
       return;
     }
 
@@ -224,64 +224,64 @@ namespace WatchFile
       (oSourceControl == btFolder  &&  btFolder.Tag != null)  ||
       (oFmMailView != null  &&  oSourceControl == oFmMailView.laMsg))
     {
-      AddMenuMailDetail (cw.oMenu, null, oSourceControl);
+      AddMenuMailDetail (oHandler.oMenu, null, oSourceControl);
       return;
     }
 
       //-------------------------------------
     if (oSourceControl == cxRemoveOld)
     {
-      cw.oMenu.ShowCheckMargin = false;
-      AddMenuRemoveOldRate (cw.oMenu, null);
+      oHandler.oMenu.ShowCheckMargin = false;
+      AddMenuRemoveOldRate (oHandler.oMenu, null);
       return;
     }
 
       //-------------------------------------
     if (oSourceControl == cxLogFile)
     {
-      AddMenuLogFile (cw.oMenu, null, false, true, true);
-          cw.oMenu.Tag = oSourceControl;
+      AddMenuLogFile (oHandler.oMenu, null, false, true, true);
+          oHandler.oMenu.Tag = oSourceControl;
           return;
         }
 
         //-------------------------------------
         if (bShowShiftMenu)
         {
-          AddMenuSettingsDetail (cw.oMenu);
+          AddMenuSettingsDetail (oHandler.oMenu);
       return;
     }
 
 
     //-------------------------------------
-    cw.oSub = AddMenuItem (cw.oMenu, "監視", "W", bWatching, false, true);
-    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
-    ToolStripMenuItem oMenuItem = AddMenuCheckBox (cw.oSub, cxSubFolder, "S", false, !bWatching);
+    oHandler.oSub = AddMenuItem (oHandler.oMenu, "監視", "W", bWatching, false, true);
+    oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    ToolStripMenuItem oMenuItem = AddMenuCheckBox (oHandler.oSub, cxSubFolder, "S", false, !bWatching);
     if (bTipMenuInfo)   oMenuItem.ToolTipText = ttInfo.GetToolTip (laSubFolder);
-    oMenuItem = AddMenuItem (cw.oSub, "記録表示を消去する", "C", false, false, true);
+    oMenuItem = AddMenuItem (oHandler.oSub, "記録表示を消去する", "C", false, false, true);
     if (bTipMenuGeneral)   oMenuItem.ToolTipText = ttGeneral.GetToolTip (btClearLog);
     if (bLogStopUse)
     {
-      AddMenuLogStop (null, cw.oSub, false);
+      AddMenuLogStop (null, oHandler.oSub, false);
     }
     if (bMenuDetail)
     {
-      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-      AddMenuLogSeparate (null, cw.oSub, "B");
-      AddMenuErrorIcon (cw.oSub, "エラーアイコンを表示する", "F");
-      AddMenuErrorIconClearTime (cw.oSub, "エラーを時間経過で解除", "G");
-      AddMenuClear (null, cw.oSub);
+      oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuLogSeparate (null, oHandler.oSub, "B");
+      AddMenuErrorIcon (oHandler.oSub, "エラーアイコンを表示する", "F");
+      AddMenuErrorIconClearTime (oHandler.oSub, "エラーを時間経過で解除", "G");
+      AddMenuClear (null, oHandler.oSub);
     }
     if (bLogQueue)
     {
-      if (bMenuDetail)   cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-      AddMenuLogPause (null, cw.oSub, false);
+      if (bMenuDetail)   oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuLogPause (null, oHandler.oSub, false);
     }
     if (bMenuDetail  &&  bLogQueue  &&  bLogPauseUse)
     {
-      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
     }
 
-    AddMenuWatch (cw.oMenu, cw.oSub);
+    AddMenuWatch (oHandler.oMenu, oHandler.oSub);
 
     // Bit 0x2000 is ignored when comparing with the normal configuration.
     uint uMask =  uConfig  & ~(uint)EConfig.SubFolder;
@@ -292,19 +292,19 @@ namespace WatchFile
     :  (uMask ^ uConfigNormal) == (uint)EConfig.Each  ?  CheckState.Indeterminate
     :  CheckState.Unchecked;
 
-    cw.oSub = AddMenuItem (cw.oMenu, null,  "項目", "I",   eConfigNormal,   false, true);
-    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
-    AddMenuWatchConfigGeneral (null, cw.oSub);
-    AddMenuCheckBox (cw.oSub, cxEach, "E", false);
+    oHandler.oSub = AddMenuItem (oHandler.oMenu, null,  "項目", "I",   eConfigNormal,   false, true);
+    oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    AddMenuWatchConfigGeneral (null, oHandler.oSub);
+    AddMenuCheckBox (oHandler.oSub, cxEach, "E", false);
 
-    AddMenuCheckBox (cw.oSub, cxFileName, "F", true);
-    AddMenuSS (cw.oSub, cxFileCreate, "B");
-    AddMenuSS (cw.oSub, cxFileDelete, "A");
-    AddMenuSS (cw.oSub, cxFileRename, "9");
-    AddMenuCheckBox (cw.oSub, cxDirectoryName, "D");
-    AddMenuSS (cw.oSub, cxDirCreate, "8");
-    AddMenuSS (cw.oSub, cxDirDelete, "7");
-    AddMenuSS (cw.oSub, cxDirRename, "6");
+    AddMenuCheckBox (oHandler.oSub, cxFileName, "F", true);
+    AddMenuSS (oHandler.oSub, cxFileCreate, "B");
+    AddMenuSS (oHandler.oSub, cxFileDelete, "A");
+    AddMenuSS (oHandler.oSub, cxFileRename, "9");
+    AddMenuCheckBox (oHandler.oSub, cxDirectoryName, "D");
+    AddMenuSS (oHandler.oSub, cxDirCreate, "8");
+    AddMenuSS (oHandler.oSub, cxDirDelete, "7");
+    AddMenuSS (oHandler.oSub, cxDirRename, "6");
 
     if (bWatchQualify)
     {
@@ -316,10 +316,10 @@ namespace WatchFile
 
       // Without bFile the item only names the current selection and gets no sub-items.
       string sMenu = bFile ? "属性等の対象限定" : "属性等" + cmQualify.SelectedItem.ToString ();
-      ToolStripMenuItem cxMenuSub = AddMenuItem (null, cw.oSub, sMenu, "Q",  eTriMenu, false, bFile);
+      ToolStripMenuItem cxMenuSub = AddMenuItem (null, oHandler.oSub, sMenu, "Q",  eTriMenu, false, bFile);
       if (bFile)
             {
-      cxMenuSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (cw.Qualify_ItemClicked);
+      cxMenuSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oHandler.Qualify_ItemClicked);
       for (int nQfy = 0;  nQfy < cmQualify.Items.Count;  nQfy ++)
       {
         // The shortcut comes from "NFD" by index, so cmQualify may hold at most three items. The
@@ -331,45 +331,45 @@ namespace WatchFile
       }
     }
   }
-  // cw.oSub is still the 項目 submenu; the qualify items went into their own submenu.
-  AddMenuCheckBox (cw.oSub, cxAttributes, "5");   //      &A
-  AddMenuCheckBox (cw.oSub, cxSize, "4");   //      &S
-  AddMenuCheckBox (cw.oSub, cxCreationTime, "3");   //      &C
-  AddMenuCheckBox (cw.oSub, cxLastWrite, "2");   //      &W
-  AddMenuCheckBox (cw.oSub, cxLastAccess, "1");   //      &L
-  AddMenuCheckBox (cw.oSub, cxSecurity, "0");   //      &E
+  // oHandler.oSub is still the 項目 submenu; the qualify items went into their own submenu.
+  AddMenuCheckBox (oHandler.oSub, cxAttributes, "5");   //      &A
+  AddMenuCheckBox (oHandler.oSub, cxSize, "4");   //      &S
+  AddMenuCheckBox (oHandler.oSub, cxCreationTime, "3");   //      &C
+  AddMenuCheckBox (oHandler.oSub, cxLastWrite, "2");   //      &W
+  AddMenuCheckBox (oHandler.oSub, cxLastAccess, "1");   //      &L
+  AddMenuCheckBox (oHandler.oSub, cxSecurity, "0");   //      &E
 
   bool bRunCmd  = tbRunCmd.Text.Trim ().CompareTo ("") != 0;
   // The item shows as checked only when the box is on and a non-blank command exists.
   bool bActiveRunCmd = cxRunCmd.Checked  &&  bRunCmd;
-  cw.oSub = AddMenuItem (cw.oMenu, "動作1", "A",  bActiveRunCmd, false, true);
-  cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
-  AddMenuCheckBox (cw.oSub, cxNormal, "N");
-  oMenuItem = AddMenuCheckBox (cw.oSub, cxIcon, "I",  bMenuDetail);
+  oHandler.oSub = AddMenuItem (oHandler.oMenu, "動作1", "A",  bActiveRunCmd, false, true);
+  oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+  AddMenuCheckBox (oHandler.oSub, cxNormal, "N");
+  oMenuItem = AddMenuCheckBox (oHandler.oSub, cxIcon, "I",  bMenuDetail);
   if (bTipInfo)    oMenuItem.ToolTipText = sDetectIcon;
   if (bMenuDetail)      // bMenuDetail == true 常用メニュー・詳細
   {
-    AddMenuClearIconDetectTime (null, cw.oSub, "時間経過で解除", "T");
+    AddMenuClearIconDetectTime (null, oHandler.oSub, "時間経過で解除", "T");
   }
-  oMenuItem = AddMenuCheckBox (cw.oSub, cxPlaySound, "S",  bMenuDetail);
+  oMenuItem = AddMenuCheckBox (oHandler.oSub, cxPlaySound, "S",  bMenuDetail);
   if (bTipMenuInfo)
   {
     if (bPlaySound)      oMenuItem.ToolTipText = ttInfo.GetToolTip (cxPlaySound);
   }
   if (bMenuDetail)      // bMenuDetail == true 常用メニュー・詳細
   {
-    AddMenuSound (cw.oSub, ESoundMenu.Detect, sPlaySound, true);
+    AddMenuSound (oHandler.oSub, ESoundMenu.Detect, sPlaySound, true);
   }
-  AddMenuCheckBox (cw.oSub, cxRaise, "A",  bMenuDetail);
+  AddMenuCheckBox (oHandler.oSub, cxRaise, "A",  bMenuDetail);
   // Topmost can be chosen only while raising is on and the box itself is enabled.
   bool bInclude = cxRaise.Checked  &&  cxTopMost.Enabled;
-  AddMenuCheckBox (cw.oSub, cxTopMost, "B", false, bInclude);
+  AddMenuCheckBox (oHandler.oSub, cxTopMost, "B", false, bInclude);
   // This goes on the top-level menu, not on 動作1.
-  if (TopMost)       AddMenuItem (cw.oMenu, "最前面表示を解除する", "T", false, false, true);
+  if (TopMost)       AddMenuItem (oHandler.oMenu, "最前面表示を解除する", "T", false, false, true);
 
 
   //-------------------------------------
-  oMenuItem = AddMenuCheckBox (cw.oSub, cxReWatch, "R");
+  oMenuItem = AddMenuCheckBox (oHandler.oSub, cxReWatch, "R");
   // Example: a delay of 1800 shows as "1,800".
   oMenuItem.ToolTipText =
     ("再起動までの時間 " + nReWatchDelay.ToString ("#,0") + " 秒") +
@@ -378,14 +378,14 @@ namespace WatchFile
 
 
   bInclude = cxRunCmd.Enabled  &  bRunCmd;
-  oMenuItem = AddMenuItem (cw.oSub, "外部コマンドを起動する", "E",  bActiveRunCmd, true, bInclude);
+  oMenuItem = AddMenuItem (oHandler.oSub, "外部コマンドを起動する", "E",  bActiveRunCmd, true, bInclude);
      if (bTipMenuInfo & bRunCmd)   oMenuItem.ToolTipText = laRunCmd.Text + ": " + tbRunCmd.Text;
-     oMenuItem = AddMenuCheckBox (cw.oSub, cxCmdMinimize, "M");
+     oMenuItem = AddMenuCheckBox (oHandler.oSub, cxCmdMinimize, "M");
      if (bTipMenuGeneral)     oMenuItem.ToolTipText = "コマンドにウインドウがある場合\r\n最小化して起動します。";
      if (bMenuDetail)
      {
-      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-      AddMenuCmdDetail (cw.oMenu, cw.oSub, oSourceControl);
+      oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuCmdDetail (oHandler.oMenu, oHandler.oSub, oSourceControl);
     }
 
     bool bMailUser = tbUser.Text.Trim ().CompareTo ("") != 0;
@@ -396,9 +396,9 @@ namespace WatchFile
         bInclude = bMailTo & bMailServer  &
                    (rbUserPass.Checked ?  bMailUser  :  true);
     bool bChekRunSendMail = cxSendMail.Checked  &  bInclude;
-    cw.oSub = AddMenuItem (cw.oMenu, "動作2", "B",  bChekRunSendMail, false, true);
-    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
-    oMenuItem = AddMenuItem (cw.oSub, cxSendMail.Text, "M",  bChekRunSendMail, false, (cxSendMail.Enabled & bInclude));
+    oHandler.oSub = AddMenuItem (oHandler.oMenu, "動作2", "B",  bChekRunSendMail, false, true);
+    oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    oMenuItem = AddMenuItem (oHandler.oSub, cxSendMail.Text, "M",  bChekRunSendMail, false, (cxSendMail.Enabled & bInclude));
     if (bTipMenuInfo  &  bInclude)
     {
       StringBuilder oTip = new StringBuilder ();
@@ -411,9 +411,9 @@ namespace WatchFile
       }
       oMenuItem.ToolTipText = oTip.ToString ();
     }
-    AddMenuCheckBox (cw.oSub, cxUseTls, "T");
+    AddMenuCheckBox (oHandler.oSub, cxUseTls, "T");
     bInclude = grCredential.Enabled;
-    ToolStripMenuItem oCredentialBt = AddMenuItem (cw.oSub, grCredential.Text, "C",
+    ToolStripMenuItem oCredentialBt = AddMenuItem (oHandler.oSub, grCredential.Text, "C",
         false, false, bInclude);
     oCredentialBt.DropDownItemClicked += new ToolStripItemClickedEventHandler (CredentialItemClicked);
     // This array and sAssignChar must stay the same length and in the same order. Each item keeps
@@ -433,74 +433,74 @@ namespace WatchFile
 
     if (bMenuDetail)
     {
-      cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-      AddMenuMailDetail (cw.oMenu, cw.oSub, oSourceControl);
+      oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+      AddMenuMailDetail (oHandler.oMenu, oHandler.oSub, oSourceControl);
     }
 
 
     //-------------------------------------
-    cw.oSub = AddMenuItem (cw.oMenu, "設定", "S", false, false, true);
-    cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
-    AddMenuCheckBox (cw.oSub, cxWordWrap, "W");
-    AddMenuCheckBox (cw.oSub, cxAbsPath, "A");
-    oMenuItem = AddMenuCheckBox (cw.oSub, cxRemoveOld, "O");
+    oHandler.oSub = AddMenuItem (oHandler.oMenu, "設定", "S", false, false, true);
+    oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
+    AddMenuCheckBox (oHandler.oSub, cxWordWrap, "W");
+    AddMenuCheckBox (oHandler.oSub, cxAbsPath, "A");
+    oMenuItem = AddMenuCheckBox (oHandler.oSub, cxRemoveOld, "O");
     if (bTipMenuGeneral)
     {
       oMenuItem.ToolTipText = ttGeneral.GetToolTip (cxRemoveOld);
     }
     if (bMenuDetail)
     {
-      AddMenuRemoveOldRate (null, cw.oSub);
+      AddMenuRemoveOldRate (null, oHandler.oSub);
     }
-    oMenuItem = AddMenuCheckBox (cw.oSub, cxWriteDetect, "K");
+    oMenuItem = AddMenuCheckBox (oHandler.oSub, cxWriteDetect, "K");
     if (bTipMenuGeneral)
     {
       oMenuItem.ToolTipText = ttGeneral.GetToolTip (cxWriteDetect);
     }
-    if (bMenuDetail)   cw.oSub.DropDownItems.Add (new ToolStripSeparator ());
-    AddMenuLogFile (cw.oMenu, cw.oSub, true, bMenuDetail, bMenuDetail);
-    AddMenuCheckBox (cw.oSub, cxClear, "Y", bMenuDetail);
-    AddColorMenu (cw.oMenu, cw.oSub);
-    AddMenuTooltip (cw.oSub, false);
-    ToolStripMenuItem oViewSub = AddMenuItem (cw.oSub, "メイン・サマリ表示", "M", false, false, true);
+    if (bMenuDetail)   oHandler.oSub.DropDownItems.Add (new ToolStripSeparator ());
+    AddMenuLogFile (oHandler.oMenu, oHandler.oSub, true, bMenuDetail, bMenuDetail);
+    AddMenuCheckBox (oHandler.oSub, cxClear, "Y", bMenuDetail);
+    AddColorMenu (oHandler.oMenu, oHandler.oSub);
+    AddMenuTooltip (oHandler.oSub, false);
+    ToolStripMenuItem oViewSub = AddMenuItem (oHandler.oSub, "メイン・サマリ表示", "M", false, false, true);
     oViewSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (oCtMenu_ItemClicked);
     AddMenuCheckBox (oViewSub, cxMain, "M");
     AddMenuCheckBox (oViewSub, cxSummary, "S");
     AddMenuCheckBox (oViewSub, cxVertical, "V");
-    MenuBufferSize (true, cw.oSub);
-    AddMenuHelpAndExit (cw.oMenu);
+    MenuBufferSize (true, oHandler.oSub);
+    AddMenuHelpAndExit (oHandler.oMenu);
 
 
     //-------------------------------------
     if ( ! bHideDebugMenu  &&  Program.bDevEnv)
     {
       //-------------------------------------
-      cw.oSub = AddMenuItem (cw.oMenu, "Debug Cmd", "C", bDebugCmd, true, true);
+      oHandler.oSub = AddMenuItem (oHandler.oMenu, "Debug Cmd", "C", bDebugCmd, true, true);
       bInclude = bDebugCmd  &&  loCommand.Count > 0;
-      cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
-      AddMenuItem (cw.oSub, "Cmd を Debug する", "D", bDebugCmd, false, true);
+      oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
+      AddMenuItem (oHandler.oSub, "Cmd を Debug する", "D", bDebugCmd, false, true);
 
       //-------------------------------------
-      cw.oSub = AddMenuItem (cw.oMenu, "Debug Mail", "M", bDebugMail, false, true);
+      oHandler.oSub = AddMenuItem (oHandler.oMenu, "Debug Mail", "M", bDebugMail, false, true);
       // The completion items are enabled only while mail debugging is on and mail is queued.
       bInclude = bDebugMail  &&  quMail.Count > 0;
-      cw.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
-      AddMenuItem (cw.oSub, "Mail を Debug する", "D", bDebugMail, false, true);
-      AddMenuItem (cw.oSub, "MailCompleted(Success)", "S", false, true, bInclude);
-      AddMenuItem (cw.oSub, "MailCompleted(Error)", "E", false, false, bInclude);
-      AddMenuItem (cw.oSub, "MailCompleted(Cancel)", "C", false, false, bInclude);
+      oHandler.oSub.DropDownItemClicked += new ToolStripItemClickedEventHandler (DebugItemClicked);
+      AddMenuItem (oHandler.oSub, "Mail を Debug する", "D", bDebugMail, false, true);
+      AddMenuItem (oHandler.oSub, "MailCompleted(Success)", "S", false, true, bInclude);
+      AddMenuItem (oHandler.oSub, "MailCompleted(Error)", "E", false, false, bInclude);
+      AddMenuItem (oHandler.oSub, "MailCompleted(Cancel)", "C", false, false, bInclude);
 
-      AddMenuItem (cw.oMenu, "WriteLog(Event)", "V", false, false, true);
-      AddMenuItem (cw.oMenu, "WriteLog(Error)", "R", false, false, true);
-      AddMenuItem (cw.oMenu, "WriteLog(ErrorOther)", "G", false, false, true);
-      AddMenuItem (cw.oMenu, "WriteLog(Info)", "N", false, false, true);
+      AddMenuItem (oHandler.oMenu, "WriteLog(Event)", "V", false, false, true);
+      AddMenuItem (oHandler.oMenu, "WriteLog(Error)", "R", false, false, true);
+      AddMenuItem (oHandler.oMenu, "WriteLog(ErrorOther)", "G", false, false, true);
+      AddMenuItem (oHandler.oMenu, "WriteLog(Info)", "N", false, false, true);
 
-      oMenuItem = AddMenuItem (cw.oMenu, "Debug 非表示", "D", false, false, true);
+      oMenuItem = AddMenuItem (oHandler.oMenu, "Debug 非表示", "D", false, false, true);
       if (bTipMenuGeneral)
         oMenuItem.ToolTipText = "Debug Menu を非表示にする。\r\n" +
           cOnDebug + " も " + cOnMark + " にして見た目を通常にする。\r\n再表示は再起動。";
 
-      AddMenuItem (cw.oMenu, "再起動する", "T", false, false, true);
+      AddMenuItem (oHandler.oMenu, "再起動する", "T", false, false, true);
     }
   }
 
