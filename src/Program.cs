@@ -114,9 +114,9 @@ namespace WatchFile
         if (CWinCmd.Command == (int)EWinCmd.Log)
         {
           COPYDATASTRUCT oCds = new COPYDATASTRUCT { dwData = IntPtr.Zero, cbData = (CWinCmd.Log.Length + 1) * 2, lpData = CWinCmd.Log };
-          SendMessage(hWnd, 0x4A, IntPtr.Zero, ref oCds);
+          SendMessage(hWnd, frWatchFile.WM_COPYDATA, IntPtr.Zero, ref oCds);
         }
-        else SendMessage(hWnd, 0x8000, (IntPtr)CWinCmd.Command, (IntPtr)CWinCmd.Opt);
+        else SendMessage(hWnd, frWatchFile.WM_APP, (IntPtr)CWinCmd.Command, (IntPtr)CWinCmd.Opt);
         nSent += 1;
       }
       return nSent > 0 ? null : "実行中の " + Application.ProductName + (CWinCmd.Pid != 0 ? "（pid " + CWinCmd.Pid + "）" : null) + " が見つかりません。";

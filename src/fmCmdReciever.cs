@@ -8,9 +8,6 @@ namespace WatchFile
   /// </summary>
   internal class fmCmdReciever : Form
   {
-    private const int  WM_COPYDATA = 0x4A
-                 ,     WM_APP      = 0x8000;
-
     private readonly frWatchFile  oOwner;
 
     internal fmCmdReciever(frWatchFile oForm)
@@ -30,7 +27,7 @@ namespace WatchFile
 
     protected override void WndProc(ref Message m)
     {
-      if (m.Msg == WM_COPYDATA || m.Msg == WM_APP)
+      if (m.Msg == frWatchFile.WM_COPYDATA || m.Msg == frWatchFile.WM_APP)
       {
         m.Result = (System.IntPtr)(int)oOwner.ExecuteWinCmd(ref m);
         return;

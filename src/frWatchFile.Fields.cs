@@ -190,8 +190,8 @@ namespace WatchFile
     private static string[] EnvPath;
     private static string[] EnvPathExt;
     private const int SHOP_FILEPATH = 2;
-    private const int WM_APP = 0x8000;
-    private const int WM_COPYDATA = 0x4A;
+    internal const int WM_APP = 0x8000;
+    internal const int WM_COPYDATA = 0x4A;
     private const int WM_VSCROLL = 0x115;
     private bool bAdjustIntervalDeltat;
     private bool bAdjustIntervalUpdate;

@@ -36,7 +36,7 @@ namespace WatchFile.Tests
       {
         Assert.False(bWatching(oForm));
         // as Program.sSendWinCmd sends "-sw Watch,1"
-        var m = Message.Create(oForm.Handle, 0x8000, (IntPtr)(int)EWinCmd.Watch, (IntPtr)1);
+        var m = Message.Create(oForm.Handle, frWatchFile.WM_APP, (IntPtr)(int)EWinCmd.Watch, (IntPtr)1);
         Assert.Equal(EStatus.Done, oForm.ExecuteWinCmd(ref m));
         Assert.True(bWatching(oForm));
         // already watching: nothing to change
@@ -54,7 +54,7 @@ namespace WatchFile.Tests
         try
         {
           Marshal.StructureToPtr(oCds, p, false);
-          var m = Message.Create(oForm.Handle, 0x4A, IntPtr.Zero, p);
+          var m = Message.Create(oForm.Handle, frWatchFile.WM_COPYDATA, IntPtr.Zero, p);
           Assert.Equal(EStatus.Done, oForm.ExecuteWinCmd(ref m));
         }
         finally { Marshal.DestroyStructure(p, typeof(Program.COPYDATASTRUCT)); Marshal.FreeHGlobal(p); }
