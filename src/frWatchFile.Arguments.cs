@@ -374,7 +374,7 @@ namespace WatchFile
             if (oThis != null)
             {
               // The value must hold exactly two integers: a character limit of at most 50,000 and
-              // a delay of at most 3600. The delay is stored multiplied by cnLogOneLine, so the
+              // a delay of at most 3600. The delay is stored multiplied by cnMsecPerSec, so the
               // stored value is in units of that constant.
               if (!bParseIntArray (saArg[nI], 0, 0, ref lnWork))
               {
@@ -393,7 +393,7 @@ namespace WatchFile
                 return;         // 指定誤り
               }
               oThis.nMailCharMax = lnWork[0];
-              oThis.nMailDelay = lnWork[1] * cnLogOneLine;
+              oThis.nMailDelay = lnWork[1] * cnMsecPerSec;
             }
             continue;
 

@@ -1217,8 +1217,8 @@ namespace WatchFile
 				tmDelta.Stop();
 			}
 
-			// Interval in milliseconds is the seconds value times cnLogOneLine.
-			tmDelta.Interval = (int)(ndDelta.Value * cnLogOneLine);
+			// Interval in milliseconds is the seconds value times cnMsecPerSec.
+			tmDelta.Interval = (int)(ndDelta.Value * cnMsecPerSec);
 
 			if( bTimerEnabled )
 			{
@@ -1252,9 +1252,9 @@ namespace WatchFile
 
 				// Rounding can place the target more than one step ahead (for example 26 s elapsed
 				// rounds to 3, plus 1 gives 40 s), so the interval is clamped to one full step.
-				if( nInterval > (dDeltaSeconds*cnLogOneLine) )
+				if( nInterval > (dDeltaSeconds*cnMsecPerSec) )
 				{
-					nInterval = (int)(dDeltaSeconds*cnLogOneLine);
+					nInterval = (int)(dDeltaSeconds*cnMsecPerSec);
 				}
 
 				tmDelta.Interval = nInterval;

@@ -328,7 +328,7 @@ namespace WatchFile
     private fmCmdReciever cmdReciever;
     private const int cnHistoryMax = 100;
     private const int cnLogCharMax = 100000;
-    private const int cnLogOneLine = 1000;
+    private const int cnMsecPerSec = 1000;
     private const int cnPortMax = 65535;
     private const int cnPortNoTls = 25;
     private const int cnPortTls = 587;

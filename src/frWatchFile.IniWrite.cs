@@ -734,7 +734,7 @@ namespace WatchFile
                 sb4.Append(",").Append(DpiUnS(lvSummary.Columns[cnt].Width));
             }
             SaveIniString(csSummary, csColumnWidth, sb4.ToString().Substring(1));
-            SaveIniString(csSummary, csUpdateRate, (ndUpdate.Value * cnLogOneLine).ToString("0"));
+            SaveIniString(csSummary, csUpdateRate, (ndUpdate.Value * cnMsecPerSec).ToString("0"));
             sb4.Length = 0;
             sb4.Append(ndAverage.Value.ToString()).Append(",").Append(cmTimeUnit.SelectedIndex).Append(",").Append(ndDigit.Value);
             SaveIniString(csSummary, csAverage, sb4.ToString());

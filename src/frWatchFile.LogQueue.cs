@@ -215,7 +215,7 @@ namespace WatchFile
 			else if (oTag is double) {
 				double	dbSec	= (double)oTag;
 				// Menu tags are seconds; for example 0.5 becomes an interval of 500 ms.
-				nLogSeparate	= (int)(dbSec * cnLogOneLine);
+				nLogSeparate	= (int)(dbSec * cnMsecPerSec);
 
 				bool	bEnable	= tmLogSep.Enabled;
 				tmLogSep.Stop();

@@ -216,7 +216,7 @@ namespace WatchFile
 			dtInhMail = dtNow; // 新たに検出される間はメール送信禁止
 			if(oMailStgs.nMailInhibit > 0)
 			{
-				tmMailInhibit.Interval = oMailStgs.nMailInhibit * cnLogOneLine;
+				tmMailInhibit.Interval = oMailStgs.nMailInhibit * cnMsecPerSec;
 				tmMailInhibit.Start();
 			}
 

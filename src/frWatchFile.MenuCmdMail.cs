@@ -675,7 +675,7 @@ namespace WatchFile
 			} else {
 				// Menu tags hold seconds as double; e.g. a tag of 0.5 becomes 500 ms. An item with
 				// no tag toggles the timer instead.
-				nIconTimer= (int)((double)oTag * 1000);
+				nIconTimer= (int)((double)oTag * cnMsecPerSec);
 			}
 			if ( bIconTimer && eStateSave == EIcon.Detected ) {
 				// 現在時刻から表示時間を計算
@@ -708,7 +708,7 @@ namespace WatchFile
 		private void CmdColTimeItemClicked( object sender, ToolStripItemClickedEventArgs e )
 		{
 			// Delay tags are in seconds and nCmdDelay is held in ms, e.g. 0.2 becomes 200.
-			nCmdDelay= (int)((double)e.ClickedItem.Tag * 1000);
+			nCmdDelay= (int)((double)e.ClickedItem.Tag * cnMsecPerSec);
 			SetTooltipCmd();
 		}
 
@@ -737,7 +737,7 @@ namespace WatchFile
 		{
 			// Seconds to ms, the same as the command delay; the menu reads it back with nMailDelay
 			// * 0.001.
-			nMailDelay= (int)((double)e.ClickedItem.Tag * 1000);
+			nMailDelay= (int)((double)e.ClickedItem.Tag * cnMsecPerSec);
 			SetTooltipMail();
 		}
 

@@ -18,8 +18,8 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     this.laElapse.Text = "時間";
     ndDigit_ValueChanged(null, null);
     ndDelta_ValueChanged(null, null);
-    this.tmUpdate.Interval = (int)(this.ndUpdate.Value * cnLogOneLine);
-    this.tmDelta.Interval = (int)(this.ndDelta.Value * cnLogOneLine);
+    this.tmUpdate.Interval = (int)(this.ndUpdate.Value * cnMsecPerSec);
+    this.tmDelta.Interval = (int)(this.ndDelta.Value * cnMsecPerSec);
     bool bMain = this.cxMain.Checked;
     bool bSummary = this.cxSummary.Checked;
     if ( !bMain ) { this.oSplitContainer.Panel1Collapsed = true; }
@@ -116,7 +116,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
           // Re-arm the timer for the next snapped tick and cap it at one interval. With the snap
           // at base+8 s and now at base+7.3 s, this gives 2.7 s, which is capped to 2000 ms.
           int n = (int)(dtStop.AddSeconds(rInterval) - dtNow).TotalMilliseconds;
-          if ( n > rInterval * cnLogOneLine ) { n = (int)(rInterval * cnLogOneLine); }
+          if ( n > rInterval * cnMsecPerSec ) { n = (int)(rInterval * cnMsecPerSec); }
           this.tmUpdate.Interval = n;
         }
       }
@@ -241,7 +241,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
   private void SetUpdateTimer() {
     bool bEnabled = this.tmUpdate.Enabled;
     if ( bEnabled ) { this.tmUpdate.Stop(); }
-    this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * cnLogOneLine);
+    this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * cnMsecPerSec);
     if ( bEnabled ) { this.tmUpdate.Start(); }
     // Resetting the base makes later snapping count from the moment the interval changed.
     this.dUpdateBase = System.DateTime.Now;
@@ -327,7 +327,7 @@ partial class frWatchFile {
       string sToolPlaySound = "右クリックで専用メニューを表示します。";
       if ( value && this.bPlaySoundTimer ) {
         // The auto-reset time is shown both as a span and as the clock time at which it fires.
-        this.tmPlaySound.Interval = this.nPlaySoundTimer * cnLogOneLine;
+        this.tmPlaySound.Interval = this.nPlaySoundTimer * cnMsecPerSec;
         this.tmPlaySound.Start();
         sToolPlaySound = null;
         sTimeOut = string.Format("{0}で ({1:HH:mm:ss} に)\r\n通知済みを解除予定。",

@@ -904,10 +904,10 @@ namespace WatchFile
                 // MailAddress constructor throw, which reports the sender error.
                 oMailFrom = (sFrom == "" ? MailFrom() : new MailAddress(sFrom)); // 送信元
 
-                // The connection is kept idle only briefly, for cnLogOneLine milliseconds, so it
+                // The connection is kept idle only briefly, for one second, so it
                 // is not held open between sends. Mono's SmtpClient has no ServicePoint.
                 if (Type.GetType("Mono.Runtime") == null)
-                    oSmtpClient.ServicePoint.MaxIdleTime = cnLogOneLine; //念のためほんの少しだけ持っている
+                    oSmtpClient.ServicePoint.MaxIdleTime = cnMsecPerSec; //念のためほんの少しだけ持っている
             }
             catch
             {

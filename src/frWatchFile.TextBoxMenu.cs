@@ -340,7 +340,7 @@ private void ErrorIconTimeItemClicked(object sender, ToolStripItemClickedEventAr
 		bErrorIconAuto = !bErrorIconAuto;
 	} else {
 		// The item Tag holds a duration in seconds as a double. For example, 1.5 becomes 1500 ms.
-		nErrorIcon = (int)((double)oTag * cnLogOneLine);
+		nErrorIcon = (int)((double)oTag * cnMsecPerSec);
 	}
 	// The timer is only rescheduled when auto-clear is on and the error icon is showing now.
 	if( !bErrorIconAuto || eStateCurrent != EIcon.Error )  return;

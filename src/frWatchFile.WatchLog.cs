@@ -897,8 +897,8 @@ namespace WatchFile {
 			dtRunCmd = DateTime.Now;
 			dtInhRunCmd = dtRunCmd;
 			if(oCmdStgs.nCmdInhibit > 0) {
-				// The inhibit time is scaled by cnLogOneLine.
-				tmCmdInhibit.Interval = oCmdStgs.nCmdInhibit * cnLogOneLine;
+				// The inhibit time is scaled by cnMsecPerSec.
+				tmCmdInhibit.Interval = oCmdStgs.nCmdInhibit * cnMsecPerSec;
 				tmCmdInhibit.Start();
 			}
 

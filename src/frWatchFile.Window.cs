@@ -223,9 +223,8 @@ namespace WatchFile {
 			}
 
 			if(nReWatchDelay > 0) {
-				// The delay is counted in seconds in the log message, so cnLogOneLine is used as
-				// the milliseconds per unit here.
-				tmReWatch.Interval = nReWatchDelay * cnLogOneLine;
+				// The delay is counted in seconds, as in the log message.
+				tmReWatch.Interval = nReWatchDelay * cnMsecPerSec;
 				tmReWatch.Start();
 				WriteLog( string.Format("監視開始し直し {0:#,0} 秒後{1}", nReWatchDelay,
 						bReWatchReStart ? "（WatchFile 再起動）" : null), false, false);

@@ -59,7 +59,7 @@ namespace WatchFile
 			bAdjustIntervalUpdate	= true;
 			sPathSep				= Path.DirectorySeparatorChar.ToString();
 			nLogDiskFree			= 300;
-			nLogCheck				= cnLogOneLine;
+			nLogCheck				= 1000;
 
 			oWatcher			= new FileSystemWatcher();
 			oWatcherFileName	= new FileSystemWatcher();
@@ -125,13 +125,13 @@ namespace WatchFile
 			naLogJustify			= new int[ 16 ];
 
 			eLogSepDefault			= ESeparate.Bar | ESeparate.BlkTime | ESeparate.BlkNumber | ESeparate.SpcTime | ESeparate.ItemName | ESeparate.Imediate;
-			nLogSeparate			= cnLogOneLine;
+			nLogSeparate			= cnMsecPerSec;
 			bLogStopAutoUse			= true;
 
 			bLogQueue				= true;
 			quLogQueue				= new Queue<CLogItem>();
 			nLogQueueSize			= cnLogCharMax;
-			nLogQueueSkip			= cnLogOneLine;
+			nLogQueueSkip			= 1000;
 			nLogQueueLeave			= 10;
 			bMngMsgDate				= true;
 			bLogQueueOvfError		= true;
@@ -652,11 +652,11 @@ namespace WatchFile
 				{
 					// A positive nRtErrorHeight is a line count, e.g. 3 lines with a 20-pixel text
 					// box give (20 - 4) * 3 + DpiScl(5) pixels. A negative value is a share of the
-					// free height in units of cnLogOneLine, so -nRtErrorHeight / cnLogOneLine
-					// scales the available space.
+					// free height in thousandths, so -nRtErrorHeight / 1000 scales the available
+					// space.
 					iEt		= nRtErrorHeight > 0 ?
 						( tbName.Height - 4 ) * nRtErrorHeight + DpiScl( 5 ) :	// 指定行数.
-						( pgWatch.Height - nTbLogBottom - tbName.Bottom - iLogTop ) * -nRtErrorHeight / cnLogOneLine;
+						( pgWatch.Height - nTbLogBottom - tbName.Bottom - iLogTop ) * -nRtErrorHeight / 1000;
 
 					// The error box is never smaller than one text-box row, and when it is larger
 					// it is capped so that the log area below keeps at least that same minimum
