@@ -35,7 +35,7 @@ namespace WatchFile
 			// The major and minor OS version numbers are packed into one int, using 1000
 			// as the multiplier, so that versions can be compared as plain integers.
 			iOsVersion			= ( Environment.OSVersion.Version.Major * 1000 + Environment.OSVersion.Version.Minor );
-			nMailCharMax		= cnRtbMaxMin;
+			nMailCharMax		= 500;
 			nMailDelay			= 3000;	// 3秒。
 			nMailInhibit		= 3600;	// 1時間。
 			nCmdInhibit			= 60;	// 1分。
