@@ -1225,14 +1225,14 @@ namespace WatchFile
 				tmDelta_Tick( null, null );
 				tmDelta.Start();
 
-				dDeltaBase = DateTime.Now;
+				dtDeltaBase = DateTime.Now;
 			}
 		}
 
 		/// <summary>
 		/// Fires every ndDelta seconds and writes the per-type change counts since the previous
 		/// tick; with bAdjustIntervalDeltat the next interval is realigned to the grid that starts
-		/// at dDeltaBase.
+		/// at dtDeltaBase.
 		/// </summary>
 		private void tmDelta_Tick( object sender, EventArgs e )
 		{
@@ -1241,10 +1241,10 @@ namespace WatchFile
 			if( bAdjustIntervalDeltat )
 			{
 				double		dDeltaSeconds = (double)ndDelta.Value;
-				TimeSpan	oSpan = dtNow - dDeltaBase;
+				TimeSpan	oSpan = dtNow - dtDeltaBase;
 				// Next grid point after now: with a 10 s step and 23.4 s elapsed since the base,
 				// round(2.34)+1 = 3 gives base+30 s, so the interval becomes about 6.6 s.
-				oSpan = dDeltaBase.AddSeconds(
+				oSpan = dtDeltaBase.AddSeconds(
 					(Math.Round(oSpan.TotalSeconds/dDeltaSeconds,0)+1) * dDeltaSeconds )
 					- dtNow;
 

@@ -418,9 +418,9 @@ namespace WatchFile
     private const string csWatch = "Watch";
     private const string csWatchItem = "WatchItem";
     private const string csWriteError = "WriteError";
-    private DateTime dDeltaBase;
+    private DateTime dtDeltaBase;
     private double dLogDelRate;
-    private DateTime dUpdateBase;
+    private DateTime dtUpdateBase;
     private double[] daClearTime;
     private double[] daMenuBuffer;
     private DateTime dtDetectIcon;

@@ -47,7 +47,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     this.ttInfo.SetToolTip(this.laElapse, null);
     this.lvSummary.Groups.Clear();
     // Both bases start at the watch start, so snapped update ticks align with it.
-    this.dUpdateBase = this.dtWatchStart; this.dDeltaBase = this.dtWatchStart;
+    this.dtUpdateBase = this.dtWatchStart; this.dtDeltaBase = this.dtWatchStart;
     this.bDelta = false;
     this.UpdateSummary(true, false);
     this.tmUpdate.Start();
@@ -109,9 +109,9 @@ public partial class frWatchFile : System.Windows.Forms.Form {
       if ( !bNoAdjust && this.bAdjustIntervalUpdate && nd != 0.1M ) {
         double rInterval = (double)nd;
         // Snap the stop time to the nearest whole multiple of the update interval counted from
-        // dUpdateBase, so the elapsed time moves in even steps. With a 2 s interval and 7.3 s
+        // dtUpdateBase, so the elapsed time moves in even steps. With a 2 s interval and 7.3 s
         // elapsed, 7.3/2 rounds to 4, giving base+8 s.
-        dtStop = this.dUpdateBase.AddSeconds(Math.Round((dtStop - this.dUpdateBase).TotalSeconds / rInterval, 0) * rInterval);
+        dtStop = this.dtUpdateBase.AddSeconds(Math.Round((dtStop - this.dtUpdateBase).TotalSeconds / rInterval, 0) * rInterval);
         if ( rInterval > 1 ) {
           // Re-arm the timer for the next snapped tick and cap it at one interval. With the snap
           // at base+8 s and now at base+7.3 s, this gives 2.7 s, which is capped to 2000 ms.
@@ -244,7 +244,7 @@ public partial class frWatchFile : System.Windows.Forms.Form {
     this.tmUpdate.Interval = (int)((double)this.ndUpdate.Value * cnMsecPerSec);
     if ( bEnabled ) { this.tmUpdate.Start(); }
     // Resetting the base makes later snapping count from the moment the interval changed.
-    this.dUpdateBase = System.DateTime.Now;
+    this.dtUpdateBase = System.DateTime.Now;
   } // SetUpdateTimer()
 
   /// <summary>平均算出単位秒数 rAverageSpan の設定.</summary>
