@@ -325,7 +325,7 @@ namespace WatchFile
     private char cOnDebug;
     private char cOnMark;
     private const int ciPasswordMax = 64;
-    private fmCmdReciever cmdReciever;
+    private fmCmdReciever oCmdReciever;
     private const int cnHistoryMax = 100;
     private const int cnLogCharMax = 100000;
     private const int cnMsecPerSec = 1000;
@@ -601,7 +601,7 @@ namespace WatchFile
     private RadioButton[] oaRadio;
     private CheckBox[] oaWatchItem;
     private FileSystemWatcher[] oaWatchers;
-    private IntPtr pwrHandle;
+    private IntPtr hPowerNotify;
     private Queue<CLogItem> quLogQueue;
     private Queue<MailMessage> quMail;
     private Queue<string> quPlaySound;

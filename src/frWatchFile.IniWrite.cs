@@ -200,7 +200,7 @@ namespace WatchFile
                 }
             }
 
-            NativeMethods.PowerUnregisterSuspendResumeNotification(pwrHandle);
+            NativeMethods.PowerUnregisterSuspendResumeNotification(hPowerNotify);
             Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= new EventHandler(SystemEventsDisplaySettingsChanged);
 
             tmMailDelay.Stop();
@@ -223,9 +223,9 @@ namespace WatchFile
                 }
             }
 
-            if (cmdReciever != null)
+            if (oCmdReciever != null)
             {
-                cmdReciever.Dispose();
+                oCmdReciever.Dispose();
             }
 
             // 監視中なら停止

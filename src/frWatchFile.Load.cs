@@ -109,9 +109,9 @@ namespace WatchFile
             this.cmBufferSize.SelectedIndex = bBufferSizeCommon ? 0 : 1;
             this.WindowState = eFormState;
             SetBtLogStopAndPause();
-            cmdReciever = new fmCmdReciever(this);
-            cmdReciever.Show();
-            cmdReciever.Hide();
+            oCmdReciever = new fmCmdReciever(this);
+            oCmdReciever.Show();
+            oCmdReciever.Hide();
 
             // スクリーンの設定を変えると発行されるイベント。
             SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEventsDisplaySettingsChanged);

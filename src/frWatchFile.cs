@@ -467,7 +467,7 @@ namespace WatchFile
 			//--------  その他  --------
 			rtHelp.MouseMiddle				= bMouseMiddle ? new ReadOnlyRichTextBox.DlgMouseMiddle( rtHelpMouseMiddle ) : null;
 			oSmtpClient.SendCompleted		+= new SendCompletedEventHandler( MailCompleted );
-			pwrHandle						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out nResult );
+			hPowerNotify						= SuspendResume.RegisterNotification( OnSuspendResume, Program.bDevEnv, out nResult );
 			SummaryInit();
 
 			// The most recent history entry, item 0, is restored as the current watch target only
